@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the visibility messages that DelegateVisibilityEvents forwards from a renderer's object.
+/// </summary>
+public interface DelegateVisibilityReceiver {
+	void OnBecameVisible();
+	void OnBecameInvisible();
+}

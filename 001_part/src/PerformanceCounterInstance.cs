@@ -1,0 +1,5 @@
+/// <summary>
+/// One counted object of a PerformanceCounterClass.
+/// </summary>
+public class PerformanceCounterInstance {
+}

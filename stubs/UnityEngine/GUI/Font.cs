@@ -1,0 +1,11 @@
+// Unity engine stand-in: Font, a font asset (name only; text is measured by GUIStyle's estimate).
+namespace UnityEngine
+{
+    /// <summary>A font asset; only its name is kept.</summary>
+    public class Font : Object
+    {
+        public Font() { }
+
+        public Font(string name) { this.name = name; }
+    }
+}

@@ -1,0 +1,17 @@
+// Unity engine stand-in: TextAnchor, where a GUIStyle places its text.
+namespace UnityEngine
+{
+    /// <summary>Text alignment inside a control.</summary>
+    public enum TextAnchor
+    {
+        UpperLeft = 0,
+        UpperCenter = 1,
+        UpperRight = 2,
+        MiddleLeft = 3,
+        MiddleCenter = 4,
+        MiddleRight = 5,
+        LowerLeft = 6,
+        LowerCenter = 7,
+        LowerRight = 8,
+    }
+}

@@ -1,0 +1,53 @@
+// Unity engine stand-in: QualitySettings and the old QualityLevel enum, data only: the level is stored, nothing is drawn.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>The six quality levels of Unity 2/3, lowest first.</summary>
+    public enum QualityLevel
+    {
+        Fastest = 0,
+        Fast = 1,
+        Simple = 2,
+        Good = 3,
+        Beautiful = 4,
+        Fantastic = 5
+    }
+
+    /// <summary>The current quality level; changing it only changes the stored value.</summary>
+    public static class QualitySettings
+    {
+        private static QualityLevel level = QualityLevel.Good;
+
+        /// <summary>The current level (Good at start, as a new standalone player).</summary>
+        public static QualityLevel currentLevel {
+            get { return level; }
+            set { level = Clamp((int)value); }
+        }
+
+        /// <summary>The level names, lowest first.</summary>
+        public static string[] names { get { return Enum.GetNames(typeof(QualityLevel)); } }
+
+        public static int GetQualityLevel() { return (int)level; }
+
+        public static void SetQualityLevel(int index) { level = Clamp(index); }
+
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Clamp(index); }
+
+        /// <summary>One level up; stays at Fantastic.</summary>
+        public static void IncreaseLevel() { level = Clamp((int)level + 1); }
+
+        public static void IncreaseLevel(bool applyExpensiveChanges) { IncreaseLevel(); }
+
+        /// <summary>One level down; stays at Fastest.</summary>
+        public static void DecreaseLevel() { level = Clamp((int)level - 1); }
+
+        public static void DecreaseLevel(bool applyExpensiveChanges) { DecreaseLevel(); }
+
+        private static QualityLevel Clamp(int value) {
+            if (value < (int)QualityLevel.Fastest) return QualityLevel.Fastest;
+            if (value > (int)QualityLevel.Fantastic) return QualityLevel.Fantastic;
+            return (QualityLevel)value;
+        }
+    }
+}
