@@ -23,6 +23,8 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             GUIRecorder.Reset();
+            Physics.Reset();
+            Network.Reset();
             if (clearScenes) {
                 Scene.Builders.Clear();
                 Scene.LevelNames.Clear();
