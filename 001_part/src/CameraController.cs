@@ -1010,7 +1010,7 @@ public class CameraController : MonoBehaviour
 					NoLeftRightRotation = false;
 					currentRotationDirection = rotationDirection;
         			currentLeftRightRotation = (int)currentRotationDirection*leftRightRotation;
-					if (GUIMainConfig.Instance != null && GUIMainConfig.Instance.selectedGameType!=GUIGameModeType.GameType.Multiplayer)
+					if (GUIMainConfig.Instance != null && GUIMainConfig.Instance.selectedGameType!=GUIMainConfig.GameType.Multiplayer)
 						GUISystemMessages.Instance.ShowGameMessage("Camera floating by your side");
 				}
 				else
@@ -1018,7 +1018,7 @@ public class CameraController : MonoBehaviour
 					NoLeftRightRotation = true;
 					currentRotationDirection = MoveCycleDigitally.Direction.None;
 					currentLeftRightRotation = (int)currentRotationDirection*leftRightRotation;
-					if (GUIMainConfig.Instance != null && GUIMainConfig.Instance.selectedGameType!=GUIGameModeType.GameType.Multiplayer)
+					if (GUIMainConfig.Instance != null && GUIMainConfig.Instance.selectedGameType!=GUIMainConfig.GameType.Multiplayer)
 						GUISystemMessages.Instance.ShowGameMessage("Locked Camera behind you");
 				}
 			}

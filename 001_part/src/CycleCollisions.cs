@@ -395,7 +395,7 @@ public class CycleCollisions : MonoBehaviour
             return;
         }
 
-        if (isReady && GUIMainConfig.Instance.selectedGameType == GameTypes.Tutorial) 
+        if (isReady && GUIMainConfig.Instance.selectedGameType == GUIMainConfig.GameType.Tutorial) 
         {
             if (projectile != null && projectile.LastBouncedPlayer != null)
             {
@@ -403,11 +403,11 @@ public class CycleCollisions : MonoBehaviour
             }
         }
 
-        if (GUIMainConfig.Instance.selectedGameType != GameTypes.Tutorial || fellIntoNothing)
+        if (GUIMainConfig.Instance.selectedGameType != GUIMainConfig.GameType.Tutorial || fellIntoNothing)
         {
             if (fellIntoNothing)
             {
-                if (GUIMainConfig.Instance.selectedGameType != GameTypes.Tutorial)
+                if (GUIMainConfig.Instance.selectedGameType != GUIMainConfig.GameType.Tutorial)
                 {
                     cycleParameters.PlayerData.Stats.AddSuicideFalling();
                 }
@@ -467,12 +467,12 @@ public class CycleCollisions : MonoBehaviour
             }
         }
 
-        bool isTutorialPlayerCrash = GUIMainConfig.Instance.selectedGameType == GameTypes.Tutorial
+        bool isTutorialPlayerCrash = GUIMainConfig.Instance.selectedGameType == GUIMainConfig.GameType.Tutorial
                                       && cycleParameters.PlayerData.IsUserControlled
                                       && !fellIntoNothing
                                       && projectile == null;        // We don't really crash into projectiles - just get "accelerated"
 
-        if (GUIMainConfig.Instance.selectedGameType != GameTypes.Tutorial)
+        if (GUIMainConfig.Instance.selectedGameType != GUIMainConfig.GameType.Tutorial)
         {
             cycleParameters.PlayerData.IsAlive = false;
             if (cycleParameters.PlayerData.GameGroup != null)
@@ -522,7 +522,7 @@ public class CycleCollisions : MonoBehaviour
             else
             {
                 explosionCamera.ExplodeSelf(true);
-                if (GUIMainConfig.Instance.selectedGameType != GameTypes.Tutorial)
+                if (GUIMainConfig.Instance.selectedGameType != GUIMainConfig.GameType.Tutorial)
                 {
                     // Outside the tutorial, zoom the camera onto our own explosion
                     CameraController cameraShow = CameraManager.Instance.CameraMainFollowSide;
@@ -539,7 +539,7 @@ public class CycleCollisions : MonoBehaviour
         }
 
         moveCycleDigitally.RemoveWalls(true,
-                                       GUIMainConfig.Instance.selectedGameType == GameTypes.Tutorial &&
+                                       GUIMainConfig.Instance.selectedGameType == GUIMainConfig.GameType.Tutorial &&
                                        cycleParameters.PlayerData.IsUserControlled);
 
         if (!isTutorialPlayerCrash)

@@ -230,7 +230,7 @@ public class GUIChatManager : ResizableWindow {
         // configured menu button position.
         Rect buttonRect = GameManager.Instance.CurrentGameGroup.Level.IsPlaying ?
             new Rect(Screen.width - (GUIMainConfig.Layout.buttonWidth + 5), Screen.height - (2 * (GUIMainConfig.Layout.buttonHeight + 5)), GUIMainConfig.Layout.buttonWidth, GUIMainConfig.Layout.buttonHeight) :
-            new Rect(GUIMainConfig.XPosButtons, GUIMainConfig.YPosButtons + (2 * (GUIMainConfig.Layout.buttonHeight + 5)), GUIMainConfig.Layout.buttonWidth, GUIMainConfig.Layout.buttonHeight);
+            new Rect(GUIMainConfig.Layout.XPosButtons, GUIMainConfig.Layout.YPosButtons + (2 * (GUIMainConfig.Layout.buttonHeight + 5)), GUIMainConfig.Layout.buttonWidth, GUIMainConfig.Layout.buttonHeight);
         if (GUI.Button(buttonRect, showChat ? "Hide Chat" : "Display Chat")) {
             if (showChat) {
                 CloseChatWindow();

@@ -145,7 +145,7 @@ public class GUIMainConfigMultiplayer : GUIMainConfigHelper {
                 currentView = MultiplayerView.PlayerStats;
             }
             if (oldView != currentView) {
-                AnimEffectBox.AEBInstance.StartAnimation(oldView < currentView ? AnimEffectBox.AnimType.SlideRight : AnimEffectBox.AnimType.SlideLeft);
+                AnimEffectBox.AEBInstance.StartAnimation(oldView < currentView ? AnimEffectBox.AnimType.RotateFadeRight : AnimEffectBox.AnimType.RotateFadeLeft);
             }
             GUILayout.EndHorizontal();
         }

@@ -278,7 +278,7 @@ public class PowerUp : MonoBehaviour, DelegateVisibilityReceiver
             // Apply material
             switch (QualityManager.Instance.UseMaterialType)
             {
-                case QualityManager.MaterialType.HiRes_Lit:
+                case QualityManager.MaterialType.HiResLit:
                     icon.renderer.sharedMaterial = materialIconHiResLit;
                     mapIcon.renderer.sharedMaterial = materialIconHiRes;
                     if (particlesReplacementRenderer != null)
@@ -287,7 +287,7 @@ public class PowerUp : MonoBehaviour, DelegateVisibilityReceiver
                         particlesSimplestRenderer.sharedMaterial = materialParticlesReplaceHiResLit;
                     }
                     break;
-                case QualityManager.MaterialType.HiRes_Unlit:
+                case QualityManager.MaterialType.HiResUnlit:
                     icon.renderer.sharedMaterial = materialIconHiRes;
                     mapIcon.renderer.sharedMaterial = materialIconHiRes;
                     if (particlesReplacementRenderer != null)
@@ -296,7 +296,7 @@ public class PowerUp : MonoBehaviour, DelegateVisibilityReceiver
                         particlesSimplestRenderer.sharedMaterial = materialParticlesReplaceHiRes;
                     }
                     break;
-                case QualityManager.MaterialType.LoRes:
+                case QualityManager.MaterialType.LoResUnlit:
                     icon.renderer.sharedMaterial = materialIconLoRes;
                     mapIcon.renderer.sharedMaterial = materialIconLoRes;
                     if (particlesReplacementRenderer != null)

@@ -332,7 +332,7 @@ public class SinglePlayerStateManager : MonoBehaviour {
         
         // Only players at or above the registered security level get a pause to save high scores;
         // everyone else moves straight on to the next level.
-        if ( ( int ) GameManager.Instance.PlayerSelfData.SecurityLevel >= ( int ) PlayerData.SecurityLevelOption.REGISTERED ) {
+        if ( ( int ) GameManager.Instance.PlayerSelfData.SecurityLevel >= ( int ) PlayerManager.SecurityLevel.RegisteredUser ) {
             isWaitingForUserAction = true;
         }
 
@@ -352,7 +352,7 @@ public class SinglePlayerStateManager : MonoBehaviour {
 
         isNextLevel = false;
 
-        WebAccess.Instance.RegisterPlaySession( GUIMainConfig.Instance.selectedGameType );
+        WebAccess.Instance.RegisterPlaySession( GUIMainConfig.Instance.selectedGameType, null );
     }
 
     public void UserActionOccured() {

@@ -15,7 +15,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 		// be counted.
 		currentSubStepCount = steps.Count;
 		
-		System.Collections.IEnumerator doSteps = ExecuteSteps(steps);
+		System.Collections.IEnumerator doSteps = ExecuteSteps(steps, 0, true);
 		// Driving the inner enumerator by hand, instead of starting a second coroutine, keeps the
 		// stage and its steps in one coroutine. Each yielded instruction is passed on to Unity
 		// unchanged, so this method ends only when the last step has finished.
@@ -228,11 +228,11 @@ public partial class TutorialStateManager : AnimEffectBox {
 		steps.Add (new TutorialStep(waitTimeLong, KeyCode.E, "And right!"));
 		// Zero-wait step that releases the first wait loop in LeftRightCycles, which then crashes
 		// the right cycle. It must come right after the E press it rewards.
-		steps.Add (new TutorialStep(0, StopWaitingForAction));
+		steps.Add (new TutorialStep(0, StopWaitingForAction, null, false, string.Empty));
 		steps.Add (new TutorialStep(waitTimeLong, KeyCode.Q, "And left! Let's dance!!!"));
 		// Releases the second wait loop, which then crashes the left cycle after the Q press.
 		// Removing either release step would leave LeftRightCycles waiting.
-		steps.Add (new TutorialStep(0, StopWaitingForAction));
+		steps.Add (new TutorialStep(0, StopWaitingForAction, null, false, string.Empty));
 		steps.Add (new TutorialStep(waitTimeUsual, "Yeah! Electric Explosions! Sounds and looks cool and no one gets hurt!"));
 		steps.Add (new TutorialStep(waitTimeUsual, "Be aware, however, that the more distance the camera has ..."));
 		steps.Add (new TutorialStep(waitTimeLong, KeyCode.Alpha5, "... try it in the overview for an extreme example ... (Press 5!)"));

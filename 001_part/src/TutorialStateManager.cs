@@ -185,7 +185,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 	
 	private bool cyclesSpawned = false;
 	private int countAttempts = 0;
-	private SpecialOperation nextSpecialOperation = SpecialOperation.NONE;
+	private SpecialOperation nextSpecialOperation = SpecialOperation.NoOp;
 	private bool allowSkipping = false;
 	
 	private Vector2 codePos = Vector2.zero;

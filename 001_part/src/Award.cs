@@ -1,0 +1,16 @@
+/// <summary>
+/// An award of the web portal; the portal names how a received award is shown.
+/// </summary>
+public class Award {
+
+    private static readonly LoggingFacade log = new LoggingFacade(typeof(Award));
+
+    /// <summary>
+    /// Earned: the award was just won. Progress: the player came closer to it (progress points of
+    /// required points).
+    /// </summary>
+    public enum RenderType {
+        Earned = 0,
+        Progress = 1
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A pickup that is worth points when a player collects it.
+/// </summary>
+public interface ItemWithScore {
+	int Score { get; }
+}
