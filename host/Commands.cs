@@ -1,0 +1,118 @@
+// The host's commands: wait, frames, key, hold, click, type, slider, screen, find, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public class Commands
+    {
+        private readonly TextWriter output;
+
+        public Commands(TextWriter output) { this.output = output; }
+
+        public int Run(TextReader input)
+        {
+            string line;
+            while ((line = input.ReadLine()) != null) {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (!Execute(line)) return 0;
+                if (Application.isQuitting) return 0;
+            }
+            return 0;
+        }
+
+        /// Runs one command; false on quit.
+        public bool Execute(string line)
+        {
+            int space = line.IndexOf(' ');
+            string cmd = space < 0 ? line : line.Substring(0, space);
+            string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+            try {
+                switch (cmd) {
+                    case "wait":
+                        EngineDriver.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture));
+                        break;
+                    case "frames":
+                        EngineDriver.RunFrames(int.Parse(arg, CultureInfo.InvariantCulture));
+                        break;
+                    case "key":
+                        PressKey(arg);
+                        EngineDriver.RunFrames(2);
+                        break;
+                    case "hold": {
+                        int cut = arg.LastIndexOf(' ');
+                        float seconds = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
+                        EngineDriver.HoldKey(ParseKey(arg.Substring(0, cut)), seconds);
+                        EngineDriver.RunSeconds(seconds + 0.04f);
+                        break;
+                    }
+                    case "click":
+                        EngineDriver.Click(arg);
+                        EngineDriver.RunFrames(2);
+                        if (GUIRecorder.HasPendingClick) output.WriteLine("nothing showing \"" + arg + "\" was clicked");
+                        break;
+                    case "type":
+                        EngineDriver.Type(arg);
+                        EngineDriver.RunFrames(2);
+                        break;
+                    case "slider": {
+                        int cut = arg.IndexOf(' ');
+                        EngineDriver.SetSlider(int.Parse(arg.Substring(0, cut), CultureInfo.InvariantCulture),
+                            float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture));
+                        EngineDriver.RunFrames(2);
+                        break;
+                    }
+                    case "screen":
+                        output.WriteLine("--- screen (" + Application.loadedLevelName + ", t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + ")");
+                        output.WriteLine(EngineDriver.Screen());
+                        output.WriteLine("---");
+                        break;
+                    case "find": {
+                        GameObject go = GameObject.Find(arg);
+                        output.WriteLine(go == null
+                            ? "find " + arg + ": not found"
+                            : string.Format(CultureInfo.InvariantCulture, "find {0}: position {1} rotation {2} active {3}",
+                                arg, go.transform.position, go.transform.eulerAngles, go.active));
+                        break;
+                    }
+                    case "quit":
+                        return false;
+                    default:
+                        output.WriteLine("unknown command: " + cmd);
+                        break;
+                }
+            } catch (FormatException) {
+                output.WriteLine("bad arguments: " + line);
+            } catch (ArgumentException e) {
+                output.WriteLine(e.Message);
+            }
+            output.Flush();
+            return true;
+        }
+
+        private static void PressKey(string spec)
+        {
+            string[] parts = spec.Split('+');
+            var modifiers = new KeyCode[parts.Length - 1];
+            for (int i = 0; i < parts.Length - 1; i++) modifiers[i] = ParseKey(parts[i]);
+            EngineDriver.PressKey(ParseKey(parts[parts.Length - 1]), modifiers);
+        }
+
+        /// A KeyCode name (LeftArrow, Return), a digit, or a Unity key name ("ctrl", "space", "a").
+        private static KeyCode ParseKey(string name)
+        {
+            switch (name.ToLowerInvariant()) {
+                case "ctrl": return KeyCode.LeftControl;
+                case "shift": return KeyCode.LeftShift;
+                case "alt": return KeyCode.LeftAlt;
+            }
+            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
+            KeyCode k;
+            if (Enum.TryParse(name, true, out k)) return k;
+            return Input.KeyFromName(name);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+// The start of the game on the engine stand-in: options, the scenes, and the command loop.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string scene = "Boot";
+            string prefs = "playerprefs.txt";
+            string portal = null;
+            string script = null;
+            for (int i = 0; i + 1 < args.Length; i += 2) {
+                switch (args[i]) {
+                    case "--scene": scene = args[i + 1]; break;
+                    case "--prefs": prefs = args[i + 1]; break;
+                    case "--portal": portal = args[i + 1]; break;
+                    case "--script": script = args[i + 1]; break;
+                    default:
+                        Console.Error.WriteLine("unknown option " + args[i]);
+                        return 2;
+                }
+            }
+            PlayerPrefs.FilePath = prefs;
+            Scenes.Register(portal);
+            if (!EngineDriver.SceneNames.Contains(scene)) {
+                Console.Error.WriteLine("unknown scene " + scene + "; scenes: " + string.Join(", ", EngineDriver.SceneNames));
+                return 2;
+            }
+            EngineDriver.LoadScene(scene);
+            EngineDriver.RunFrame();
+            TextReader input = script != null ? new StreamReader(script) : Console.In;
+            return new Commands(Console.Out).Run(input);
+        }
+    }
+}

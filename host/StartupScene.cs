@@ -1,0 +1,147 @@
+// The AStartup scene: the desktop menu and the managers that live through scene loads.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        /// The single-player levels, in play order, and the three tutorial parts.
+        public static readonly LevelData[] Levels = {
+            Level(0, "Arena", "The Arena", "Level01_Arena", "Where it all begins"),
+            Level(1, "Bridges", "Bridges over Water", "Level02_Bridges", "Mind the gaps"),
+            Level(2, "Maze", "The Maze", "Level03_Maze", "Walls everywhere"),
+        };
+
+        public static readonly LevelData[] TutorialLevels = {
+            Level(100, "Newbie", "Tutorial Part 1: Newbie", "Tutorial_Part1", "Turning and crashing"),
+            Level(101, "Amateur", "Tutorial Part 2: Amateur", "Tutorial_Part2", "Power-ups"),
+            Level(102, "Pro", "Tutorial Part 3: Pro", "Tutorial_Part3", "Tricks of the pros"),
+        };
+
+        private static LevelData Level(int id, string shortName, string fullName, string fileName, string subtitle)
+        {
+            return new LevelData {
+                levelID = id, shortName = shortName, fullName = fullName, fileName = fileName, subtitle = subtitle,
+                notQualifiedMsg = "Finish the level before this one to play " + shortName + ".",
+                notAvailableMsg = shortName + " is still being downloaded.",
+            };
+        }
+
+        public static string AssetPath(string relative)
+        {
+            return Path.Combine(AppContext.BaseDirectory, "Assets", relative);
+        }
+
+        /// A blank sound of the given length.
+        public static AudioSource Sound(GameObject parent, string name, float seconds, bool loop = false)
+        {
+            return Child<AudioSource>(parent, name, s => {
+                s.clip = AudioClip.Create(name, (int)(seconds * 44100), 2, 44100, false);
+                s.playOnAwake = false;
+                s.loop = loop;
+            });
+        }
+
+        public static void BuildStartup()
+        {
+            Camera("Main Camera", Color.black);
+            // The managers live through scene loads: they are made once.
+            if (GameManager.Instance != null) return;
+
+            GameObject managers = null;
+            Child<UnityLoggingConfiguration>(managers, "LoggingConfiguration",
+                c => c.configFile = new TextAsset("logging", File.ReadAllText(AssetPath("logging.txt"))));
+            Child<GamePreferences>(managers, "GamePreferences");
+            Child<QualityManager>(managers, "QualityManager");
+            Child<Localizer>(managers, "Localizer", l => l.languageFiles = new[] {
+                new LanguageFile { languageKey = "en", translationFile = new TextAsset("en", File.ReadAllText(AssetPath("Languages/en.txt"))) }
+            });
+            Child<NetworkManager>(managers, "NetworkManager");
+
+            var template = new GameObject("GameGroupTemplate");
+            EngineDriver.MakePrefab(template);
+            GameGroupData groupTemplate = template.AddComponent<GameGroupData>();
+            groupTemplate.levels = Levels;
+            groupTemplate.tutorialLevels = TutorialLevels;
+
+            Child<GameManager>(managers, "GameManager", g => {
+                g.gameGroupTemplate = groupTemplate;
+                g.vehiclePrefabs = VehiclePrefabs();
+            });
+            Child<PlayerManager>(managers, "PlayerManager");
+            Child<WebAccess>(managers, "WebAccess", w => w.serverBase = portalBase ?? "http://127.0.0.1:8090/");
+            Child<InputManager>(managers, "InputManager");
+
+            var sounds = new GameObject("SoundManager");
+            sounds.active = false;
+            SoundManager soundManager = sounds.AddComponent<SoundManager>();
+            soundManager.lobbyLoop = Sound(sounds, "LobbyLoop", 32f, true);
+            soundManager.lobbyLoopWhilePlaying = Sound(sounds, "LobbyLoopWhilePlaying", 32f, true);
+            soundManager.userLoggedIn = Sound(sounds, "UserLoggedIn", 1f);
+            soundManager.userLoggedOut = Sound(sounds, "UserLoggedOut", 1f);
+            soundManager.chatPrivateMsgArrived = Sound(sounds, "ChatPrivate", 0.5f);
+            soundManager.chatGlobalMsgArrived = Sound(sounds, "ChatGlobal", 0.5f);
+            soundManager.chatTeamMsgArrived = Sound(sounds, "ChatTeam", 0.5f);
+            soundManager.chatGameGroupMsgArrived = Sound(sounds, "ChatGameGroup", 0.5f);
+            soundManager.chatSystemMsgArrived = Sound(sounds, "ChatSystem", 0.5f);
+            soundManager.audioSources = new AudioSource[0];
+            sounds.active = true;
+
+            var tracers = new GameObject("TracerManager");
+            tracers.active = false;
+            TracerManager tracerManager = tracers.AddComponent<TracerManager>();
+            tracerManager.tracerSpawnSound = Sound(tracers, "TracerSpawn", 1f);
+            tracerManager.playerModels = TracerModels(tracers);
+            tracers.active = true;
+
+            Child<GUIPerformance>(managers, "GUIPerformance", p => p.skin = Skin());
+            Child<GUIUpdateGame>(managers, "GUIUpdateGame", u => u.skin = Skin());
+            Child<GUISystemMessages>(managers, "GUISystemMessages", m => m.skin = Skin());
+            Child<GUIAwardEarned>(managers, "GUIAwardEarned", a => a.skin = Skin());
+            Child<GUILevelStatus>(managers, "GUILevelStatus", s => s.mySkin = Skin());
+
+            // The menu object carries the menu and its helpers.
+            var menu = new GameObject("GUIMainConfiguration");
+            menu.active = false;
+            menu.AddComponent<GUIMainConfigLayout>().mySkin = Skin();
+            menu.AddComponent<GUIMainConfig>();
+            menu.AddComponent<GUIMainConfigEvaluation>();
+            menu.AddComponent<GUIMainConfigIndividualization>();
+            menu.AddComponent<GUIMainConfigLevels>();
+            menu.AddComponent<GUIMainConfigTracers>();
+            menu.AddComponent<GUIMainConfigMultiplayer>();
+            menu.active = true;
+            Child<GUIChatManager>(managers, "GUIChatManager", c => { c.skin = Skin(); c.GUIMainConfiguration = menu.transform; });
+
+            Child<SinglePlayerStateManager>(managers, "SinglePlayerStateManager", s => s.levels = Levels);
+            Child<PracticeStateManager>(managers, "PracticeStateManager");
+            Child<MultiplayerStateManager>(managers, "MultiplayerStateManager");
+        }
+
+        /// One prefab a vehicle type, indexed by PlayerData.VehicleType.
+        private static Transform[] VehiclePrefabs()
+        {
+            string[] names = Enum.GetNames(typeof(PlayerData.VehicleType));
+            var prefabs = new Transform[names.Length];
+            for (int i = 0; i < names.Length; i++) prefabs[i] = VehiclePrefab(names[i]);
+            return prefabs;
+        }
+
+        /// The tracer models shown in the menu's tracer choice, one a vehicle type.
+        private static Transform[] TracerModels(GameObject parent)
+        {
+            string[] names = Enum.GetNames(typeof(PlayerData.VehicleType));
+            var models = new Transform[names.Length];
+            for (int i = 0; i < names.Length; i++) {
+                var model = new GameObject(names[i] + "Model");
+                model.transform.parent = parent.transform;
+                model.AddComponent<MeshRenderer>();
+                model.active = false;
+                models[i] = model.transform;
+            }
+            return models;
+        }
+    }
+}
