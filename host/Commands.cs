@@ -1,4 +1,4 @@
-// The host's commands: wait, frames, key, hold, click, type, slider, screen, find, quit.
+// The host's commands: wait, frames, key, hold, click, type, slider, tap, screen, find, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -63,6 +63,12 @@ namespace Host
                         EngineDriver.SetSlider(int.Parse(arg.Substring(0, cut), CultureInfo.InvariantCulture),
                             float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture));
                         EngineDriver.RunFrames(2);
+                        break;
+                    }
+                    case "tap": {
+                        string[] xy = arg.Split(' ');
+                        Input.QueueTap(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                        EngineDriver.RunFrames(3);
                         break;
                     }
                     case "screen":

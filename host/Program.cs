@@ -14,18 +14,29 @@ namespace Host
             string prefs = "playerprefs.txt";
             string portal = null;
             string script = null;
+            int fps = 50;
+            int width = 1024, height = 768;
             for (int i = 0; i + 1 < args.Length; i += 2) {
                 switch (args[i]) {
                     case "--scene": scene = args[i + 1]; break;
                     case "--prefs": prefs = args[i + 1]; break;
                     case "--portal": portal = args[i + 1]; break;
                     case "--script": script = args[i + 1]; break;
+                    case "--fps": fps = int.Parse(args[i + 1]); break;
+                    case "--screen": {
+                        string[] size = args[i + 1].Split('x');
+                        width = int.Parse(size[0]);
+                        height = int.Parse(size[1]);
+                        break;
+                    }
                     default:
                         Console.Error.WriteLine("unknown option " + args[i]);
                         return 2;
                 }
             }
             PlayerPrefs.FilePath = prefs;
+            Screen.SetResolution(width, height, false);
+            Time.FrameStep = 1f / fps;
             Scenes.Register(portal);
             if (!EngineDriver.SceneNames.Contains(scene)) {
                 Console.Error.WriteLine("unknown scene " + scene + "; scenes: " + string.Join(", ", EngineDriver.SceneNames));

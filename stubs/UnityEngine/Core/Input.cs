@@ -42,6 +42,8 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             pressedThisFrame.Clear();
+            queuedTaps.Clear();
+            touches.Clear();
             mousePosition = Vector3.zero;
         }
 
@@ -54,6 +56,7 @@ namespace UnityEngine
             pressedThisFrame.Clear();
             inputString = "";
             float now = Time.realtimeSinceStartup;
+            realtimeNow = now;
             foreach (var pair in new List<KeyValuePair<KeyCode, float>>(held)) {
                 if (now >= pair.Value) { held.Remove(pair.Key); up.Add(pair.Key); }
             }
@@ -72,6 +75,7 @@ namespace UnityEngine
                 char c = CharacterOf(q.key, IsShift());
                 if (c != '\0') inputString += c;
             }
+            BeginTouches();
         }
 
         private static bool IsShift() { return held.ContainsKey(KeyCode.LeftShift) || held.ContainsKey(KeyCode.RightShift); }
@@ -126,9 +130,35 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static int touchCount { get { return 0; } }
+        private static readonly List<Vector2> queuedTaps = new List<Vector2>();
+        private static readonly List<Touch> touches = new List<Touch>();
 
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index", "No touches on this device."); }
+        /// A tap at a screen point (origin bottom-left): a touch that begins in the next frame and
+        /// ends in the one after, with the left mouse button pressed there.
+        public static void QueueTap(float x, float y) { queuedTaps.Add(new Vector2(x, y)); }
+
+        private static void BeginTouches() {
+            var next = new List<Touch>();
+            foreach (Touch t in touches) {
+                if (t.phase == TouchPhase.Began) next.Add(new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Ended, tapCount = 1 });
+            }
+            if (next.Count == 0 && queuedTaps.Count > 0) {
+                Vector2 p = queuedTaps[0];
+                queuedTaps.RemoveAt(0);
+                next.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began, tapCount = 1 });
+                mousePosition = new Vector3(p.x, p.y, 0f);
+                held[KeyCode.Mouse0] = realtimeNow + Time.FrameStep * 0.5f;
+                down.Add(KeyCode.Mouse0);
+            }
+            touches.Clear();
+            touches.AddRange(next);
+        }
+
+        private static float realtimeNow;
+
+        public static int touchCount { get { return touches.Count; } }
+
+        public static Touch GetTouch(int index) { return touches[index]; }
 
         /// Unity's key names: "a", "1", "up", "space", "left ctrl", "[1]", "f1", ...
         public static KeyCode KeyFromName(string name) {

@@ -3,7 +3,8 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public const float FrameStep = 0.02f;
+        /// Real seconds a frame lasts (50 frames a second unless the driver sets another rate).
+        public static float FrameStep = 0.02f;
         public static float deltaTime = 0f;
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
@@ -18,6 +19,7 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return deltaTime; } }
 
         internal static void Reset() {
+            FrameStep = 0.02f;
             deltaTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
