@@ -15,7 +15,7 @@ namespace Host
             string portal = null;
             string script = null;
             int fps = 50;
-            int width = 1024, height = 768;
+            int width = 0, height = 0;
             for (int i = 0; i + 1 < args.Length; i += 2) {
                 switch (args[i]) {
                     case "--scene": scene = args[i + 1]; break;
@@ -35,7 +35,9 @@ namespace Host
                 }
             }
             PlayerPrefs.FilePath = prefs;
-            Screen.SetResolution(width, height, false);
+            Screen.LoadSaved();
+            QualitySettings.LoadSaved();
+            if (width > 0) Screen.SetResolution(width, height, Screen.fullScreen);
             Time.FrameStep = 1f / fps;
             Scenes.Register(portal);
             if (!EngineDriver.SceneNames.Contains(scene)) {

@@ -15,9 +15,11 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         // increment makes blocks overlap.
         yPosButton2 += Layout.buttonHeight + 15.0f;
 
-        // The lerp target is read from evalBoxHeight itself, so the lerp below leaves the height
-        // unchanged each frame; evalBoxHeightChange and evalBoxHeightDisplay are not read here.
-        float boxHeightChange = evalBoxHeight;
+        // The box grows while the name and colour can be edited and shrinks to the display height
+        // otherwise.
+        float boxHeightChange = Persistence.UpdatePlayerData
+            || GameManager.Instance.PlayerSelfData.SecurityLevel < PlayerManager.SecurityLevel.RegisteredUser
+            ? evalBoxHeightChange : evalBoxHeightDisplay;
 
         evalBoxHeight = Mathf.Lerp(evalBoxHeight, boxHeightChange, Time.deltaTime * 4.0f);
 

@@ -42,9 +42,12 @@ namespace UnityEngine
             clipH = rect.height;
         }
 
-        /// <summary>False when a screen rect (before GUI.matrix) lies wholly outside this frame's clip or an outer one.</summary>
+        /// <summary>False when a screen rect (before GUI.matrix) lies wholly outside the clip of this scroll view
+        /// or an outer one. Groups, areas and windows hide nothing: the text sizes here are estimates, not the
+        /// real skin's, so content the real skin fitted may stick out.</summary>
         internal bool Shows(float x, float y, float w, float h) {
             for (GUIFrame f = this; f != null; f = f.parent) {
+                if (f.kind != Kind.ScrollView && f.kind != Kind.LayoutScrollView) continue;
                 float cx, cy, cw, ch;
                 if (f.anchor != null) {
                     if (!f.anchor.arranged) continue;

@@ -10,7 +10,7 @@ namespace UnityEngine
     /// </summary>
     public class GUIStyle
     {
-        internal const float DefaultCharWidth = 7f;
+        internal const float DefaultCharWidth = 6f;
         internal const float DefaultLineHeight = 20f;
 
         private static GUIStyle noneStyle;

@@ -22,7 +22,14 @@ namespace UnityEngine
         /// <summary>The current level (Good at start, as a new standalone player).</summary>
         public static QualityLevel currentLevel {
             get { return level; }
-            set { level = Clamp((int)value); }
+            set { SetQualityLevel((int)value); }
+        }
+
+        private const string LevelKey = "UnityGraphicsQuality";
+
+        /// <summary>Takes the level the player kept in its preferences, if any: the player's start.</summary>
+        public static void LoadSaved() {
+            if (PlayerPrefs.HasKey(LevelKey)) level = Clamp(PlayerPrefs.GetInt(LevelKey, (int)level));
         }
 
         /// <summary>The level names, lowest first.</summary>
@@ -30,9 +37,13 @@ namespace UnityEngine
 
         public static int GetQualityLevel() { return (int)level; }
 
-        public static void SetQualityLevel(int index) { level = Clamp(index); }
+        /// <summary>Kept in the player preferences, as the player keeps it between starts.</summary>
+        public static void SetQualityLevel(int index) {
+            level = Clamp(index);
+            PlayerPrefs.SetInt(LevelKey, (int)level);
+        }
 
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Clamp(index); }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
 
         /// <summary>One level up; stays at Fantastic.</summary>
         public static void IncreaseLevel() { level = Clamp((int)level + 1); }

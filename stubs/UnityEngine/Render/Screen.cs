@@ -56,7 +56,13 @@ namespace UnityEngine
 
         public static int height { get { return screenHeight; } }
 
-        public static bool fullScreen = false;
+        private static bool isFullScreen;
+
+        /// <summary>Kept in the player preferences, as the player keeps it between starts.</summary>
+        public static bool fullScreen {
+            get { return isFullScreen; }
+            set { SetResolution(screenWidth, screenHeight, value, refresh); }
+        }
 
         public static bool lockCursor = false;
 
@@ -82,7 +88,7 @@ namespace UnityEngine
 
         /// <summary>Full screen: the current size; windowed: the desktop's, as in Unity.</summary>
         public static Resolution currentResolution {
-            get { return fullScreen ? new Resolution(screenWidth, screenHeight, refresh) : desktop; }
+            get { return isFullScreen ? new Resolution(screenWidth, screenHeight, refresh) : desktop; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen) {
@@ -93,7 +99,22 @@ namespace UnityEngine
             screenWidth = width;
             screenHeight = height;
             refresh = preferredRefreshRate > 0 ? preferredRefreshRate : desktop.refreshRate;
-            fullScreen = fullscreen;
+            isFullScreen = fullscreen;
+            PlayerPrefs.SetInt(WidthKey, width);
+            PlayerPrefs.SetInt(HeightKey, height);
+            PlayerPrefs.SetInt(FullScreenKey, fullscreen ? 1 : 0);
+        }
+
+        private const string WidthKey = "Screenmanager Resolution Width";
+        private const string HeightKey = "Screenmanager Resolution Height";
+        private const string FullScreenKey = "Screenmanager Is Fullscreen mode";
+
+        /// <summary>Takes the size the player kept in its preferences, if any: the player's start.</summary>
+        public static void LoadSaved() {
+            if (!PlayerPrefs.HasKey(WidthKey)) return;
+            screenWidth = PlayerPrefs.GetInt(WidthKey, screenWidth);
+            screenHeight = PlayerPrefs.GetInt(HeightKey, screenHeight);
+            isFullScreen = PlayerPrefs.GetInt(FullScreenKey, 0) == 1;
         }
     }
 }
