@@ -32,7 +32,7 @@ namespace UnityEngine
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true); }
 
-        public static bool CanStreamedLevelBeLoaded(string name) { return Scene.Builders.ContainsKey(name); }
+        public static bool CanStreamedLevelBeLoaded(string name) { return name != null && Scene.Builders.ContainsKey(name); }
 
         public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < Scene.LevelNames.Count; }
 

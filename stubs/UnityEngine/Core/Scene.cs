@@ -18,6 +18,11 @@ namespace UnityEngine
         internal static int LoadedLevel;
 
         internal static void Reset() {
+            // Whatever the last run left behind counts as destroyed, so its singletons read as null.
+            foreach (GameObject go in Objects) {
+                foreach (Component c in go.components) c.isDestroyed = true;
+                go.isDestroyed = true;
+            }
             Objects = new List<GameObject>();
             pendingDestroy = new List<Object>();
             delayedDestroy = new List<KeyValuePair<Object, float>>();
