@@ -39,6 +39,7 @@ namespace Host
             QualitySettings.LoadSaved();
             if (width > 0) Screen.SetResolution(width, height, Screen.fullScreen);
             Time.FrameStep = 1f / fps;
+            GameServer.GameServerStandIn.Install();
             Scenes.Register(portal);
             if (!EngineDriver.SceneNames.Contains(scene)) {
                 Console.Error.WriteLine("unknown scene " + scene + "; scenes: " + string.Join(", ", EngineDriver.SceneNames));

@@ -15,6 +15,9 @@ namespace Host
             EngineDriver.RegisterScene("Boot", BuildBoot);
             foreach (string part in StartupParts) EngineDriver.RegisterScene(part, () => { });
             EngineDriver.RegisterScene("AStartup", BuildStartup);
+            RegisterMobile();
+            RegisterLevels();
+            RegisterTutorials();
         }
 
         private static string portalBase;

@@ -47,6 +47,12 @@ namespace Host
         public static void BuildStartup()
         {
             Camera("Main Camera", Color.black);
+            // Quality-dependent placeholders: an effect shown from Good up, and a particle effect scaled by the level.
+            var effect = new GameObject("MenuEffect");
+            effect.AddComponent<MeshRenderer>();
+            Child<DisableForQualityLevels>(null, "MenuEffectSwitch", d => d.objectToDisable = effect);
+            Child<ParticleQualitySettings>(null, "MenuParticles");
+            Child<CapFPS>(null, "CapFPS");
             // The managers live through scene loads: they are made once.
             if (GameManager.Instance != null) return;
 
@@ -58,7 +64,10 @@ namespace Host
             Child<Localizer>(managers, "Localizer", l => l.languageFiles = new[] {
                 new LanguageFile { languageKey = "en", translationFile = new TextAsset("en", File.ReadAllText(AssetPath("Languages/en.txt"))) }
             });
-            Child<NetworkManager>(managers, "NetworkManager");
+            Child<NetworkManager>(managers, "NetworkManager", n => {
+                n.mpGameTypeName = "LightCycles";
+                n.minPlayersPerGameGroup = 0;
+            });
 
             var template = new GameObject("GameGroupTemplate");
             EngineDriver.MakePrefab(template);
@@ -105,6 +114,7 @@ namespace Host
             // The menu object carries the menu and its helpers.
             var menu = new GameObject("GUIMainConfiguration");
             menu.active = false;
+            menu.AddComponent<NetworkView>();
             menu.AddComponent<GUIMainConfigLayout>().mySkin = Skin();
             menu.AddComponent<GUIMainConfig>();
             menu.AddComponent<GUIMainConfigEvaluation>();

@@ -431,7 +431,7 @@ public class CycleCollisions : MonoBehaviour
                 // Victim of another player's wall
                 else
                 {
-                    wTimer.OwnerPlayer.Stats.AddWallVictim(wallPlayer);
+                    wTimer.OwnerPlayer.Stats.AddWallVictim(cycleParameters.PlayerData);
                 }
             }
             else if (mcd != null)

@@ -455,9 +455,9 @@ public class GUIChatManager : ResizableWindow {
 
     private void SendChatMessage(string msg) {
 
-        // Help is matched only as the exact strings "/help" or "/?", with no surrounding spaces.
+        // Help is matched only as the exact strings "/help", "/?" or "?", with no surrounding spaces.
         // It is printed locally and never sent.
-        if (msg.Equals("/help") || msg.Equals("/?")) {
+        if (msg.Equals("/help") || msg.Equals("/?") || msg.Equals("?")) {
             this.StartCoroutine(this.PrintHelpText());
             return;
         }

@@ -181,6 +181,10 @@ public class GUIMainConfig : AnimEffectBox {
         }
         StartCoroutine(Layout.DoBlink());
         StartAnimation(AnimType.FadeIn);
+        // The portal's web session gives the player's security level; an illegal session locks the game.
+        if (!NetworkManager.Instance.IsStandaloneServer) {
+            StartCoroutine(WebAccess.Instance.CheckWebSession());
+        }
     }
 
     /// <summary>

@@ -60,6 +60,7 @@ public class SceneLoadingManager : MonoBehaviour
 				guiScene = guiLow;
 				break;
 				
+				case QualityManager.ScreenDensity.Normal:
 				case QualityManager.ScreenDensity.Medium:
 				guiScene = guiMedium;
 				break;

@@ -30,11 +30,11 @@ public class ScreenOrientationHandler : MonoBehaviour {
         wasPortrait = IsPortrait;
     }
 
+    /// <summary>
+    /// Turning the device swaps the screen's sides, so a screen taller than wide is portrait.
+    /// </summary>
     private static bool IsPortrait {
-        get {
-            return Screen.orientation == ScreenOrientation.Portrait
-                || Screen.orientation == ScreenOrientation.PortraitUpsideDown;
-        }
+        get { return Screen.height > Screen.width; }
     }
 
     private void Update() {
@@ -71,7 +71,7 @@ public class ScreenOrientationHandler : MonoBehaviour {
         }
 
         if (force || newState != GUIManager.Instance.CurrentPositionState) {
-            log.DebugFormat("Orientation {0}: switching to {1}", Screen.orientation, newState);
+            log.DebugFormat("{0}: switching to {1}", wasPortrait ? "Portrait" : "Landscape", newState);
             GUIManager.Instance.CurrentPositionState = newState;
         }
     }

@@ -270,7 +270,7 @@ public partial class TutorialStateManager : AnimEffectBox
                     yield return wait.Current;
                 }
 
-                if (allowSkipping)
+                if (allowSkipping && lastKeyCode != null)
                 {
                     // When the key pressed matches the next step or the one after it, the steps in
                     // between are skipped. Only one skip is allowed until something sets

@@ -159,7 +159,7 @@ public class WebAccess : MonoBehaviour
                 GamePreferences.Instance.GetString("FirstPlayDate", 
                                                    DateTime.Now.ToString(CultureInfo.InvariantCulture));
             try {
-                DateTime firstPlayDateTime = DateTime.Parse(firstPlayDate);
+                DateTime firstPlayDateTime = DateTime.Parse(firstPlayDate, CultureInfo.InvariantCulture);
                 TimeSpan diffTime = DateTime.Now.Subtract(firstPlayDateTime);
                 return (int) diffTime.TotalSeconds;
             }
@@ -530,7 +530,7 @@ public class WebAccess : MonoBehaviour
                     string authID01Int = myPath.Substring(0,myPath.IndexOf("&"));
                     string authID02Int= myPath.Substring(myPath.IndexOf("=")+1);
                     if (authID02Int.Contains("&")) {
-                        authID02Int = myPath.Substring(0,myPath.IndexOf("&"));
+                        authID02Int = authID02Int.Substring(0,authID02Int.IndexOf("&"));
                     }
                     authID01 = int.Parse(authID01Int);
                     authID02 = int.Parse(authID02Int);

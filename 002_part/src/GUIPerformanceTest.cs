@@ -40,7 +40,7 @@ public class GUIPerformanceTest : MonoBehaviour
                 objectsDisabled = !objectsDisabled;
                 foreach (GameObject go in objectsToDisable)
                     if (go != null)
-                        go.SetActiveRecursively(objectsDisabled);
+                        go.SetActiveRecursively(!objectsDisabled);
             }
             // A second tap starts another load coroutine; nothing here prevents it.
             if (200 < finger.x && finger.x < 300 && finger.y < 100 && nextScene != null)

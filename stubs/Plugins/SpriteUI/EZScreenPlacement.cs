@@ -56,6 +56,11 @@ public class EZScreenPlacement : MonoBehaviour
         PositionOnScreen();
     }
 
+    /// <summary>Where the object is now: pixels from the bottom left of the screen, z kept.</summary>
+    internal Vector3 ScreenPoint {
+        get { return ScreenPointOf(screenPos); }
+    }
+
     /// <summary>Moves the object to screenPos for the current screen size.</summary>
     public void PositionOnScreen() {
         Vector3 point = ScreenPointOf(screenPos);

@@ -9,10 +9,10 @@ public class UIProgressBar : UISprite
     [SerializeField]
     private float value;
 
-    /// <summary>How full the bar is, as set by its caller (0 empty, 1 full).</summary>
+    /// <summary>How full the bar is (0 empty, 1 full); a value set beyond either end is held there.</summary>
     public float Value {
         get { return value; }
-        set { this.value = value; }
+        set { this.value = Mathf.Clamp01(value); }
     }
 
     /// <summary>The sprite drawn for the empty part, if the bar has one.</summary>

@@ -4,7 +4,9 @@ using UnityEngine;
 /// <summary>
 /// A sprite drawn by a camera: keeps the camera it renders with and whether it is hidden.
 /// Every sprite-UI control derives from it; its Awake makes the sprite UI visible to the host.
+/// As in the kit, the sprite is drawn by a renderer on its object.
 /// </summary>
+[RequireComponent(typeof(MeshRenderer))]
 public class UISprite : MonoBehaviour
 {
     /// <summary>The camera the sprite is drawn with; the main camera when left empty.</summary>

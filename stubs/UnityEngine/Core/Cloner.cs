@@ -63,10 +63,15 @@ namespace UnityEngine
             return d == typeof(Object) || d == typeof(Component) || d == typeof(MonoBehaviour);
         }
 
+        /// As in Unity, a script's private fields are not copied unless marked SerializeField: the clone keeps its own.
+        private static bool IsSerialized(FieldInfo f) {
+            return f.IsPublic || f.DeclaringType.Assembly == typeof(Object).Assembly || f.IsDefined(typeof(SerializeField), true);
+        }
+
         private static void CopyFields(Object src, Object dst, Dictionary<Object, Object> map) {
             for (Type t = src.GetType(); t != null && t != typeof(Object); t = t.BaseType) {
                 foreach (FieldInfo f in t.GetFields(Flags)) {
-                    if (IsEngineCoreField(f)) continue;
+                    if (IsEngineCoreField(f) || !IsSerialized(f)) continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }
             }

@@ -13,6 +13,8 @@ namespace UnityEngine
         public static event Action FixedStep;
         /// Extra clickable things beside OnGUI controls (a sprite UI): returns true when it took the click.
         public static readonly List<Func<string, bool>> ClickHandlers = new List<Func<string, bool>>();
+        /// Extra text fields beside OnGUI ones (a sprite UI): returns true when one took the typed text.
+        public static readonly List<Func<string, bool>> TypeHandlers = new List<Func<string, bool>>();
         /// Extra screen lines beside the OnGUI record (a sprite UI).
         public static readonly List<Func<string>> ScreenProviders = new List<Func<string>>();
 
@@ -29,6 +31,7 @@ namespace UnityEngine
                 Scene.Builders.Clear();
                 Scene.LevelNames.Clear();
                 ClickHandlers.Clear();
+                TypeHandlers.Clear();
                 ScreenProviders.Clear();
             }
         }
@@ -117,7 +120,13 @@ namespace UnityEngine
             GUIRecorder.QueueClick(text);
         }
 
-        public static void Type(string text) { GUIRecorder.QueueType(text); }
+        /// Types into a sprite-UI text field shown at once, else into the OnGUI text field of the next pass.
+        public static void Type(string text) {
+            foreach (Func<string, bool> handler in TypeHandlers) {
+                if (handler(text)) return;
+            }
+            GUIRecorder.QueueType(text);
+        }
 
         public static void SetSlider(int index, float value) { GUIRecorder.QueueSlider(index, value); }
 

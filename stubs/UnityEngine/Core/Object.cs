@@ -88,7 +88,11 @@ namespace UnityEngine
                     if (!c.isDestroyed && type.IsInstanceOfType(c)) result.Add(c);
                 }
             }
-            return result.ToArray();
+            // As in Unity, the array is of the type asked for, so (T[])FindObjectsOfType(typeof(T)) works.
+            if (!typeof(Object).IsAssignableFrom(type)) return result.ToArray();
+            Object[] typed = (Object[])Array.CreateInstance(type, result.Count);
+            result.CopyTo(typed);
+            return typed;
         }
 
         /// Called once when the object is really destroyed.

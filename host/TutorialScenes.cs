@@ -1,0 +1,232 @@
+// The tutorial: its manager in AStartup and the three tutorial scenes, built in code.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        public static readonly string[] TutorialScenes = { "Tutorial_Part1", "Tutorial_Part2", "Tutorial_Part3" };
+
+        /// Registers the tutorial scenes and adds the tutorial's manager to the menu scene.
+        public static void RegisterTutorials()
+        {
+            for (int i = 0; i < TutorialScenes.Length; i++) {
+                LevelData level = TutorialLevels[i];
+                EngineDriver.RegisterScene(TutorialScenes[i], () => BuildTutorial(level));
+            }
+            EngineDriver.RegisterScene("AStartup", () => { BuildStartup(); BuildTutorialManager(); });
+        }
+
+        /// The TutorialStateManager lives through scene loads; the menu sets its part before the load.
+        public static void BuildTutorialManager()
+        {
+            if (TutorialStateManager.Instance != null) return;
+            Child<TutorialStateManager>(null, "TutorialStateManager", t => {
+                t.usualMaterial = new Material((Shader)null) { name = "TutorialFloor" };
+                t.materialForEnd = new Material((Shader)null) { name = "TutorialFloorEnd" };
+                t.powerUpPrefab = TutorialPowerUpPrefab();
+                t.codeTexture = new Texture2D(256, 512) { name = "ComputerCode" };
+                // Offsets from the player's cycle: x right, y up, z ahead.
+                t.leftRightDistance = 10f;
+                t.structureDistance = new Vector3(0f, -60f, 160f);
+                t.crashWallDistance = new Vector3(40f, -40f, 300f);
+                t.powerUpPositionMap = new Vector3(0f, 30f, 70f);
+                t.powerUpPositionsJump = new[] { new Vector3(0f, 6f, 100f), new Vector3(0f, 6f, 110f), new Vector3(0f, 6f, 120f) };
+                t.powerUpInitVelocityJump = new[] { new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f) };
+                t.powerUpJumpCycles = new[] { new Vector3(-40f, 0f, 120f), new Vector3(40f, 0f, 120f), Vector3.zero };
+                t.powerUpSmokeCycle = new Vector3(-20f, 0f, 40f);
+                t.powerUpPositionDropWall = new Vector3(0f, 30f, 70f);
+                t.crashWallDropWallDistance = new Vector3(-40f, -40f, 300f);
+                t.powerUpDropWallCycle = new[] { new Vector3(-60f, 0f, 20f), new Vector3(60f, 0f, 20f) };
+                t.powerUpDrowWallTurnTimesLeft = new[] { 1f, 1f, 2f, 3f };
+                t.powerUpDrowWallTurnTimesRight = new[] { 0.5f, 1f, 2f, 3f };
+                t.powerUpPositionSlowDown = new[] { new Vector3(0f, 30f, 70f), new Vector3(0f, 30f, 100f) };
+                t.slowDownMazeDistance = new Vector3(0f, -40f, 300f);
+                t.powerUpSpeedUpCycle = new[] { new Vector3(-15f, 0f, 10f), new Vector3(15f, 0f, 10f) };
+                t.powerUpPositionsShootWall = new[] { new Vector3(0f, 6f, 80f), new Vector3(0f, 6f, 100f), new Vector3(0f, 6f, 120f) };
+                t.powerUpInitVelocityShootWall = new[] { new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f) };
+                // Dream time asks for five speed-ups: one position each.
+                t.powerUpPositionsBTSpeedUps = new[] {
+                    new Vector3(0f, 6f, 60f), new Vector3(0f, 6f, 70f), new Vector3(0f, 6f, 80f), new Vector3(0f, 6f, 90f), new Vector3(0f, 6f, 100f)
+                };
+                t.powerUpInitVelocityBTSpeedUps = new Vector3[5];
+                t.powerUpBulletTimeCycle = new[] {
+                    new Vector3(-20f, 0f, 100f), new Vector3(-10f, 0f, 100f), new Vector3(10f, 0f, 100f), new Vector3(20f, 0f, 100f)
+                };
+                t.jumpPlatformDistance = new Vector3(0f, -30f, 150f);
+                var right = MoveCycleDigitally.Direction.Right;
+                var left = MoveCycleDigitally.Direction.Left;
+                t.distancesLeftA = new[] { 100f, 60f, 100f, 60f };
+                t.directionsLeftA = new[] { left, left, right, right };
+                t.distancesRightA = new[] { 100f, 60f, 100f, 60f };
+                t.directionsRightA = new[] { right, right, left, left };
+                t.distancesLeftB = new[] { 120f, 80f, 120f, 80f };
+                t.directionsLeftB = new[] { left, left, right, right };
+                t.distancesRightB = new[] { 120f, 80f, 120f, 80f };
+                t.directionsRightB = new[] { right, right, left, left };
+            });
+        }
+
+        /// The power-up that the tutorial drops in front of the player: a pickup trigger with its
+        /// icon, map icon, particles, light, sounds and explosion.
+        private static Transform TutorialPowerUpPrefab()
+        {
+            GameObject root = PrefabRoot("TutorialPowerUp");
+            SphereCollider trigger = root.AddComponent<SphereCollider>();
+            trigger.isTrigger = true;
+            trigger.radius = 5f;
+            root.AddComponent<PickupItem>().itemType = PickupItem.PickupItemTypes.PowerUp;
+            PowerUp powerUp = root.AddComponent<PowerUp>();
+            powerUp.icon = PowerUpPart(root, "Icon", true);
+            powerUp.mapIcon = PowerUpPart(root, "MapIcon", false);
+            powerUp.particles = new GameObject("Particles");
+            powerUp.particles.transform.parent = root.transform;
+            powerUp.particles.AddComponent<ParticleEmitter>();
+            powerUp.particles.AddComponent<ParticleRenderer>();
+            powerUp.particles.AddComponent<ParticleAnimator>();
+            var light = new GameObject("Light");
+            light.transform.parent = root.transform;
+            powerUp.myLight = light.AddComponent<Light>();
+            powerUp.powerUpSound = Sound(root, "PowerUpSound", 2f, true);
+            powerUp.powerUpPickUp = Sound(root, "PowerUpPickUp", 1f);
+            powerUp.powerUpBounce = Sound(root, "PowerUpBounce", 0.5f);
+            powerUp.powerUpFalling = Sound(root, "PowerUpFalling", 1f);
+            powerUp.powerUpStop = Sound(root, "PowerUpStop", 0.5f);
+            GameObject explosion = PrefabRoot("PowerUpExplosion");
+            OwnSound(explosion, 1f);
+            powerUp.powerUpExplosion = explosion.transform;
+            return root.transform;
+        }
+
+        private static GameObject PowerUpPart(GameObject root, string name, bool withBody)
+        {
+            var part = new GameObject(name);
+            part.transform.parent = root.transform;
+            part.AddComponent<MeshFilter>();
+            part.AddComponent<MeshRenderer>();
+            if (withBody) {
+                part.AddComponent<BoxCollider>();
+                part.AddComponent<Rigidbody>().isKinematic = true;
+            }
+            return part;
+        }
+
+        /// A tutorial part: the level the steps play in, with the objects they find by name, the
+        /// music and the voices.
+        public static void BuildTutorial(LevelData level)
+        {
+            CameraManager cameras = LevelCameras(new Color(0.05f, 0.05f, 0.15f));
+            // The steps find the follow camera by this name and switch its sky on at the end.
+            GameObject follow = cameras.cameraMain.gameObject;
+            follow.name = "CameraPlayerFollow";
+            follow.AddComponent<Skybox>().material = Mat("NightSky", Color.black);
+            follow.GetComponent<Skybox>().enabled = false;
+
+            // One floor far wider than a part's ride; no outer walls.
+            Solid(null, "AFloor", new Vector3(0f, -0.5f, 0f), new Vector3(40000f, 1f, 40000f));
+
+            var spawnPoints = new Transform[4];
+            for (int i = 0; i < spawnPoints.Length; i++) spawnPoints[i] = SpawnPoint("TeamSpawn" + (i + 1), new Vector3(i * 40f, 0f, 0f), 0f);
+            var wallRoot = new GameObject("Walls");
+            var teamRoot = new GameObject("Teams");
+            LevelStatus status = Child<LevelStatus>(null, "LevelStatus", l => {
+                l.levelData = level;
+                l.cameraManager = cameras;
+                l.teamSpawnPoints = spawnPoints;
+                l.teamRoot = teamRoot.transform;
+                l.wallRoot = wallRoot.transform;
+                l.teamPrefabs = new[] { TeamPrefab("PlayersTeam", true), TeamPrefab("Team", false) };
+                l.spawnBackgroundSound = Sound(l.gameObject, "SpawnBackground", 8f, true);
+                l.powerUps = new PowerUp[0];
+            });
+            Child<GUILevelStatus>(null, "GUILevelStatus", s => { s.mySkin = Skin(); s.levelStatus = status; });
+
+            TutorialStructures();
+            TutorialMusic();
+            Voices("VoiceFiles_08", new[] { 8.1f, 3f });
+            Voices("VoiceFiles_09", new[] { 7.5f, 6.5f, 8f, 7f, 5.5f, 5.1f, 2.5f, 3.9f, 2.5f, 10f, 1f, 4.9f, 5.9f, 6.5f, 5.5f, 9.5f, 3.5f });
+        }
+
+        /// The structures the steps lift up beside the player; they wait below the floor.
+        private static void TutorialStructures()
+        {
+            var hidden = new Vector3(0f, -200f, 0f);
+            GameObject crashWall = Structure("Tutorial_CrashWall", hidden);
+            Block(crashWall, "Wall", new Vector3(0f, 5f, 0f), new Vector3(2f, 10f, 1000f));
+
+            GameObject maze = Structure("Tutorial_SlowDownMaze", hidden);
+            OwnSound(maze, 2f);
+            Block(maze, "WallLeft", new Vector3(-12f, 5f, 0f), new Vector3(2f, 10f, 200f));
+            Block(maze, "WallRight", new Vector3(12f, 5f, 0f), new Vector3(2f, 10f, 200f));
+
+            GameObject demo = Structure("Tutorial_CameraDemo", hidden);
+            OwnSound(demo, 2f);
+            Block(demo, "WallLeft", new Vector3(-15f, 5f, 0f), new Vector3(2f, 10f, 300f));
+            Block(demo, "WallRight", new Vector3(15f, 5f, 0f), new Vector3(2f, 10f, 300f));
+
+            Block(Structure("Tutorial_JumpFloor_01", hidden), "Platform", new Vector3(0f, 8f, 0f), new Vector3(30f, 1f, 60f));
+            Block(Structure("Tutorial_JumpFloor_02", hidden), "Platform", new Vector3(0f, 12f, 0f), new Vector3(30f, 1f, 60f));
+
+            var particles = new GameObject("PowerUpAreaParticles");
+            particles.AddComponent<ParticleEmitter>();
+            OwnSound(particles, 4f, true);
+
+            var water = new GameObject("RenraVelNighttimeWater");
+            water.transform.position = new Vector3(0f, -60f, 0f);
+            water.AddComponent<MeshRenderer>();
+        }
+
+        /// A blank sound on the object itself (the scripts read it as its audio).
+        private static void OwnSound(GameObject go, float seconds, bool loop = false)
+        {
+            AudioSource s = go.AddComponent<AudioSource>();
+            s.clip = AudioClip.Create(go.name, (int)(seconds * 44100), 2, 44100, false);
+            s.playOnAwake = false;
+            s.loop = loop;
+        }
+
+        private static GameObject Structure(string name, Vector3 position)
+        {
+            var go = new GameObject(name);
+            go.transform.position = position;
+            return go;
+        }
+
+        private static void Block(GameObject parent, string name, Vector3 center, Vector3 size)
+        {
+            var block = new GameObject(name);
+            block.transform.parent = parent.transform;
+            block.transform.localPosition = center;
+            block.AddComponent<MeshRenderer>();
+            block.AddComponent<BoxCollider>().size = size;
+        }
+
+        /// The music: 21 looping tracks of one 8 s cycle at 120 bpm (4 bars of 4 beats) and the
+        /// transition effects.
+        private static void TutorialMusic()
+        {
+            var go = new GameObject("MusicManager");
+            go.active = false;
+            MusicManager music = go.AddComponent<MusicManager>();
+            music.beatsPerMinute = 120f;
+            music.beatsPerBar = 4;
+            music.barsPerCycle = 4;
+            music.soundTracks = new AudioSource[21];
+            for (int i = 0; i < music.soundTracks.Length; i++) music.soundTracks[i] = Sound(go, "Track" + i.ToString("00"), 8f, true);
+            music.soundTrackTransitions = new[] { Sound(go, "AnyKeyCloseToFinish", 2f), Sound(go, "DrumsEnding", 4f) };
+            go.active = true;
+        }
+
+        /// A numbered set of voice lines, each a blank clip of its length.
+        private static void Voices(string name, float[] seconds)
+        {
+            var go = new GameObject(name);
+            go.active = false;
+            AudioFileManager files = go.AddComponent<AudioFileManager>();
+            files.audioFiles = new AudioSource[seconds.Length];
+            for (int i = 0; i < seconds.Length; i++) files.audioFiles[i] = Sound(go, name + "_" + i.ToString("00"), seconds[i]);
+            go.active = true;
+        }
+    }
+}

@@ -1,0 +1,255 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// Multiplayer against the game server stand-in: login, host list, lobby, chat, changes, disconnect.
+public class MultiplayerTests : GameTest, IDisposable
+{
+    private readonly GameServerStandIn server;
+
+    public MultiplayerTests()
+    {
+        // Singletons an earlier test left behind would make the new copies remove themselves.
+        foreach (MonoBehaviour old in new MonoBehaviour[] { NetworkManager.Instance, GameManager.Instance,
+                PlayerManager.Instance, GUIMainConfig.Instance, GUIChatManager.Instance, GUISystemMessages.Instance,
+                SoundManager.Instance, WebAccess.Instance }) {
+            if (old != null) Object.DestroyImmediate(old.gameObject);
+        }
+        server = GameServerStandIn.Install();
+        EngineDriver.RegisterScene("AStartup", () => { });
+    }
+
+    public new void Dispose()
+    {
+        GameServerStandIn.Uninstall();
+        base.Dispose();
+    }
+
+    /// The menu scene's objects, with the login data remembered in the preferences and multiplayer chosen.
+    private static NetworkManager Menu(string userName, string password)
+    {
+        // A fresh start of the program: the loaded-preferences flag lives as long as the program.
+        typeof(GUIMainConfigPersistence).GetField("hasLoadedPreferences", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, false);
+        GamePreferences prefs = Add<GamePreferences>("Preferences");
+        prefs.SetString("PlayerName", "Rider");
+        prefs.SetString("UserName", userName);
+        prefs.SetString("UserData", RenraVelUnityUtils.Encrypt(password));
+        prefs.SetInt("SelectedGameType", (int)GUIMainConfig.GameType.Multiplayer);
+        NetworkManager network = Add<NetworkManager>("NetworkManager");
+        network.mpGameTypeName = "LightCycles";
+        network.minPlayersPerGameGroup = 0;
+        Add<PlayerManager>("PlayerManager");
+        var sound = new GameObject("SoundManager");
+        sound.active = false;
+        SoundManager sounds = sound.AddComponent<SoundManager>();
+        sounds.audioSources = new AudioSource[0];
+        AudioSource effect = sound.AddComponent<AudioSource>();
+        sounds.userLoggedIn = sounds.userLoggedOut = sounds.chatPrivateMsgArrived = sounds.chatGlobalMsgArrived = effect;
+        sounds.chatTeamMsgArrived = sounds.chatGameGroupMsgArrived = sounds.chatSystemMsgArrived = effect;
+        sounds.lobbyLoop = sound.AddComponent<AudioSource>();
+        sounds.lobbyLoopWhilePlaying = sound.AddComponent<AudioSource>();
+        sound.active = true;
+        Add<QualityManager>("QualityManager");
+        Add<GUISystemMessages>("SystemMessages");
+        // The portal is not part of these jobs: no Start, and the web session fails at once.
+        WebAccess web = Add<WebAccess>("WebAccess");
+        web.enabled = false;
+        web.serverBase = "http://127.0.0.1:1/";
+
+        var template = new GameObject("GameGroupTemplate");
+        GameGroupData data = template.AddComponent<GameGroupData>();
+        data.levels = levels;
+        data.tutorialLevels = new[] { levels[0], levels[0], levels[0] };
+        EngineDriver.MakePrefab(template);
+        GameManager manager = Add<GameManager>("GameManager");
+        manager.gameGroupTemplate = data;
+
+        var menu = new GameObject("GUIMainConfig");
+        menu.active = false;
+        menu.AddComponent<GUIMainConfig>();
+        menu.AddComponent<NetworkView>();
+        menu.AddComponent<GUIMainConfigLayout>().mySkin = new GUISkin();
+        menu.AddComponent<GUIMainConfigMultiplayer>();
+        menu.AddComponent<GUIMainConfigIndividualization>();
+        menu.AddComponent<GUIMainConfigLevels>();
+        menu.AddComponent<GUIMainConfigTracers>();
+        menu.AddComponent<GUIMainConfigEvaluation>();
+        menu.active = true;
+        var chat = new GameObject("Chat");
+        chat.active = false;
+        GUIChatManager chatManager = chat.AddComponent<GUIChatManager>();
+        chatManager.GUIMainConfiguration = menu.transform;
+        chatManager.skin = new GUISkin();
+        chat.active = true;
+        EngineDriver.RunFrame();
+        // The failed web session locks the game; then the test's own call: only a paid level sees the
+        // multiplayer menu.
+        DateTime end = DateTime.Now.AddSeconds(10);
+        while (manager.PlayerSelfData.SecurityLevel != PlayerManager.SecurityLevel.Illegal && DateTime.Now < end) {
+            Thread.Sleep(5);
+            EngineDriver.RunFrame();
+        }
+        manager.PlayerSelfData.SecurityLevel = PlayerManager.SecurityLevel.PayingCustomer;
+        EngineDriver.RunFrame();
+        return network;
+    }
+
+    private static void Login()
+    {
+        EngineDriver.Click("[L]ogin");
+        EngineDriver.RunSeconds(1f);
+    }
+
+    private void LoginAsPayingAnn()
+    {
+        server.SetUserSecurityLevel("ann", (int)PlayerManager.SecurityLevel.PayingCustomer);
+        Menu("ann", "ann-pass");
+        Login();
+    }
+
+    private static void Chat(string line)
+    {
+        EngineDriver.Type(line);
+        EngineDriver.RunFrame();
+        EngineDriver.PressKey(KeyCode.Return);
+        EngineDriver.RunFrame();
+    }
+
+    [Fact]
+    public void AKnownUserLogsInAsARegisteredUserAndGetsTheServersPlayersAndGroups()
+    {
+        NetworkManager network = Menu("Ann", "ann-pass");
+        Login();
+
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        Assert.True(Network.isClient);
+        Assert.True(network.HasConnected);
+        Assert.Equal(101, self.UniqueID);
+        Assert.Equal("Ann", self.PlayerName);
+        Assert.Equal(PlayerManager.SecurityLevel.RegisteredUser, self.SecurityLevel);
+        Assert.Equal(PlayerData.VehicleType.JumpmaStarr, self.MaxQualifiedVehicleType);
+        Assert.Equal(4, PlayerManager.Instance.PlayerCount);
+        Assert.Equal(12, PlayerManager.Instance.FindPlayerByName("Bob", false).Stats.SessionCount);
+        Assert.Equal("Main Arena", GameManager.Instance.CurrentGameGroup.GameGroupName);
+        Assert.Equal(new[] { "Blue Lightning", "Red Fury" },
+            GameManager.Instance.CurrentGameGroup.TeamsCopy.ConvertAll(t => t.TeamName).ToArray());
+        Assert.Equal("Bob", GameManager.Instance.CurrentGameGroup.GetTeam(11).TeamMembers[0].PlayerName);
+    }
+
+    [Fact]
+    public void AWrongPasswordShowsTheAuthenticationError()
+    {
+        Menu("ann", "guess");
+        Login();
+
+        Assert.False(Network.isClient);
+        Assert.False(NetworkManager.Instance.HasConnected);
+        Assert.Contains("Authentication failed - unknown user name or wrong password!", EngineDriver.Screen());
+        Assert.Equal("Local Game", GameManager.Instance.CurrentGameGroup.GameGroupName);
+    }
+
+    [Fact]
+    public void TheHostListCarriesTheVersionThatTheBuildMustMatch()
+    {
+        NetworkManager network = Menu("ann", "ann-pass");
+        network.mpGameComment = "0.87";
+        Login();
+
+        HostData host = MasterServer.PollHostList()[0];
+        Assert.Equal("0.88", host.comment);
+        Assert.Equal(3, host.connectedPlayers);
+        Assert.Equal(32, host.playerLimit);
+        Assert.False(Network.isClient);
+        Assert.Contains("Server currently running is for version 0.88, this build is for 0.87!", EngineDriver.Screen());
+    }
+
+    [Fact]
+    public void ATeamCreatedAndJoinedInTheLobbyComesBackFromTheServer()
+    {
+        LoginAsPayingAnn();
+        Assert.Contains("Teams in Main Arena", EngineDriver.Screen());
+
+        EngineDriver.Click("+");
+        EngineDriver.RunFrames(3);
+        TeamData created = GameManager.Instance.CurrentGameGroup.GetTeam(22);
+        Assert.Equal("Ann's Team 3", created.TeamName);
+
+        EngineDriver.Click("Join");
+        EngineDriver.RunFrames(3);
+        Assert.Equal("Blue Lightning", GameManager.Instance.PlayerSelfData.Team.TeamName);
+    }
+
+    [Fact]
+    public void ChatGoesToTheReceiversItsModeNames()
+    {
+        LoginAsPayingAnn();
+        EngineDriver.Click("Join");
+        EngineDriver.RunFrames(3);
+        EngineDriver.PressKey(KeyCode.Return);
+        EngineDriver.RunFrames(2);
+
+        Chat("/g hello");
+        Chat("/team go");
+        Chat("/tell Dan psst");
+        Chat("/all hi all");
+        Chat("/tell Ann me");
+        Chat("/tell Zed x");
+        // The chat window scrolls to the line before the newest.
+        Chat("/g bye");
+        EngineDriver.RunFrames(2);
+
+        Assert.Equal(new[] {
+            "Ann -> Bob (game group): hello", "Ann -> Cleo (game group): hello",
+            "Ann -> Bob (team): go",
+            "Ann -> Dan (whisper): psst",
+            "Ann -> Bob (all): hi all", "Ann -> Cleo (all): hi all", "Ann -> Dan (all): hi all",
+            "Ann -> Ann (whisper): me",
+            "Ann -> Bob (game group): bye", "Ann -> Cleo (game group): bye" }, server.ChatLog);
+        string screen = EngineDriver.Screen();
+        Assert.Contains("Ann whispers to you: me", screen);
+        Assert.Contains("Zed is currently not online or name was misspelled", screen);
+    }
+
+    [Fact]
+    public void ANameInUseAndAnUnqualifiedTracerAreRefused()
+    {
+        LoginAsPayingAnn();
+        EngineDriver.Click("Change");
+        EngineDriver.RunFrame();
+        GameManager.Instance.PlayerSelfData.PlayerName = "bob";
+        EngineDriver.Click("Store");
+        EngineDriver.RunFrames(3);
+        Assert.Contains("Please use another name - this one is in use!", EngineDriver.Screen());
+
+        GameManager.Instance.PlayerSelfData.PlayerName = "Annie";
+        EngineDriver.Click("Store");
+        EngineDriver.RunFrames(3);
+        Assert.DoesNotContain("this one is in use", EngineDriver.Screen());
+        Assert.False(GUIMainConfig.Instance.Persistence.UpdatePlayerData);
+
+        GameManager.Instance.networkView.RPC("RPCPlayerChangedVehicleServer", RPCMode.Server,
+            (int)PlayerData.VehicleType.TRaceONCycleFenmenix);
+        EngineDriver.RunFrames(2);
+        Assert.Contains("You have not qualified for this tracer, yet!", EngineDriver.Screen());
+    }
+
+    [Fact]
+    public void TheServerDroppingTheClientBringsBackTheLoginMenu()
+    {
+        LoginAsPayingAnn();
+        server.DropClient();
+        EngineDriver.RunSeconds(0.5f);
+
+        Assert.False(Network.isClient);
+        Assert.False(NetworkManager.Instance.HasConnected);
+        Assert.Equal("AStartup", Application.loadedLevelName);
+        Assert.Equal("Local Game", GameManager.Instance.CurrentGameGroup.GameGroupName);
+        Assert.Contains("[L]ogin", EngineDriver.Screen());
+    }
+
+}
