@@ -14,6 +14,9 @@ namespace Host
             EngineDriver.RegisterScene(Levels[2].fileName, () => BuildLevel(2));
         }
 
+        /// The height of the outer walls and the ceiling on them.
+        private const float WallHeight = 30f;
+
         /// Half the side of each level's square floor.
         private static readonly float[] LevelHalfSizes = { 100f, 110f, 90f };
 
@@ -33,7 +36,7 @@ namespace Host
             } else {
                 Solid(geometry, "Floor", new Vector3(0f, -0.5f, 0f), new Vector3(half * 2f, 1f, half * 2f));
             }
-            OuterWalls(geometry, half, 30f);
+            OuterWalls(geometry, half, WallHeight);
             if (index == 2) {
                 // The maze: inner walls with openings between them.
                 for (int i = -1; i <= 1; i += 2) {
@@ -41,8 +44,8 @@ namespace Host
                     Solid(geometry, "MazeWallZ" + i, new Vector3(-half * 0.35f * i, 5f, -i * half * 0.3f), new Vector3(2f, 10f, half * 0.7f));
                 }
             }
-            // Riding into the north wall takes the cycle up onto it.
-            Trigger<PlaneTransition>(geometry, "PlaneTransitionNorth", new Vector3(0f, 1f, half - 1.5f), new Vector3(40f, 3f, 3f), Layer("PlaneTransitions"));
+            Solid(geometry, "Ceiling", new Vector3(0f, WallHeight + 0.5f, 0f), new Vector3(half * 2f + 2f, 1f, half * 2f + 2f));
+            PlaneTransitions(geometry, half, WallHeight);
 
             var wallRoot = new GameObject("Walls");
             var teamRoot = new GameObject("Teams");
@@ -129,6 +132,21 @@ namespace Host
             Solid(parent, "WallSouth", new Vector3(0f, height * 0.5f, -half - 0.5f), new Vector3(half * 2f + 2f, height, 1f));
             Solid(parent, "WallEast", new Vector3(half + 0.5f, height * 0.5f, 0f), new Vector3(1f, height, half * 2f + 2f));
             Solid(parent, "WallWest", new Vector3(-half - 0.5f, height * 0.5f, 0f), new Vector3(1f, height, half * 2f + 2f));
+        }
+
+        /// Strips along the foot and the top of the outer walls: a cycle riding into one turns up onto
+        /// the wall, or from the wall onto the ceiling.
+        public static void PlaneTransitions(GameObject parent, float half, float height)
+        {
+            int layer = Layer("PlaneTransitions");
+            float[] ys = { 1f, height - 1f };
+            foreach (float y in ys) {
+                string level = y < height * 0.5f ? "Foot" : "Top";
+                Trigger<PlaneTransition>(parent, "PlaneTransitionNorth" + level, new Vector3(0f, y, half - 0.75f), new Vector3(half * 2f, 2f, 1.5f), layer);
+                Trigger<PlaneTransition>(parent, "PlaneTransitionSouth" + level, new Vector3(0f, y, -half + 0.75f), new Vector3(half * 2f, 2f, 1.5f), layer);
+                Trigger<PlaneTransition>(parent, "PlaneTransitionEast" + level, new Vector3(half - 0.75f, y, 0f), new Vector3(1.5f, 2f, half * 2f), layer);
+                Trigger<PlaneTransition>(parent, "PlaneTransitionWest" + level, new Vector3(-half + 0.75f, y, 0f), new Vector3(1.5f, 2f, half * 2f), layer);
+            }
         }
 
         /// The cameras of a level: the main follow camera (CameraController, ExplosionCamera,

@@ -43,7 +43,7 @@ namespace Host
                 t.powerUpDrowWallTurnTimesRight = new[] { 0.5f, 1f, 2f, 3f };
                 t.powerUpPositionSlowDown = new[] { new Vector3(0f, 30f, 70f), new Vector3(0f, 30f, 100f) };
                 t.slowDownMazeDistance = new Vector3(0f, -40f, 300f);
-                t.powerUpSpeedUpCycle = new[] { new Vector3(-15f, 0f, 10f), new Vector3(15f, 0f, 10f) };
+                t.powerUpSpeedUpCycle = new[] { new Vector3(-60f, 0f, 10f), new Vector3(60f, 0f, 10f) };
                 t.powerUpPositionsShootWall = new[] { new Vector3(0f, 6f, 80f), new Vector3(0f, 6f, 100f), new Vector3(0f, 6f, 120f) };
                 t.powerUpInitVelocityShootWall = new[] { new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f), new Vector3(0f, 2f, 0f) };
                 // Dream time asks for five speed-ups: one position each.
@@ -51,20 +51,22 @@ namespace Host
                     new Vector3(0f, 6f, 60f), new Vector3(0f, 6f, 70f), new Vector3(0f, 6f, 80f), new Vector3(0f, 6f, 90f), new Vector3(0f, 6f, 100f)
                 };
                 t.powerUpInitVelocityBTSpeedUps = new Vector3[5];
+                // The dream-time trainers start far out on both sides, ride in and turn ahead to
+                // leave a corridor; then each weaves outwards.
                 t.powerUpBulletTimeCycle = new[] {
-                    new Vector3(-20f, 0f, 100f), new Vector3(-10f, 0f, 100f), new Vector3(10f, 0f, 100f), new Vector3(20f, 0f, 100f)
+                    new Vector3(-275f, 0f, 200f), new Vector3(275f, 0f, 200f), new Vector3(-315f, 0f, 240f), new Vector3(315f, 0f, 240f)
                 };
                 t.jumpPlatformDistance = new Vector3(0f, -30f, 150f);
                 var right = MoveCycleDigitally.Direction.Right;
                 var left = MoveCycleDigitally.Direction.Left;
-                t.distancesLeftA = new[] { 100f, 60f, 100f, 60f };
-                t.directionsLeftA = new[] { left, left, right, right };
-                t.distancesRightA = new[] { 100f, 60f, 100f, 60f };
-                t.directionsRightA = new[] { right, right, left, left };
-                t.distancesLeftB = new[] { 120f, 80f, 120f, 80f };
-                t.directionsLeftB = new[] { left, left, right, right };
-                t.distancesRightB = new[] { 120f, 80f, 120f, 80f };
-                t.directionsRightB = new[] { right, right, left, left };
+                t.distancesLeftA = new[] { 150f, 40f, 150f, 40f };
+                t.directionsLeftA = new[] { left, right, left, right };
+                t.distancesRightA = new[] { 150f, 40f, 150f, 40f };
+                t.directionsRightA = new[] { right, left, right, left };
+                t.distancesLeftB = new[] { 170f, 40f, 170f, 40f };
+                t.directionsLeftB = new[] { left, right, left, right };
+                t.distancesRightB = new[] { 170f, 40f, 170f, 40f };
+                t.directionsRightB = new[] { right, left, right, left };
             });
         }
 

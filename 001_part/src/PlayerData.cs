@@ -283,6 +283,14 @@ public class PlayerData
 		apples.Add(apple);
 	}
 
+	/// <summary>Hands out the eaten apples to be dropped; the player holds none afterwards.</summary>
+	public List<Apple> TakeApples()
+	{
+		List<Apple> taken = apples;
+		apples = new List<Apple>();
+		return taken;
+	}
+
 	#endregion
 
 	#region account

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The power-ups and the jump physics of one cycle. The user's keys each use one power-up the
 /// player holds: Space jumps, Up or W speeds up, Down or S slows down, F smokes, R drops the own
-/// trace-walls, X shoots, T starts dream time and M shows the map. It also holds the cycle's
+/// trace-walls, X shoots, T starts dream time, M shows the map and G drops the eaten apples. It also holds the cycle's
 /// riding settings (speed, turn delay, strafing, which turns are blocked in the air) and checks
 /// whether the cycle has ridden over an edge.
 /// </summary>
@@ -211,6 +211,10 @@ public class PowerUpHandler : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.M))
         {
             ToggleMap();
+        }
+        if (Input.GetKeyDown(KeyCode.G))
+        {
+            DropApples();
         }
     }
 
@@ -445,6 +449,22 @@ public class PowerUpHandler : MonoBehaviour
         if (UsePowerUp(PowerUp.PowerUpType.DropWall))
         {
             moveCycleDigitally.RemoveWalls(false, true);
+        }
+    }
+
+    /// <summary> Uses a Drop Apples power-up: the apples the player has eaten come back where they were. </summary>
+    private void DropApples()
+    {
+        if (UsePowerUp(PowerUp.PowerUpType.DropApples))
+        {
+            foreach (Apple apple in cycleParameters.PlayerData.TakeApples())
+            {
+                // Apples of a level left behind are gone.
+                if (apple != null)
+                {
+                    apple.OnAppleDropped(cycleParameters.PlayerData);
+                }
+            }
         }
     }
 

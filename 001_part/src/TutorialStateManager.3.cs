@@ -267,11 +267,10 @@ public partial class TutorialStateManager : AnimEffectBox {
                 }
                 if (lastKeyCode == KeyCode.Backspace) {
                     // Backspace steps back one: i - 2 plus the loop's i++ lands on the previous
-                    // step. At i = 0 this gives -2, clamped to 0, so the loop's i++ then moves to
-                    // step 1 rather than repeating step 0.
+                    // step. At i = 0 this gives -2, clamped to -1, so step 0 repeats.
                     i = i - 2;
                     if (i < -1) {
-                        i = 0;
+                        i = -1;
                     }
                     break;
                 }
@@ -299,7 +298,7 @@ public partial class TutorialStateManager : AnimEffectBox {
                 // into a mistake; only the right key clears it. Cockpit view fails at once,
                 // overview and close distance fail on the second mistake, locking behind only
                 // warns.
-                if (nextSpecialOperation != SpecialOperation.NoOp && lastKeyCode != steps[i].KeyCode) {
+                if (nextSpecialOperation != SpecialOperation.NoOp && lastKeyCode != steps[i].KeyCode && (lastKeyCode == null || lastKeyCode != steps[i].AlternativeKeyCode)) {
                     if (continueStep && doContinue) {
                         if (nextSpecialOperation == SpecialOperation.DoesntKnowCockpitView) {
                             ShowMessage("If you were a TOI-Pro, you would know how to activate cockpit view! Please do Tutorial 2 for Amateurs first and then come back!");

@@ -302,12 +302,12 @@ public partial class TutorialStateManager : AnimEffectBox
                 if (lastKeyCode == KeyCode.Backspace)
                 {
                     // Subtracting 2 here and then letting the for loop add 1 gives a net move of
-                    // one step back. From step 0, i becomes -2 and is clamped to 0, and the
-                    // increment then makes it 1; from step 1, i becomes -1 and step 0 replays.
+                    // one step back. From step 0, i becomes -2 and is clamped to -1, so step 0
+                    // replays.
                     i -= 2;
                     if (i < -1)
                     {
-                        i = 0;
+                        i = -1;
                     }
                     break;
                 }

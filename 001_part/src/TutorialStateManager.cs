@@ -744,7 +744,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 		
 		yield return new WaitForSeconds(this.waitTimeQuick);
 		// Main loop of the tutorial
-		while (this.doContinue) {
+		while (this.doContinue && !this.doExit) {
 			TutorialStateManager.log.DebugFormat("Calling start current step for step: {0}", this.CurrentStepName);
 			this.cyclesSpawned = false;
 			// Power-ups the player holds and those still in the scene are cleared before each

@@ -286,21 +286,21 @@ namespace Portal
             return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         }
 
-        /// "name;r;g;b;status": status 1 when stored (or cancelled, mode 0: the stored data back), 0 when another
-        /// player id already uses the name.
+        /// "name;r;g;b;status": status 1 when stored (or cancelled, mode 0: the stored data back), 0 when the name
+        /// is empty or another player id already uses it.
         private string Update(NameValueCollection query)
         {
             int pid = Int(query["pid"], int.MinValue);
-            string name = query["name"];
+            string name = query["name"] ?? string.Empty;
             float r = Float(query["r"]), g = Float(query["g"]), b = Float(query["b"]);
-            if (pid == int.MinValue || string.IsNullOrEmpty(name) || float.IsNaN(r) || float.IsNaN(g) || float.IsNaN(b)) {
+            if (pid == int.MinValue || float.IsNaN(r) || float.IsNaN(g) || float.IsNaN(b)) {
                 return "ERROR";
             }
             PlayerRecord own = data.Players.Find(p => p.Id == pid);
             int status = 1;
             if (Int(query["mode"], 0) != 1) {
                 // cancelled: the stored data stays
-            } else if (data.Players.Exists(p => p.Id != pid && Same(p.Name, name))) {
+            } else if (name.Length == 0 || data.Players.Exists(p => p.Id != pid && Same(p.Name, name))) {
                 status = 0;
             } else {
                 if (own == null) {

@@ -26,11 +26,11 @@ namespace UnityEngine
 
         public static void LoadLevel(int index) { Scene.QueueLoad(Scene.LevelNames[index], false); }
 
-        public static AsyncOperation LoadLevelAsync(string name) { return Scene.QueueLoad(name, false); }
+        public static AsyncOperation LoadLevelAsync(string name) { return Scene.QueueLoad(name, false, Scene.AsyncLoadSeconds); }
 
         public static void LoadLevelAdditive(string name) { Scene.QueueLoad(name, true); }
 
-        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true); }
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true, Scene.AsyncLoadSeconds); }
 
         public static bool CanStreamedLevelBeLoaded(string name) { return name != null && Scene.Builders.ContainsKey(name); }
 

@@ -58,6 +58,8 @@ namespace UnityEngine
         public static IList<GameObject> SceneObjects { get { return Scene.Objects.AsReadOnly(); } }
 
         public static void RunFrame() {
+            // While an HTTP answer is awaited, frames keep to real time, as the player's do.
+            if (WWW.Pending > 0) System.Threading.Thread.Sleep((int)(Time.FrameStep * 1000f));
             Time.Advance();
             Input.BeginFrame();
             Lifecycle.StartPending();

@@ -84,18 +84,28 @@ namespace UnityEngine
             if (!withObject) c.gameObject.components.Remove(c);
         }
 
-        internal static AsyncOperation QueueLoad(string name, bool additive) {
-            var op = new AsyncOperation();
+        /// Real seconds an asynchronous load takes; a plain load happens at the end of the frame.
+        internal const float AsyncLoadSeconds = 0.1f;
+
+        internal static AsyncOperation QueueLoad(string name, bool additive) { return QueueLoad(name, additive, 0f); }
+
+        internal static AsyncOperation QueueLoad(string name, bool additive, float seconds) {
+            var op = new AsyncOperation { startTime = Time.realtimeSinceStartup, seconds = seconds };
             pendingLoads.Add(new KeyValuePair<string, bool>(name, additive));
             pendingOps.Add(op);
             return op;
         }
 
-        /// Loads the levels asked for during the frame.
+        /// Loads the levels asked for whose time has come, in the order they were asked for.
         internal static void FlushLoads() {
             while (pendingLoads.Count > 0) {
                 var load = pendingLoads[0];
                 AsyncOperation op = pendingOps[0];
+                float elapsed = Time.realtimeSinceStartup - op.startTime;
+                if (elapsed < op.seconds) {
+                    op.progress = Mathf.Min(0.9f, elapsed / op.seconds);
+                    return;
+                }
                 pendingLoads.RemoveAt(0);
                 pendingOps.RemoveAt(0);
                 LoadNow(load.Key, load.Value);
@@ -127,6 +137,8 @@ namespace UnityEngine
     {
         public bool isDone;
         public float progress;
+        internal float startTime;
+        internal float seconds;
         public int priority;
         bool IAwaitable.IsDoneForCoroutine { get { return isDone; } }
     }

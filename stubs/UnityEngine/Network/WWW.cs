@@ -15,6 +15,10 @@ namespace UnityEngine
         private byte[] body = new byte[0];
         private string failure;
         private volatile bool done;
+        private static int pending;
+
+        /// Requests still waiting for their answer; the frame loop keeps to real time while there are any.
+        internal static int Pending { get { return System.Threading.Volatile.Read(ref pending); } }
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -24,6 +28,7 @@ namespace UnityEngine
 
         private WWW(string url, byte[] postData, Dictionary<string, string> headers) {
             requestUrl = url;
+            System.Threading.Interlocked.Increment(ref pending);
             Task.Run(() => Fetch(postData, headers));
         }
 
@@ -74,6 +79,7 @@ namespace UnityEngine
                 failure = e.Message;
             }
             done = true;
+            System.Threading.Interlocked.Decrement(ref pending);
         }
     }
 }

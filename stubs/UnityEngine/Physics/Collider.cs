@@ -28,6 +28,8 @@ namespace UnityEngine
         /// A world-space box (radius below zero) or sphere (half is the radius on each axis).
         internal struct Shape
         {
+            private const float SurfaceSkin = 0.001f;
+
             public Vector3 center;
             public Vector3 half;
             public float radius;
@@ -86,8 +88,9 @@ namespace UnityEngine
                     }
                     if (t2 < exit) exit = t2;
                 }
-                if (enter > exit || enter < 0f) return false;
-                distance = enter;
+                // A ray starting on the surface (within the contact skin) hits it at distance 0.
+                if (enter > exit || enter < -SurfaceSkin) return false;
+                distance = Mathf.Max(0f, enter);
                 return true;
             }
         }
