@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Portal;
+using UnityEngine;
+using Xunit;
+
+/// The start: the boot scene, then the desktop menu of AStartup as the host builds them, with the
+/// web portal stand-in answering the menu's web session.
+public class MenuTests : GameTest, IDisposable
+{
+    private readonly string portalData = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N") + ".json");
+    private readonly PortalServer portal;
+
+    public MenuTests()
+    {
+        portal = new PortalServer(portalData) { VersionFile = "none" };
+        portal.Start(0);
+        Host.Scenes.Register(portal.Url);
+    }
+
+    public new void Dispose()
+    {
+        portal.Stop();
+        base.Dispose();
+        File.Delete(portalData);
+    }
+
+    private static string Screen() { return EngineDriver.Screen(); }
+
+    private static void Click(string text)
+    {
+        EngineDriver.Click(text);
+        EngineDriver.RunFrames(2);
+    }
+
+    /// A new start of the program on the same preferences file (the menu loads them once a run).
+    private void Restart()
+    {
+        typeof(GUIMainConfigPersistence).GetField("hasLoadedPreferences", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, false);
+        DestroyAll();
+        EngineDriver.Reset();
+        PlayerPrefs.FilePath = prefsFile;
+        Host.Scenes.Register(portal.Url);
+        EngineDriver.LoadScene("AStartup");
+        EngineDriver.RunSeconds(1f);
+    }
+
+    [Fact]
+    public void BootShowsItsPartsThenTheMenuWithItsButtonsSwitchesAndTooltips()
+    {
+        EngineDriver.LoadScene("Boot");
+        EngineDriver.RunSeconds(0.5f);
+        string boot = Screen();
+        Assert.Contains("Booting", boot);
+        foreach (string part in new[] { "Materializing Basic Models", "Materializing First Tracers", "Filling Arena with Water",
+                                        "Materializing Purple Sunshine", "Initializing Audio" }) {
+            Assert.Contains(part, boot);
+        }
+        Assert.Equal(5, boot.Split("HorizontalScrollbar").Length - 1);
+
+        EngineDriver.RunSeconds(4f);
+        Assert.Equal("AStartup", Application.loadedLevelName);
+        string menu = Screen();
+        foreach (string text in new[] { "[P]lay Single Player", "Start Tutorial Part [1]", "Start Tutorial Part [2]",
+                                        "Start Tutorial Part [3]", "[F]ullscreen", "Fancy Effects", "Music & Effects" }) {
+            Assert.Contains(text, menu);
+        }
+        Assert.Contains("[OFFLINE (Unregistered)]", menu);
+
+        Click("[F]ullscreen");
+        Assert.True(UnityEngine.Screen.fullScreen);
+        Assert.Contains("Man, it looks so much better!", GUI.tooltip);
+
+        Click("System");
+        EngineDriver.RunSeconds(1.5f);
+        Assert.Contains("Screen Resolution", Screen());
+        Assert.DoesNotContain("Your name in the game", Screen());
+    }
+
+    [Fact]
+    public void NameAndColourAreFilteredCheckedAndComeBackAtTheNextStart()
+    {
+        Restart();
+        EngineDriver.Type("Ann Lee.");
+        EngineDriver.RunFrames(2);
+        Assert.Equal("AnnLee", GameManager.Instance.PlayerSelfData.PlayerName);
+
+        Click(" ");
+        Color swatch = GameManager.Instance.PlayerSelfData.WallColor;
+        for (int i = 0; i < 3; i++) EngineDriver.SetSlider(i, 0.1f);
+        EngineDriver.RunFrames(2);
+        Assert.Contains("Trace-Wall color is too dark!", Screen());
+        EngineDriver.SetSlider(1, 0.9f);
+        EngineDriver.RunFrames(2);
+        Assert.DoesNotContain("too dark", Screen());
+
+        Restart();
+        Assert.Equal("AnnLee", GameManager.Instance.PlayerSelfData.PlayerName);
+        Assert.Equal(new Color(0.1f, 0.9f, 0.1f, swatch.a), GameManager.Instance.PlayerSelfData.WallColor);
+        Assert.Contains("\"AnnLee\"", Screen());
+    }
+
+    [Fact]
+    public void ANewPlayerRidesOnlyTheFirstTracerAndSystemSettingsAreKept()
+    {
+        Restart();
+        Click("Tracer");
+        EngineDriver.RunSeconds(1.5f);
+        Assert.Contains("[1] TOI-Cycle", Screen());
+        EngineDriver.PressKey(KeyCode.Alpha2, KeyCode.LeftControl);
+        EngineDriver.RunFrames(3);
+        Assert.Equal(PlayerData.VehicleType.TRaceONCycleV10, GameManager.Instance.PlayerSelfData.CurrentVehicleType);
+
+        Click("System");
+        EngineDriver.RunSeconds(1.5f);
+        Click("1: 800x600");
+        Click("Quad");
+        Click("Best");
+        Click("No Music - but Effects");
+
+        Restart();
+        UnityEngine.Screen.LoadSaved();
+        QualitySettings.LoadSaved();
+        Assert.Equal(800, UnityEngine.Screen.width);
+        Assert.Equal(AudioSpeakerMode.Quad, AudioSettings.speakerMode);
+        Assert.Equal(QualityLevel.Fantastic, QualitySettings.currentLevel);
+        Assert.Equal(SoundManager.AudioMode.OnlyEffects, SoundManager.Instance.CurrentAudioMode);
+        Assert.Equal(PlayerManager.SecurityLevel.Unregistered, GameManager.Instance.PlayerSelfData.SecurityLevel);
+    }
+
+    [Fact]
+    public void LoggingLevelsComeFromTheSettingsFile()
+    {
+        Restart();
+        Assert.True(new LoggingFacade(typeof(WebAccess)).IsInfoEnabled);
+        Assert.False(new LoggingFacade(typeof(WebAccess)).IsDebugEnabled);
+        Assert.False(new LoggingFacade(typeof(GUIMainConfig)).IsInfoEnabled);
+        Assert.True(new LoggingFacade(typeof(GUIMainConfig)).IsWarnEnabled);
+        LoggingFacade.SetDefaultLogLevel("INFO");
+    }
+}
