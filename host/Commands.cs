@@ -1,4 +1,5 @@
-// The host's commands: wait, frames, key, hold, click, type, slider, tap, screen, find, quit.
+// The host's commands: wait, frames, key, hold, click, type, slider, tap, screen, find, playsession,
+// endplaysession, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -84,6 +85,14 @@ namespace Host
                                 arg, go.transform.position, go.transform.eulerAngles, go.active));
                         break;
                     }
+                    case "playsession":
+                        PlaySessionManager.Instance.StartPlaySession(int.Parse(arg, CultureInfo.InvariantCulture), GameManager.Instance.CurrentGameGroup);
+                        EngineDriver.RunFrames(2);
+                        break;
+                    case "endplaysession":
+                        PlaySessionManager.Instance.EndCurrentPlaySession();
+                        EngineDriver.RunFrames(2);
+                        break;
                     case "quit":
                         return false;
                     default:

@@ -56,6 +56,24 @@ namespace Host
             spawnPoints[2] = SpawnPoint("TeamSpawn3", new Vector3(-d, 0f, half * 0.35f), 90f);
             spawnPoints[3] = SpawnPoint("TeamSpawn4", new Vector3(d, 0f, -half * 0.35f), 270f);
 
+            // A row of every power-up and the three apples ahead of the player's start, and a jump area.
+            var pickups = new GameObject("PowerUps");
+            var powerUps = new System.Collections.Generic.List<PowerUp>();
+            Vector3 row = spawnPoints[0].position + new Vector3(-12f, 0f, 14f);
+            PowerUp.PowerUpType[] types = {
+                PowerUp.PowerUpType.DropWall, PowerUp.PowerUpType.Jump, PowerUp.PowerUpType.Map,
+                PowerUp.PowerUpType.ShootWall, PowerUp.PowerUpType.DreamTime, PowerUp.PowerUpType.SlowDown,
+                PowerUp.PowerUpType.DropApples, PowerUp.PowerUpType.SpeedUp, PowerUp.PowerUpType.Smoke,
+            };
+            for (int i = 0; i < types.Length; i++) {
+                powerUps.Add(Place(PowerUpPrefab(types[i], false), pickups, row + new Vector3(0f, 0f, 6f * i)).GetComponent<PowerUp>());
+            }
+            Apple.AppleType[] apples = { Apple.AppleType.Green, Apple.AppleType.Yellow, Apple.AppleType.Red };
+            for (int i = 0; i < apples.Length; i++) {
+                Place(ApplePrefab(apples[i]), pickups, row + new Vector3(0f, 0f, 6f * (types.Length + i)));
+            }
+            powerUps.Add(Place(PowerUpPrefab(PowerUp.PowerUpType.Jump, true), pickups, new Vector3(half * 0.4f, 0f, 0f)).GetComponent<PowerUp>());
+
             LevelAIOpponents opponents = Child<LevelAIOpponents>(null, "AIOpponents", ai => {
                 ai.team1Name = "Your Team";
                 ai.team2Name = "Red Riders";
@@ -85,10 +103,19 @@ namespace Host
                 l.teamPrefabs = new[] { TeamPrefab("PlayersTeam", true), TeamPrefab("Team", false) };
                 l.spawnBackgroundSound = Sound(l.gameObject, "SpawnBackground", 8f, true);
                 l.soundTrack = Sound(l.gameObject, "SoundTrack" + (index + 1), 120f, true);
-                l.powerUps = new PowerUp[0];
+                l.powerUps = powerUps.ToArray();
             });
 
             Child<GUILevelStatus>(null, "GUILevelStatus", s => { s.mySkin = Skin(); s.levelStatus = level; });
+        }
+
+        /// An instance of a prefab in the scene, under the parent, named as the prefab.
+        public static Transform Place(Transform prefab, GameObject parent, Vector3 position)
+        {
+            Transform t = (Transform)Object.Instantiate(prefab, position, Quaternion.identity);
+            t.name = prefab.name;
+            t.parent = parent.transform;
+            return t;
         }
 
         private static Color[] Shades(Color c)

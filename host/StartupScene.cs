@@ -83,20 +83,7 @@ namespace Host
             Child<WebAccess>(managers, "WebAccess", w => w.serverBase = portalBase ?? "http://127.0.0.1:8090/");
             Child<InputManager>(managers, "InputManager");
 
-            var sounds = new GameObject("SoundManager");
-            sounds.active = false;
-            SoundManager soundManager = sounds.AddComponent<SoundManager>();
-            soundManager.lobbyLoop = Sound(sounds, "LobbyLoop", 32f, true);
-            soundManager.lobbyLoopWhilePlaying = Sound(sounds, "LobbyLoopWhilePlaying", 32f, true);
-            soundManager.userLoggedIn = Sound(sounds, "UserLoggedIn", 1f);
-            soundManager.userLoggedOut = Sound(sounds, "UserLoggedOut", 1f);
-            soundManager.chatPrivateMsgArrived = Sound(sounds, "ChatPrivate", 0.5f);
-            soundManager.chatGlobalMsgArrived = Sound(sounds, "ChatGlobal", 0.5f);
-            soundManager.chatTeamMsgArrived = Sound(sounds, "ChatTeam", 0.5f);
-            soundManager.chatGameGroupMsgArrived = Sound(sounds, "ChatGameGroup", 0.5f);
-            soundManager.chatSystemMsgArrived = Sound(sounds, "ChatSystem", 0.5f);
-            soundManager.audioSources = new AudioSource[0];
-            sounds.active = true;
+            BuildMenuSound();
 
             var tracers = new GameObject("TracerManager");
             tracers.active = false;
@@ -128,6 +115,31 @@ namespace Host
             Child<SinglePlayerStateManager>(managers, "SinglePlayerStateManager", s => s.levels = Levels);
             Child<PracticeStateManager>(managers, "PracticeStateManager");
             Child<MultiplayerStateManager>(managers, "MultiplayerStateManager");
+            PlaySessions();
+        }
+
+        /// The scripted play sessions: one group of two teams of two computer players.
+        private static void PlaySessions()
+        {
+            var root = new GameObject("PlaySessionManager");
+            root.active = false;
+            PlaySessionGameGroup group = Child<PlaySessionGameGroup>(root, "TestPlay");
+            var teams = new PlaySessionTeam[2];
+            string[][] riders = { new[] { "Tester A1", "Tester A2" }, new[] { "Tester B1", "Tester B2" } };
+            for (int i = 0; i < teams.Length; i++) {
+                teams[i] = Child<PlaySessionTeam>(group.gameObject, "Team" + (i + 1), t => { t.teamID = i + 1; t.teamName = "Testers " + (char)('A' + i); });
+                teams[i].playSessions = new PlaySession[riders[i].Length];
+                for (int j = 0; j < riders[i].Length; j++) {
+                    string rider = riders[i][j];
+                    teams[i].playSessions[j] = Child<PlaySession>(teams[i].gameObject, rider, p => {
+                        p.playerName = rider;
+                        p.wallColor = i == 0 ? new Color(1f, 0.5f, 0f) : new Color(0.6f, 0.2f, 1f);
+                    });
+                }
+            }
+            group.playSessionTeams = teams;
+            root.AddComponent<PlaySessionManager>().playSessionGameGroups = new[] { group };
+            root.active = true;
         }
 
         /// One prefab a vehicle type, indexed by PlayerData.VehicleType.

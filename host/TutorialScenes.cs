@@ -126,7 +126,7 @@ namespace Host
             follow.GetComponent<Skybox>().enabled = false;
 
             // One floor far wider than a part's ride; no outer walls.
-            Solid(null, "AFloor", new Vector3(0f, -0.5f, 0f), new Vector3(40000f, 1f, 40000f));
+            Solid(null, "AFloor", new Vector3(0f, -0.5f, 0f), new Vector3(200000f, 1f, 200000f));
 
             var spawnPoints = new Transform[4];
             for (int i = 0; i < spawnPoints.Length; i++) spawnPoints[i] = SpawnPoint("TeamSpawn" + (i + 1), new Vector3(i * 40f, 0f, 0f), 0f);

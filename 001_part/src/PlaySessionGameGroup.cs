@@ -20,6 +20,7 @@ public class PlaySessionGameGroup : MonoBehaviour
 		log.InfoFormat("Starting play session {0} in {1}", name, gameGroup.GameGroupName);
 
 		// A test play sets up its own teams: the level does not replace them with the game type's.
+		GUIMainConfig.GameType previousGameType = GUIMainConfig.Instance.selectedGameType;
 		GUIMainConfig.Instance.selectedGameType = GUIMainConfig.GameType.TestPlay;
 		gameGroup.ClearTeams();
 		foreach (PlaySessionTeam team in playSessionTeams)
@@ -47,7 +48,10 @@ public class PlaySessionGameGroup : MonoBehaviour
 
 		log.InfoFormat("Play session {0} finished after {1} s", name, Time.time - startTime);
 		isPlaying = false;
+		// The level's game-over check has no end for a test play: it would end the group's next game.
+		gameGroup.Level.StopAllCoroutines();
 		gameGroup.GameFinished();
+		GUIMainConfig.Instance.selectedGameType = previousGameType;
 		Application.LoadLevel(GameManager.Instance.StartupLevel);
 	}
 

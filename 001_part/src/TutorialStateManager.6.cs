@@ -590,8 +590,8 @@ public partial class TutorialStateManager : AnimEffectBox
             }
 
             // Completion is recorded only if the player has not crashed, has not cheated, has not
-            // exited, and may continue.
-            if (HasNotCrashedYet() && !hasCheated && !doExit && doContinue)
+            // exited or left the section, and may continue.
+            if (HasNotCrashedYet() && !hasCheated && !doExit && doContinue && continueStep)
             {
                 MaxAllowedProStep = FinishedProTutorial;
 

@@ -744,7 +744,7 @@ public partial class TutorialStateManager : AnimEffectBox {
 		
 		yield return new WaitForSeconds(this.waitTimeQuick);
 		// Main loop of the tutorial
-		while (this.doContinue && !this.doExit) {
+		while (this.doContinue) {
 			TutorialStateManager.log.DebugFormat("Calling start current step for step: {0}", this.CurrentStepName);
 			this.cyclesSpawned = false;
 			// Power-ups the player holds and those still in the scene are cleared before each
@@ -752,20 +752,17 @@ public partial class TutorialStateManager : AnimEffectBox {
 			GameManager.Instance.PlayerSelfData.ClearPowerUps();
 			RemovePowerUpsFromScene();
 			
-			this.StartCoroutine(this.StartCurrentStep());
-			// Waits until the step coroutine clears continueStep, either by finishing or because
-			// of a skip or an exit.
-			while (this.continueStep) {
-				yield return new WaitForEndOfFrame();
-			}
+			// Waits until the step coroutine has ended, by finishing or because of a skip or an
+			// exit.
+			yield return this.StartCoroutine(this.StartCurrentStep());
 			
 			this.currentSubStep = 0;
 			this.currentSubStepCount = 0;
 			
 			yield return new WaitForSeconds(this.waitTimeQuick);
 			// It must be set again before the next step starts, or the next step's loop would end
-			// at once.
-			this.continueStep = true;
+			// at once; after an exit the next step only ends the tutorial.
+			this.continueStep = !this.doExit;
 		}
 		
 		GUIMainConfig.Instance.DisableHUD = false;

@@ -1,29 +1,15 @@
 using System;
-using System.IO;
 using System.Reflection;
-using Portal;
 using UnityEngine;
 using Xunit;
 
 /// The start: the boot scene, then the desktop menu of AStartup as the host builds them, with the
 /// web portal stand-in answering the menu's web session.
-public class MenuTests : GameTest, IDisposable
+public class MenuTests : PortalGameTest
 {
-    private readonly string portalData = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N") + ".json");
-    private readonly PortalServer portal;
-
     public MenuTests()
     {
-        portal = new PortalServer(portalData) { VersionFile = "none" };
-        portal.Start(0);
         Host.Scenes.Register(portal.Url);
-    }
-
-    public new void Dispose()
-    {
-        portal.Stop();
-        base.Dispose();
-        File.Delete(portalData);
     }
 
     private static string Screen() { return EngineDriver.Screen(); }
@@ -124,7 +110,7 @@ public class MenuTests : GameTest, IDisposable
         UnityEngine.Screen.LoadSaved();
         QualitySettings.LoadSaved();
         Assert.Equal(800, UnityEngine.Screen.width);
-        Assert.Equal(AudioSpeakerMode.Quad, AudioSettings.speakerMode);
+        Assert.Equal(AudioSpeakerMode.Quad, SoundManager.Instance.CurrentAudioSpeakerMode);
         Assert.Equal(QualityLevel.Fantastic, QualitySettings.currentLevel);
         Assert.Equal(SoundManager.AudioMode.OnlyEffects, SoundManager.Instance.CurrentAudioMode);
         Assert.Equal(PlayerManager.SecurityLevel.Unregistered, GameManager.Instance.PlayerSelfData.SecurityLevel);

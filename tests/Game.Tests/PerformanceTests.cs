@@ -1,33 +1,18 @@
 using System;
-using System.IO;
-using Portal;
 using UnityEngine;
 using Xunit;
 
 /// The performance job on the menu scene: GUIPerformance's stats line and window over the
 /// QualityManager's frame rate, the auto quality adaption, and what follows the quality level.
-public class PerformanceTests : GameTest, IDisposable
+public class PerformanceTests : PortalGameTest
 {
-    /// The menu checks the web session at its start and locks the game without a portal.
-    private static PortalServer portal;
-    private readonly string portalData = Path.Combine(Path.GetTempPath(), "portal-" + Guid.NewGuid().ToString("N") + ".json");
-
     public PerformanceTests()
     {
         QualitySettings.currentLevel = QualityLevel.Good;
-        portal = new PortalServer(portalData);
-        portal.Start(0);
-    }
-
-    public new void Dispose()
-    {
-        portal.Stop();
-        base.Dispose();
-        File.Delete(portalData);
     }
 
     /// The desktop menu as the host starts it, at the given frame rate.
-    private static void StartMenu(int fps)
+    private void StartMenu(int fps)
     {
         Time.FrameStep = 1f / fps;
         Host.Scenes.Register(portal.Url);

@@ -27,6 +27,9 @@ namespace UnityEngine
             GUIRecorder.Reset();
             Physics.Reset();
             Network.Reset();
+            UnityEngine.Screen.Reset();
+            QualitySettings.Reset();
+            AudioSettings.speakerMode = AudioSpeakerMode.Stereo;
             if (clearScenes) {
                 Scene.Builders.Clear();
                 Scene.LevelNames.Clear();

@@ -27,6 +27,9 @@ namespace UnityEngine
 
         private const string LevelKey = "UnityGraphicsQuality";
 
+        /// <summary>The level a new player's start has.</summary>
+        internal static void Reset() { level = QualityLevel.Good; }
+
         /// <summary>Takes the level the player kept in its preferences, if any: the player's start.</summary>
         public static void LoadSaved() {
             if (PlayerPrefs.HasKey(LevelKey)) level = Clamp(PlayerPrefs.GetInt(LevelKey, (int)level));

@@ -109,6 +109,14 @@ namespace UnityEngine
         private const string HeightKey = "Screenmanager Resolution Height";
         private const string FullScreenKey = "Screenmanager Is Fullscreen mode";
 
+        /// <summary>The player window as a new player's start has it.</summary>
+        internal static void Reset() {
+            screenWidth = 1024;
+            screenHeight = 768;
+            isFullScreen = false;
+            dpi = 96f;
+        }
+
         /// <summary>Takes the size the player kept in its preferences, if any: the player's start.</summary>
         public static void LoadSaved() {
             if (!PlayerPrefs.HasKey(WidthKey)) return;

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// Single player through the host's scenes: the menu's play button, the level, the teams, riding,
+/// crashes, the HUD, the level end and Try Again; then the rules they rest on.
+public class SinglePlayerTests : PortalGameTest
+{
+    /// The desktop menu, then "[P]lay Single Player" until the teams have spawned and the round runs.
+    private GameGroupData PlayUntilRiding()
+    {
+        Host.Scenes.Register(portal.Url);
+        EngineDriver.LoadScene("AStartup");
+        EngineDriver.RunSeconds(1f);
+        EngineDriver.Click("[P]lay Single Player");
+        GameGroupData group = GameManager.Instance.CurrentGameGroup;
+        RunUntil(() => group.Level.IsSpawningFinished, 30f);
+        return group;
+    }
+
+    private static void RunUntil(Func<bool> done, float maxSeconds)
+    {
+        for (float t = 0; t < maxSeconds && !done(); t += 0.1f) EngineDriver.RunSeconds(0.1f);
+        Assert.True(done());
+    }
+
+    private static MoveCycleDigitally Cycle(PlayerData player)
+    {
+        return player.CycleParameters.MoveCycleDigitally;
+    }
+
+    [Fact]
+    public void PlayLoadsTheArenaSpawnsFourTeamsAndTheArrowKeysTurnTheCycleWithNewWalls()
+    {
+        GameGroupData group = PlayUntilRiding();
+        Assert.Equal("Level01_Arena", Application.loadedLevelName);
+        Assert.Equal(4, group.TeamCount);
+        Assert.Equal(20, group.TotalPlayerCount);
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        MoveCycleDigitally cycle = Cycle(self);
+        Assert.True(cycle.enabled);
+        Assert.Same(cycle, CameraManager.Instance.CameraMainFollowSide.moveCycleDigitally);
+        Assert.Contains("AI-Bots:", EngineDriver.Screen());
+
+        Vector3 start = cycle.transform.position;
+        int walls = GameObject.Find("Walls").transform.childCount;
+        EngineDriver.PressKey(KeyCode.LeftArrow);
+        EngineDriver.RunSeconds(0.5f);
+        Assert.Equal(270f, cycle.transform.eulerAngles.y, 1);
+        Assert.True(cycle.transform.position.x < start.x - 10f);
+        Assert.True(GameObject.Find("Walls").transform.childCount > walls);
+        Assert.NotNull(GameObject.Find(self.PlayerName + "s_LightWall_1"));
+    }
+
+    [Fact]
+    public void TheHudCountsTheBotsDownAndTheLevelIsWonWhenNoneRidesSoTheNextLevelLoads()
+    {
+        GameGroupData group = PlayUntilRiding();
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        Collider levelWall = GameObject.Find("WallNorth").GetComponent<Collider>();
+        var bots = new List<PlayerData>(group.PlayersInTeams);
+        bots.Remove(self);
+        EngineDriver.RunSeconds(0.6f);
+        int riding = SinglePlayerStateManager.Instance.OpponentsRidingCount;
+        Assert.Contains(riding + "/19", EngineDriver.Screen());
+
+        foreach (PlayerData bot in bots) {
+            if (bot.IsAlive) bot.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(levelWall, null);
+        }
+        self.CycleParameters.MoveCycleDigitally.CurrentVelocity = 0f;
+        EngineDriver.RunSeconds(1f);
+        Assert.Equal(0, SinglePlayerStateManager.Instance.OpponentsRidingCount);
+        RunUntil(() => Application.loadedLevelName == "Level02_Bridges", 5f);
+        Assert.Equal(1, SinglePlayerStateManager.Instance.CurrentLevelID);
+        RunUntil(() => group.Level.IsSpawningFinished, 30f);
+        Assert.True(self.IsAlive);
+    }
+
+    [Fact]
+    public void ACrashShowsGameOverAndTryAgainStartsTheLevelAgain()
+    {
+        GameGroupData group = PlayUntilRiding();
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        // Ridden straight on, the cycle meets a wall soon.
+        RunUntil(() => !self.IsAlive, 20f);
+        EngineDriver.RunSeconds(1f);
+        string screen = EngineDriver.Screen();
+        Assert.Contains("GAME OVER!", screen);
+        Assert.Contains("Try Again", screen);
+        Assert.True(group.TimeManager.IsBulletTime);
+
+        EngineDriver.Click("Try Again");
+        EngineDriver.RunSeconds(0.5f);
+        Assert.Equal("Level01_Arena", Application.loadedLevelName);
+        RunUntil(() => group.Level.IsSpawningFinished, 30f);
+        Assert.True(self.IsAlive);
+    }
+
+    [Fact]
+    public void CrashCausesCountInTheStatsOfTheRiderAndOfTheWallsOwner()
+    {
+        GameGroupData group = PlayUntilRiding();
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        var bots = new List<PlayerData>(group.PlayersInTeams);
+        bots.Remove(self);
+        bots.RemoveAll(b => !b.IsAlive);
+        PlayerData a = bots[0], b = bots[1], c = bots[2], d = bots[3];
+
+        // Into another's old wall: the owner gets a wall victim.
+        MoveCycleDigitally bCycle = Cycle(b);
+        WallTimer bWall = bCycle.ActiveWalls[0];
+        WallTimer aWall = Cycle(a).ActiveWalls[0];
+        int victims = b.Stats.WallVictims;
+        a.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(bWall.collider, null);
+        Assert.False(a.IsAlive);
+        Assert.Equal(victims + 1, b.Stats.WallVictims);
+
+        // Into the own current wall: ignored.
+        c.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(Cycle(c).CurrentWallTimer.collider, null);
+        Assert.True(c.IsAlive);
+
+        // Into level geometry: a crash without respect; falling off: a suicide.
+        int noRespect = c.Stats.NoRespectCrashs;
+        c.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(GameObject.Find("WallSouth").collider, null);
+        Assert.False(c.IsAlive);
+        Assert.Equal(noRespect + 1, c.Stats.NoRespectCrashs);
+        int suicides = d.Stats.SuicideCount;
+        d.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(d.CycleParameters.collider, null, true);
+        Assert.Equal(suicides + 1, d.Stats.SuicideCount);
+
+        // A crashed cycle explodes, stops and goes after a while; its walls go too.
+        Assert.False(Cycle(a).enabled);
+        EngineDriver.RunSeconds(4.5f);
+        Assert.True(a.CycleParameters == null);
+        Assert.True(aWall == null);
+        Assert.False(bWall == null);
+    }
+
+    [Fact]
+    public void TheRaceGoesOnWhileThePlayerAndABotRide()
+    {
+        Host.Scenes.Register(portal.Url);
+        EngineDriver.LoadScene("AStartup");
+        EngineDriver.RunFrames(2);
+        GameGroupData group = GameManager.Instance.CurrentGameGroup;
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        SinglePlayerStateManager manager = SinglePlayerStateManager.Instance;
+        group.CreateTeam("Own");
+        group.JoinTeam(group.GetTeamByIndex(0), self);
+        group.CreateTeam("Bots");
+        var bot1 = new PlayerData(1, "Bot 1", Color.red);
+        var bot2 = new PlayerData(2, "Bot 2", Color.red);
+        group.JoinTeam(group.GetTeamByIndex(1), bot1);
+        group.JoinTeam(group.GetTeamByIndex(1), bot2);
+        self.IsAlive = bot1.IsAlive = bot2.IsAlive = true;
+
+        Assert.True(manager.CheckStillPlaying(null, group));
+        Assert.Equal(2, manager.OpponentsCount);
+        Assert.Equal(2, manager.OpponentsRidingCount);
+        bot1.IsAlive = false;
+        Assert.True(manager.CheckStillPlaying(null, group));
+        Assert.Equal(1, manager.OpponentsRidingCount);
+        bot2.IsAlive = false;
+        Assert.False(manager.CheckStillPlaying(null, group));
+        Assert.True(manager.IsWinner);
+
+        bot2.IsAlive = true;
+        self.IsAlive = false;
+        Assert.False(manager.CheckStillPlaying(null, group));
+        Assert.False(manager.IsWinner);
+    }
+}
