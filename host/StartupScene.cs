@@ -115,6 +115,7 @@ namespace Host
             Child<SinglePlayerStateManager>(managers, "SinglePlayerStateManager", s => s.levels = Levels);
             Child<PracticeStateManager>(managers, "PracticeStateManager");
             Child<MultiplayerStateManager>(managers, "MultiplayerStateManager");
+            BuildTutorialManager();
             PlaySessions();
         }
 

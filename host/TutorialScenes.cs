@@ -1,5 +1,4 @@
 // The tutorial: its manager in AStartup and the three tutorial scenes, built in code.
-using System;
 using UnityEngine;
 
 namespace Host
@@ -15,7 +14,6 @@ namespace Host
                 LevelData level = TutorialLevels[i];
                 EngineDriver.RegisterScene(TutorialScenes[i], () => BuildTutorial(level));
             }
-            EngineDriver.RegisterScene("AStartup", () => { BuildStartup(); BuildTutorialManager(); });
         }
 
         /// The TutorialStateManager lives through scene loads; the menu sets its part before the load.
@@ -23,8 +21,8 @@ namespace Host
         {
             if (TutorialStateManager.Instance != null) return;
             Child<TutorialStateManager>(null, "TutorialStateManager", t => {
-                t.usualMaterial = new Material((Shader)null) { name = "TutorialFloor" };
-                t.materialForEnd = new Material((Shader)null) { name = "TutorialFloorEnd" };
+                t.usualMaterial = Mat("TutorialFloor", Color.gray);
+                t.materialForEnd = Mat("TutorialFloorEnd", Color.white);
                 t.powerUpPrefab = TutorialPowerUpPrefab();
                 t.codeTexture = new Texture2D(256, 512) { name = "ComputerCode" };
                 // Offsets from the player's cycle: x right, y up, z ahead.
@@ -80,37 +78,31 @@ namespace Host
             trigger.radius = 5f;
             root.AddComponent<PickupItem>().itemType = PickupItem.PickupItemTypes.PowerUp;
             PowerUp powerUp = root.AddComponent<PowerUp>();
-            powerUp.icon = PowerUpPart(root, "Icon", true);
-            powerUp.mapIcon = PowerUpPart(root, "MapIcon", false);
-            powerUp.particles = new GameObject("Particles");
-            powerUp.particles.transform.parent = root.transform;
+            powerUp.icon = PowerUpPart(root, "Icon");
+            Box(powerUp.icon, Vector3.one, false);
+            powerUp.icon.AddComponent<Rigidbody>().isKinematic = true;
+            powerUp.mapIcon = PowerUpPart(root, "MapIcon");
+            powerUp.particles = Part(root, "Particles", Vector3.zero);
             powerUp.particles.AddComponent<ParticleEmitter>();
             powerUp.particles.AddComponent<ParticleRenderer>();
             powerUp.particles.AddComponent<ParticleAnimator>();
-            var light = new GameObject("Light");
-            light.transform.parent = root.transform;
-            powerUp.myLight = light.AddComponent<Light>();
+            powerUp.myLight = Part(root, "Light", Vector3.zero).AddComponent<Light>();
             powerUp.powerUpSound = Sound(root, "PowerUpSound", 2f, true);
             powerUp.powerUpPickUp = Sound(root, "PowerUpPickUp", 1f);
             powerUp.powerUpBounce = Sound(root, "PowerUpBounce", 0.5f);
             powerUp.powerUpFalling = Sound(root, "PowerUpFalling", 1f);
             powerUp.powerUpStop = Sound(root, "PowerUpStop", 0.5f);
             GameObject explosion = PrefabRoot("PowerUpExplosion");
-            OwnSound(explosion, 1f);
+            Clip(explosion, "PowerUpExplosion", 1f);
             powerUp.powerUpExplosion = explosion.transform;
             return root.transform;
         }
 
-        private static GameObject PowerUpPart(GameObject root, string name, bool withBody)
+        private static GameObject PowerUpPart(GameObject root, string name)
         {
-            var part = new GameObject(name);
-            part.transform.parent = root.transform;
+            GameObject part = Part(root, name, Vector3.zero);
             part.AddComponent<MeshFilter>();
             part.AddComponent<MeshRenderer>();
-            if (withBody) {
-                part.AddComponent<BoxCollider>();
-                part.AddComponent<Rigidbody>().isKinematic = true;
-            }
             return part;
         }
 
@@ -122,8 +114,9 @@ namespace Host
             // The steps find the follow camera by this name and switch its sky on at the end.
             GameObject follow = cameras.cameraMain.gameObject;
             follow.name = "CameraPlayerFollow";
-            follow.AddComponent<Skybox>().material = Mat("NightSky", Color.black);
-            follow.GetComponent<Skybox>().enabled = false;
+            Skybox sky = follow.AddComponent<Skybox>();
+            sky.material = Mat("NightSky", Color.black);
+            sky.enabled = false;
 
             // One floor far wider than a part's ride; no outer walls.
             Solid(null, "AFloor", new Vector3(0f, -0.5f, 0f), new Vector3(200000f, 1f, 200000f));
@@ -158,50 +151,35 @@ namespace Host
             Block(crashWall, "Wall", new Vector3(0f, 5f, 0f), new Vector3(2f, 10f, 1000f));
 
             GameObject maze = Structure("Tutorial_SlowDownMaze", hidden);
-            OwnSound(maze, 2f);
+            Clip(maze, "MazeRising", 2f);
             Block(maze, "WallLeft", new Vector3(-12f, 5f, 0f), new Vector3(2f, 10f, 200f));
             Block(maze, "WallRight", new Vector3(12f, 5f, 0f), new Vector3(2f, 10f, 200f));
 
             GameObject demo = Structure("Tutorial_CameraDemo", hidden);
-            OwnSound(demo, 2f);
+            Clip(demo, "CameraDemoRising", 2f);
             Block(demo, "WallLeft", new Vector3(-15f, 5f, 0f), new Vector3(2f, 10f, 300f));
             Block(demo, "WallRight", new Vector3(15f, 5f, 0f), new Vector3(2f, 10f, 300f));
 
             Block(Structure("Tutorial_JumpFloor_01", hidden), "Platform", new Vector3(0f, 8f, 0f), new Vector3(30f, 1f, 60f));
             Block(Structure("Tutorial_JumpFloor_02", hidden), "Platform", new Vector3(0f, 12f, 0f), new Vector3(30f, 1f, 60f));
 
-            var particles = new GameObject("PowerUpAreaParticles");
+            GameObject particles = Structure("PowerUpAreaParticles", Vector3.zero);
             particles.AddComponent<ParticleEmitter>();
-            OwnSound(particles, 4f, true);
+            Clip(particles, "PowerUpArea", 4f, true);
 
-            var water = new GameObject("RenraVelNighttimeWater");
-            water.transform.position = new Vector3(0f, -60f, 0f);
-            water.AddComponent<MeshRenderer>();
-        }
-
-        /// A blank sound on the object itself (the scripts read it as its audio).
-        private static void OwnSound(GameObject go, float seconds, bool loop = false)
-        {
-            AudioSource s = go.AddComponent<AudioSource>();
-            s.clip = AudioClip.Create(go.name, (int)(seconds * 44100), 2, 44100, false);
-            s.playOnAwake = false;
-            s.loop = loop;
+            // Found by name while active, it is switched off except in the last Pro section.
+            Model(null, "RenraVelNighttimeWater", new Vector3(0f, -60f, 0f), new Color(0f, 0.1f, 0.3f));
         }
 
         private static GameObject Structure(string name, Vector3 position)
         {
-            var go = new GameObject(name);
-            go.transform.position = position;
-            return go;
+            return Part(null, name, position);
         }
 
+        /// A solid part of a structure: a placeholder model with a box of the given size.
         private static void Block(GameObject parent, string name, Vector3 center, Vector3 size)
         {
-            var block = new GameObject(name);
-            block.transform.parent = parent.transform;
-            block.transform.localPosition = center;
-            block.AddComponent<MeshRenderer>();
-            block.AddComponent<BoxCollider>().size = size;
+            Box(Model(parent, name, center, Color.white).gameObject, size, false);
         }
 
         /// The music: 21 looping tracks of one 8 s cycle at 120 bpm (4 bars of 4 beats) and the

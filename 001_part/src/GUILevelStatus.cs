@@ -288,7 +288,7 @@ public class GUILevelStatus : ResizableWindow
 		}
 		else if (SinglePlayerStateManager.Instance.IsGameComplete)
 		{
-			string infoText = string.Format("Congratulations! You Won! You gained a score of {1} in {0}!", RenraVelUnityUtils.FormatFloatTime(SinglePlayerStateManager.Instance.LevelsTime), SinglePlayerStateManager.Instance.LevelScore);
+			string infoText = string.Format("Congratulations! You Won! You gained a score of {1} in {0}!", RenraVelUnityUtils.FormatFloatTime(SinglePlayerStateManager.Instance.LevelsTime), SinglePlayerStateManager.Instance.SessionScore);
 			
 			// Game-complete text and the high-score panel appear only for registered users and
 			// higher; others see nothing in this state.

@@ -138,7 +138,7 @@ public class GUIMainConfigLevels : GUIMainConfigHelper
                         GUILayout.Label(string.Empty, progressWidth, GUILayout.Height(GUI.skin.horizontalScrollbar.CalcHeight(new GUIContent(string.Empty), 100)));
                     }
                 } else {
-                    if (GameManager.Instance.PlayerSelfData.MaxQualifiedLevel > lvlData.MetaData.levelID) {
+                    if (GameManager.Instance.PlayerSelfData.MaxQualifiedLevel >= lvlData.MetaData.levelID) {
                         GUILayout.BeginVertical();
                         DrawVoteBar(currentGameGroup, playersInGameGroup, lvlData, notAvailMsgStyle);
                         if (GameManager.Instance.PlayerSelfData.MaxQualifiedLevel + 1 == lvlData.MetaData.levelID) {

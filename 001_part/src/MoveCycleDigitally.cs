@@ -1662,9 +1662,8 @@ public class MoveCycleDigitally : MonoBehaviour
             }
             i++;
         }
+        i = 0;
         foreach (var wallObject in myWallJoints) {
-            // i keeps counting from the wall loop and is compared with the wall count, so with
-            // includingCurrent false every joint is skipped.
             if( wallObject != null && (includingCurrent || i < myWalls.Count - 1) ) {
                 if (tint)
                 {

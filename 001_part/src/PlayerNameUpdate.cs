@@ -76,10 +76,6 @@ public class PlayerNameUpdate : MonoBehaviour {
                 break;
             }
 
-            // since we are using ObjectPool we want to deactivate the game object
-            // it will get reactivated when a player vector object is spawned.
-            gameObject.active = false;
-            this.enabled = false;
             if (isTeamName)
             {
                 if (cycleParameters.PlayerData.Team != null)

@@ -5,7 +5,6 @@ using Object = UnityEngine.Object;
 
 /// The tutorial through the host's scenes: a part started from the desktop menu runs its steps in
 /// its scene; then the rules of the step runner and of the Pro part's sections.
-/// The host scripts that run each part from its first text to its end lie in TutorialScripts/.
 public class TutorialTests : PortalGameTest
 {
     public TutorialTests()
