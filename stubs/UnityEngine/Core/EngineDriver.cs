@@ -30,6 +30,7 @@ namespace UnityEngine
             UnityEngine.Screen.Reset();
             QualitySettings.Reset();
             AudioSettings.speakerMode = AudioSpeakerMode.Stereo;
+            Random.seed = 0;
             if (clearScenes) {
                 Scene.Builders.Clear();
                 Scene.LevelNames.Clear();
@@ -61,8 +62,9 @@ namespace UnityEngine
         public static IList<GameObject> SceneObjects { get { return Scene.Objects.AsReadOnly(); } }
 
         public static void RunFrame() {
-            // While an HTTP answer is awaited, frames keep to real time, as the player's do.
-            if (WWW.Pending > 0) System.Threading.Thread.Sleep((int)(Time.FrameStep * 1000f));
+            // An HTTP answer on its way arrives before the next frame (a server that keeps silent holds
+            // each frame up to 2 s), so runs repeat themselves.
+            WWW.WaitForPending(2000);
             Time.Advance();
             Input.BeginFrame();
             Lifecycle.StartPending();

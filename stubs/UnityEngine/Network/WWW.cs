@@ -15,10 +15,18 @@ namespace UnityEngine
         private byte[] body = new byte[0];
         private string failure;
         private volatile bool done;
-        private static int pending;
+        private static readonly List<Task> pending = new List<Task>();
 
-        /// Requests still waiting for their answer; the frame loop keeps to real time while there are any.
-        internal static int Pending { get { return System.Threading.Volatile.Read(ref pending); } }
+        /// Holds the frame loop until the requests in flight have their answers (at most the given
+        /// milliseconds), so an answer arrives in the same frame run after run.
+        internal static void WaitForPending(int milliseconds) {
+            Task[] tasks;
+            lock (pending) {
+                pending.RemoveAll(t => t.IsCompleted);
+                tasks = pending.ToArray();
+            }
+            if (tasks.Length > 0) Task.WaitAll(tasks, milliseconds);
+        }
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -28,8 +36,8 @@ namespace UnityEngine
 
         private WWW(string url, byte[] postData, Dictionary<string, string> headers) {
             requestUrl = url;
-            System.Threading.Interlocked.Increment(ref pending);
-            Task.Run(() => Fetch(postData, headers));
+            Task fetch = Task.Run(() => Fetch(postData, headers));
+            lock (pending) pending.Add(fetch);
         }
 
         public string url { get { return requestUrl; } }
@@ -79,7 +87,6 @@ namespace UnityEngine
                 failure = e.Message;
             }
             done = true;
-            System.Threading.Interlocked.Decrement(ref pending);
         }
     }
 }
