@@ -1,7 +1,8 @@
 // Game server stand-in: the game's dedicated multiplayer server and the master server's entry for it, in process.
 // Plugged in as Network.remote and MasterServer.hostSource, it takes the RPCs a client sends to the server
 // and answers with the RPCs of the client's scripts (by name, with the arguments their [RPC] methods take),
-// computed from what it is sent and from its data file: login, lobby, chat, player data changes, dropping.
+// computed from what it is sent and from its data file: login, lobby, chat, player data changes, dropping,
+// and the matches of a game group (GameServerMatch.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,7 @@ using UnityEngine;
 
 namespace GameServer
 {
-    public sealed class GameServerStandIn : INetworkPeer
+    public sealed partial class GameServerStandIn : INetworkPeer
     {
         /// <summary>The data file shipped next to the assembly.</summary>
         public const string DataFileName = "GameServerData.txt";
@@ -138,6 +139,7 @@ namespace GameServer
         private void Leave()
         {
             outbox.Clear();
+            match = null;
             hasClient = false;
             ServerData.User user = clientUser;
             clientUser = null;
@@ -153,6 +155,7 @@ namespace GameServer
 
         private void OnFrameEnd()
         {
+            RunMatch();
             Flush();
             if (hasClient && clientUser != null && data.idleSeconds > 0
                 && Time.realtimeSinceStartup - lastHeard > data.idleSeconds) {
@@ -221,12 +224,15 @@ namespace GameServer
                     ToGroup(group, "RPCRenameTeam", renamed.id, renamed.name);
                     break;
                 case "RPCRegisterLevelVoteServer":
+                    clientUser.votedLevel = (int)args[1];
                     ToGroup(group, "RPCRegisterLevelVote", clientUser.id, (int)args[1]);
                     break;
                 case "RPCPlayerReadyServer":
                     ToGroup(group, "RPCPlayerReady", clientUser.id, (bool)args[1]);
+                    PlayerReady(group, (bool)args[1]);
                     break;
                 default:
+                    if (ReceiveMatchRPC(viewID, name, args)) break;
                     Log("{0} ({1}) is not answered by this stand-in", name, mode);
                     break;
             }

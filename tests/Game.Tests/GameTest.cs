@@ -27,6 +27,13 @@ public abstract class GameTest : EngineTest, IDisposable
         base.Dispose();
     }
 
+    /// Runs the game in steps of 0.1 s until done, at most maxSeconds.
+    protected static void RunUntil(Func<bool> done, float maxSeconds)
+    {
+        for (float t = 0; t < maxSeconds && !done(); t += 0.1f) EngineDriver.RunSeconds(0.1f);
+        Xunit.Assert.True(done());
+    }
+
     protected static void DestroyAll()
     {
         foreach (GameObject go in new List<GameObject>(EngineDriver.SceneObjects)) Object.DestroyImmediate(go);

@@ -15,6 +15,18 @@ public abstract class PortalGameTest : GameTest, IDisposable
         portal.Start(0);
     }
 
+    /// The desktop menu, then "[P]lay Single Player" until the teams have spawned and the round runs.
+    protected GameGroupData PlayUntilRiding()
+    {
+        Host.Scenes.Register(portal.Url);
+        UnityEngine.EngineDriver.LoadScene("AStartup");
+        UnityEngine.EngineDriver.RunSeconds(1f);
+        UnityEngine.EngineDriver.Click("[P]lay Single Player");
+        GameGroupData group = GameManager.Instance.CurrentGameGroup;
+        RunUntil(() => group.Level.IsSpawningFinished, 30f);
+        return group;
+    }
+
     public new void Dispose()
     {
         portal.Stop();

@@ -7,12 +7,6 @@ using Xunit;
 /// power-up keys use what the player holds.
 public class PowerUpTests : PortalGameTest
 {
-    private static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 0.1f) EngineDriver.RunSeconds(0.1f);
-        Assert.True(done());
-    }
-
     /// Plays the arena until the round runs, with one bot left standing still so nobody is in the way.
     private PlayerData RideInTheArena()
     {

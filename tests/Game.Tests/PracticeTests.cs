@@ -34,12 +34,6 @@ public class PracticeTests : PortalGameTest
         EngineDriver.RunFrames(2);
     }
 
-    private static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 0.1f) EngineDriver.RunSeconds(0.1f);
-        Assert.True(done());
-    }
-
     /// The practice screen's sliders, in the order shown.
     private const int TeamCountSlider = 0, TeamSizeSlider = 1, DifficultySlider = 2, ProactivitySlider = 3;
 

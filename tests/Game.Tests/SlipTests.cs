@@ -8,24 +8,6 @@ using Xunit;
 /// and the qualification of the first level.
 public class SlipTests : PortalGameTest
 {
-    /// The desktop menu, then "[P]lay Single Player" until the teams have spawned and the round runs.
-    private GameGroupData PlayUntilRiding()
-    {
-        Host.Scenes.Register(portal.Url);
-        EngineDriver.LoadScene("AStartup");
-        EngineDriver.RunSeconds(1f);
-        EngineDriver.Click("[P]lay Single Player");
-        GameGroupData group = GameManager.Instance.CurrentGameGroup;
-        RunUntil(() => group.Level.IsSpawningFinished, 30f);
-        return group;
-    }
-
-    private static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 0.1f) EngineDriver.RunSeconds(0.1f);
-        Assert.True(done());
-    }
-
     /// Every bot crashes into the level's wall while the player stands still.
     private static void WinLevel(GameGroupData group)
     {

@@ -31,12 +31,6 @@ public class TutorialTests : PortalGameTest
         Assert.Equal("Tutorial_Part" + part, Application.loadedLevelName);
     }
 
-    private static void RunUntil(Func<bool> done, float maxSeconds)
-    {
-        for (float t = 0; t < maxSeconds && !done(); t += 0.1f) EngineDriver.RunSeconds(0.1f);
-        Assert.True(done());
-    }
-
     private static bool Shows(string text) { return EngineDriver.Screen().Contains(text); }
 
     private static void WaitFor(string text, float maxSeconds = 60f)
