@@ -102,20 +102,7 @@ namespace Host
             Child<GUIUpdateGame>(null, "GUIUpdateGame", u => u.skin = Skin());
             Child<GUISystemMessages>(null, "GUISystemMessages", m => m.skin = Skin());
             Child<GUILevelStatus>(null, "GUILevelStatus", s => s.mySkin = Skin());
-            var menu = new GameObject("GUIMainConfiguration");
-            menu.active = false;
-            menu.AddComponent<GUIMainConfigLayout>().mySkin = Skin();
-            menu.AddComponent<GUIMainConfig>().enabled = false;
-            menu.AddComponent<GUIMainConfigEvaluation>();
-            menu.AddComponent<GUIMainConfigIndividualization>();
-            menu.AddComponent<GUIMainConfigLevels>();
-            menu.AddComponent<GUIMainConfigTracers>();
-            menu.AddComponent<GUIMainConfigMultiplayer>();
-            menu.active = true;
-            Child<GUIChatManager>(null, "GUIChatManager", c => { c.skin = Skin(); c.GUIMainConfiguration = menu.transform; });
-            Child<SinglePlayerStateManager>(null, "SinglePlayerStateManager", s => s.levels = Levels);
-            Child<PracticeStateManager>(null, "PracticeStateManager");
-            Child<MultiplayerStateManager>(null, "MultiplayerStateManager");
+            MenuAndStateManagers(false);
             Child<ScreenOrientationHandler>(null, "ScreenOrientationHandler");
             Child<SceneLoadingManager>(null, "SceneLoadingManager", s => s.loadOptimizedGUI = true);
         }

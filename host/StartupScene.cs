@@ -98,25 +98,30 @@ namespace Host
             Child<GUIAwardEarned>(managers, "GUIAwardEarned", a => a.skin = Skin());
             Child<GUILevelStatus>(managers, "GUILevelStatus", s => s.mySkin = Skin());
 
-            // The menu object carries the menu and its helpers.
+            MenuAndStateManagers(true);
+            BuildTutorialManager();
+            PlaySessions();
+        }
+
+        /// The desktop menu object with its helpers (drawn or only there for its calls), the chat and the
+        /// state managers.
+        public static void MenuAndStateManagers(bool drawn)
+        {
             var menu = new GameObject("GUIMainConfiguration");
             menu.active = false;
             menu.AddComponent<NetworkView>();
             menu.AddComponent<GUIMainConfigLayout>().mySkin = Skin();
-            menu.AddComponent<GUIMainConfig>();
+            menu.AddComponent<GUIMainConfig>().enabled = drawn;
             menu.AddComponent<GUIMainConfigEvaluation>();
             menu.AddComponent<GUIMainConfigIndividualization>();
             menu.AddComponent<GUIMainConfigLevels>();
             menu.AddComponent<GUIMainConfigTracers>();
             menu.AddComponent<GUIMainConfigMultiplayer>();
             menu.active = true;
-            Child<GUIChatManager>(managers, "GUIChatManager", c => { c.skin = Skin(); c.GUIMainConfiguration = menu.transform; });
-
-            Child<SinglePlayerStateManager>(managers, "SinglePlayerStateManager", s => s.levels = Levels);
-            Child<PracticeStateManager>(managers, "PracticeStateManager");
-            Child<MultiplayerStateManager>(managers, "MultiplayerStateManager");
-            BuildTutorialManager();
-            PlaySessions();
+            Child<GUIChatManager>(null, "GUIChatManager", c => { c.skin = Skin(); c.GUIMainConfiguration = menu.transform; });
+            Child<SinglePlayerStateManager>(null, "SinglePlayerStateManager", st => st.levels = Levels);
+            Child<PracticeStateManager>(null, "PracticeStateManager");
+            Child<MultiplayerStateManager>(null, "MultiplayerStateManager");
         }
 
         /// The scripted play sessions: one group of two teams of two computer players.
