@@ -80,6 +80,7 @@ namespace UnityEngine
             // Sound runs in real time (its pitch is the scripts' slow motion); animations in game time.
             AudioSource.StepAll(Time.FrameStep);
             Animation.StepAll(Time.deltaTime);
+            Renderer.UpdateVisibility();
             if (FrameEnd != null) FrameEnd();
             RunGUI();
             Scheduler.RunPhase(Scheduler.Phase.EndOfFrame);

@@ -2,8 +2,9 @@
 namespace UnityEngine
 {
     /// <summary>
-    /// Draws nothing. isVisible is enabled while the GameObject is active; no OnBecameVisible or
-    /// OnBecameInvisible message is sent. material and materials give this renderer its own
+    /// Draws nothing. isVisible is enabled while the GameObject is active. OnBecameVisible and
+    /// OnBecameInvisible are sent when a visible renderer's position comes into or leaves the view of
+    /// every enabled camera (UpdateVisibility, once a frame). material and materials give this renderer its own
     /// copies of the shared materials on first use ("Name (Instance)"), as Unity does; a renderer
     /// without a material gets a plain "Default-Diffuse" one.
     /// </summary>
@@ -17,6 +18,33 @@ namespace UnityEngine
         private bool receivesShadows = true;
 
         public int lightmapIndex = -1;
+
+        private bool seen;
+
+        /// <summary>Sends OnBecameVisible/OnBecameInvisible to the objects whose renderers came into or
+        /// left the view of the enabled cameras since the last frame.</summary>
+        internal static void UpdateVisibility() {
+            Camera[] cameras = Camera.allCameras;
+            foreach (GameObject go in Scene.Objects.ToArray()) {
+                if (go.isDestroyed) continue;
+                foreach (Component c in go.components.ToArray()) {
+                    Renderer r = c as Renderer;
+                    if (r == null || r.isDestroyed) continue;
+                    bool now = r.isVisible && InView(cameras, r.transform.position);
+                    if (now == r.seen) continue;
+                    r.seen = now;
+                    go.SendMessage(now ? "OnBecameVisible" : "OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
+
+        private static bool InView(Camera[] cameras, Vector3 position) {
+            foreach (Camera cam in cameras) {
+                Vector3 v = cam.WorldToViewportPoint(position);
+                if (v.z >= cam.nearClipPlane && v.z <= cam.farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f) return true;
+            }
+            return false;
+        }
 
         public bool enabled {
             get { return isEnabled; }
