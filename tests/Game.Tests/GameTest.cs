@@ -5,22 +5,9 @@ using Object = UnityEngine.Object;
 
 /// Base of the tests that need the game's core objects: a NetworkManager and a GameManager whose
 /// game groups copy two levels (the second not yet downloadable) from a template.
-/// EngineDriver.Reset forgets the objects of the test before without destroying them, so their
-/// singletons would live on and make the next copies remove themselves: each test here starts
-/// without the singletons an earlier test left, and destroys its own objects at the end.
+/// Each test destroys its own objects at the end.
 public abstract class GameTest : EngineTest, IDisposable
 {
-    protected GameTest()
-    {
-        Component[] leftOver = {
-            GamePreferences.Instance, NetworkManager.Instance, GameManager.Instance, GUIMainConfig.Instance,
-            GUIUpdateGame.Instance, SinglePlayerStateManager.Instance, QualityManager.Instance, SoundManager.Instance,
-        };
-        foreach (Component c in leftOver) {
-            if (c != null) Object.DestroyImmediate(c.gameObject);
-        }
-    }
-
     public new void Dispose()
     {
         DestroyAll();

@@ -14,10 +14,6 @@ public class MatchTests : GameTest, IDisposable
 
     public MatchTests()
     {
-        foreach (MonoBehaviour old in new MonoBehaviour[] { PlayerManager.Instance, GUIChatManager.Instance,
-                GUISystemMessages.Instance, WebAccess.Instance, MultiplayerStateManager.Instance }) {
-            if (old != null) Object.DestroyImmediate(old.gameObject);
-        }
         server = GameServerStandIn.Install();
     }
 

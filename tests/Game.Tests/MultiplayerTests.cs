@@ -4,7 +4,6 @@ using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 /// Multiplayer against the game server stand-in: login, host list, lobby, chat, changes, disconnect.
 public class MultiplayerTests : GameTest, IDisposable
@@ -13,12 +12,6 @@ public class MultiplayerTests : GameTest, IDisposable
 
     public MultiplayerTests()
     {
-        // Singletons an earlier test left behind would make the new copies remove themselves.
-        foreach (MonoBehaviour old in new MonoBehaviour[] { NetworkManager.Instance, GameManager.Instance,
-                PlayerManager.Instance, GUIMainConfig.Instance, GUIChatManager.Instance, GUISystemMessages.Instance,
-                SoundManager.Instance, WebAccess.Instance }) {
-            if (old != null) Object.DestroyImmediate(old.gameObject);
-        }
         server = GameServerStandIn.Install();
         EngineDriver.RegisterScene("AStartup", () => { });
     }

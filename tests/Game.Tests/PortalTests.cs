@@ -23,10 +23,6 @@ public class PortalTests : GameTest, IDisposable
 
     public PortalTests()
     {
-        Component[] leftOver = { WebAccess.Instance, GUIPerformance.Instance, GUIAwardEarned.Instance, PlayerManager.Instance };
-        foreach (Component c in leftOver) {
-            if (c != null) UnityEngine.Object.DestroyImmediate(c.gameObject);
-        }
         File.WriteAllText(dataFile, Seed);
         portal = new PortalServer(dataFile);
         portal.Start(0);

@@ -8,15 +8,6 @@ using Xunit;
 /// game group and its end; then the rules of the practice screen.
 public class PracticeTests : PortalGameTest
 {
-    /// The managers an earlier test's menu left would make this test's copies remove themselves.
-    public PracticeTests()
-    {
-        Component[] leftOver = { PlaySessionManager.Instance, PracticeStateManager.Instance };
-        foreach (Component c in leftOver) {
-            if (c != null) UnityEngine.Object.DestroyImmediate(c.gameObject);
-        }
-    }
-
     /// The desktop menu as the host starts it.
     private void StartMenu()
     {

@@ -178,28 +178,15 @@ namespace UnityEngine
 
         /// <summary>Clears all state (for tests).</summary>
         public static void Reset() {
-            records = new List<GUIControlRecord>();
+            ClearPassState();
             previousPass = new List<GUIControlRecord>();
             lastScreen = new List<GUIControlRecord>();
             inPass = false;
             repaintPass = false;
             passEvent = null;
-            frames.Clear();
-            frames.Add(screenFrame);
-            roots.Clear();
-            scrolls.Clear();
-            currentWindow = null;
-            controlIdCounter = textFieldCounter = sliderCounter = scrollCounter = 0;
-            clickOccurrences.Clear();
-            pendingControlName = null;
-            currentOwner = null;
-            ownerKnown = false;
-            segmentStart = 0;
             depthByOwner.Clear();
             pendingClick = null;
             clickTarget = null;
-            clickDoneThisPass = false;
-            clickedRecord = null;
             pendingType = null;
             pendingSliders.Clear();
             focusedName = null;
@@ -207,13 +194,10 @@ namespace UnityEngine
             keyboardControlId = 0;
             scrollLimits = new Dictionary<int, Vector2>();
             previousTooltip = string.Empty;
-            scriptTooltip = null;
             MousePosition = new Vector2(-1f, -1f);
             LastClickResult = null;
             defaultSkin = null;
             GUIUtility.hotControl = 0;
-            GUI.ResetState();
-            GUI.depthValue = 0;
             Event.current = null;
         }
 
@@ -230,7 +214,8 @@ namespace UnityEngine
             }
         }
 
-        private static void BeginPass(Event e) {
+        /// What each pass starts without: its record, frames, counters, GUI state and click answer.
+        private static void ClearPassState() {
             records = new List<GUIControlRecord>();
             frames.Clear();
             frames.Add(screenFrame);
@@ -248,6 +233,10 @@ namespace UnityEngine
             scriptTooltip = null;
             clickDoneThisPass = false;
             clickedRecord = null;
+        }
+
+        private static void BeginPass(Event e) {
+            ClearPassState();
             clickTarget = pendingClick != null ? FindClickTarget(previousPass, pendingClick) : null;
             ChooseTypeTarget();
             passEvent = e;
