@@ -95,7 +95,7 @@ namespace Host
                 g.vehiclePrefabs = VehiclePrefabs();
             });
             Child<PlayerManager>(null, "PlayerManager");
-            Child<WebAccess>(null, "WebAccess", w => w.serverBase = portalBase ?? "http://127.0.0.1:8090/");
+            Child<WebAccess>(null, "WebAccess", w => w.serverBase = portalBase);
             Child<InputManager>(null, "InputManager");
             // The sprite-UI menu shows the stats line; the OnGUI one and the desktop menu stay off.
             Child<GUIPerformance>(null, "GUIPerformance", p => { p.skin = Skin(); p.enabled = false; });

@@ -11,7 +11,7 @@ namespace Host
         /// Registers every scene by the name the scripts load it with; the order is the build order.
         public static void Register(string portal)
         {
-            portalBase = portal;
+            portalBase = portal ?? "http://127.0.0.1:8090/";
             EngineDriver.RegisterScene("Boot", BuildBoot);
             foreach (string part in StartupParts) EngineDriver.RegisterScene(part, () => { });
             EngineDriver.RegisterScene("AStartup", BuildStartup);
@@ -20,6 +20,7 @@ namespace Host
             RegisterTutorials();
         }
 
+        /// The web portal's address for WebAccess: the --portal option, else the portal stand-in's default port here.
         private static string portalBase;
 
         /// The boot scene: the loader's title and part bars over a black screen.

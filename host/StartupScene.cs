@@ -56,15 +56,14 @@ namespace Host
             // The managers live through scene loads: they are made once.
             if (GameManager.Instance != null) return;
 
-            GameObject managers = null;
-            Child<UnityLoggingConfiguration>(managers, "LoggingConfiguration",
+            Child<UnityLoggingConfiguration>(null, "LoggingConfiguration",
                 c => c.configFile = new TextAsset("logging", File.ReadAllText(AssetPath("logging.txt"))));
-            Child<GamePreferences>(managers, "GamePreferences");
-            Child<QualityManager>(managers, "QualityManager");
-            Child<Localizer>(managers, "Localizer", l => l.languageFiles = new[] {
+            Child<GamePreferences>(null, "GamePreferences");
+            Child<QualityManager>(null, "QualityManager");
+            Child<Localizer>(null, "Localizer", l => l.languageFiles = new[] {
                 new LanguageFile { languageKey = "en", translationFile = new TextAsset("en", File.ReadAllText(AssetPath("Languages/en.txt"))) }
             });
-            Child<NetworkManager>(managers, "NetworkManager", n => {
+            Child<NetworkManager>(null, "NetworkManager", n => {
                 n.mpGameTypeName = "LightCycles";
                 n.minPlayersPerGameGroup = 0;
             });
@@ -75,13 +74,13 @@ namespace Host
             groupTemplate.levels = Levels;
             groupTemplate.tutorialLevels = TutorialLevels;
 
-            Child<GameManager>(managers, "GameManager", g => {
+            Child<GameManager>(null, "GameManager", g => {
                 g.gameGroupTemplate = groupTemplate;
                 g.vehiclePrefabs = VehiclePrefabs();
             });
-            Child<PlayerManager>(managers, "PlayerManager");
-            Child<WebAccess>(managers, "WebAccess", w => w.serverBase = portalBase ?? "http://127.0.0.1:8090/");
-            Child<InputManager>(managers, "InputManager");
+            Child<PlayerManager>(null, "PlayerManager");
+            Child<WebAccess>(null, "WebAccess", w => w.serverBase = portalBase);
+            Child<InputManager>(null, "InputManager");
 
             BuildMenuSound();
 
@@ -92,11 +91,11 @@ namespace Host
             tracerManager.playerModels = TracerModels(tracers);
             tracers.active = true;
 
-            Child<GUIPerformance>(managers, "GUIPerformance", p => p.skin = Skin());
-            Child<GUIUpdateGame>(managers, "GUIUpdateGame", u => u.skin = Skin());
-            Child<GUISystemMessages>(managers, "GUISystemMessages", m => m.skin = Skin());
-            Child<GUIAwardEarned>(managers, "GUIAwardEarned", a => a.skin = Skin());
-            Child<GUILevelStatus>(managers, "GUILevelStatus", s => s.mySkin = Skin());
+            Child<GUIPerformance>(null, "GUIPerformance", p => p.skin = Skin());
+            Child<GUIUpdateGame>(null, "GUIUpdateGame", u => u.skin = Skin());
+            Child<GUISystemMessages>(null, "GUISystemMessages", m => m.skin = Skin());
+            Child<GUIAwardEarned>(null, "GUIAwardEarned", a => a.skin = Skin());
+            Child<GUILevelStatus>(null, "GUILevelStatus", s => s.mySkin = Skin());
 
             MenuAndStateManagers(true);
             BuildTutorialManager();
