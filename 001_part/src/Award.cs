@@ -2,9 +2,6 @@
 /// An award of the web portal; the portal names how a received award is shown.
 /// </summary>
 public class Award {
-
-    private static readonly LoggingFacade log = new LoggingFacade(typeof(Award));
-
     /// <summary>
     /// Earned: the award was just won. Progress: the player came closer to it (progress points of
     /// required points).

@@ -264,7 +264,7 @@ public class GUIMainConfig : AnimEffectBox {
 
         if (playerData.SecurityLevel == PlayerManager.SecurityLevel.Illegal) {
             GUI.Label(new Rect(Layout.sideMargin, Layout.YPosButtons, Screen.width - 2 * Layout.sideMargin, 60),
-                      "Your session could not be verified - Traces of Illumination is locked!",
+                      "Your session could not be verified - the game is locked!",
                       GUI.skin.FindStyle("errormsg"));
             return;
         }

@@ -10,7 +10,7 @@ public class NetworkManager : MonoBehaviour
 	private static readonly LoggingFacade log = new LoggingFacade(typeof(NetworkManager));
 
 	/// <summary>The game type the master server lists our game servers under.</summary>
-	public string mpGameTypeName = "TracesOfIllumination";
+	public string mpGameTypeName = "LightCycles";
 
 	/// <summary>The version of this build; a game server's comment must equal it to connect.</summary>
 	public string mpGameComment = "0.88";

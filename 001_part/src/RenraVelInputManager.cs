@@ -4,9 +4,6 @@ using UnityEngine;
 /// The modifier keys the menus and shortcuts ask for, left or right.
 /// </summary>
 public static class RenraVelInputManager {
-
-    private static readonly LoggingFacade log = new LoggingFacade(typeof(RenraVelInputManager));
-
     /// <summary>
     /// True while a Ctrl key (or the Command key of a Mac) is held.
     /// </summary>

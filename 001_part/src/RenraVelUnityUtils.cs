@@ -8,9 +8,6 @@ using UnityEngine;
 /// millisecond clock for timing web requests.
 /// </summary>
 public static class RenraVelUnityUtils {
-
-    private static readonly LoggingFacade log = new LoggingFacade(typeof(RenraVelUnityUtils));
-
     /// <summary>
     /// Formats seconds as h:mm:ss, e.g. 3725.4 gives "1:02:05".
     /// </summary>

@@ -94,7 +94,7 @@ public class MenuTests : PortalGameTest
         Restart();
         Click("Tracer");
         EngineDriver.RunSeconds(1.5f);
-        Assert.Contains("[1] TOI-Cycle", Screen());
+        Assert.Contains("-Cycle V0.88", Screen());
         EngineDriver.PressKey(KeyCode.Alpha2, KeyCode.LeftControl);
         EngineDriver.RunFrames(3);
         Assert.Equal(PlayerData.VehicleType.TRaceONCycleV10, GameManager.Instance.PlayerSelfData.CurrentVehicleType);

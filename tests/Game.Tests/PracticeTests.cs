@@ -91,7 +91,7 @@ public class PracticeTests : PortalGameTest
         Assert.False(group.Level.IsPlaying);
         Assert.Equal(GUIMainConfig.GameType.SinglePlayer, GUIMainConfig.Instance.selectedGameType);
         // The next game of the group runs on: the test play's game-over check has ended with it.
-        EngineDriver.Click("[P]lay Single Player TOI");
+        EngineDriver.Click("[P]lay Single Player");
         RunUntil(() => group.Level.IsSpawningFinished, 30f);
         Assert.Equal("Level01_Arena", Application.loadedLevelName);
     }

@@ -66,7 +66,7 @@ public class TutorialTests : PortalGameTest
     public void PartOneRunsItsTextsInOrderWaitsForTheKeysAndCrashesItAsksForAndEndsInTheMenu()
     {
         StartPart(1);
-        WaitFor("Hello Ada! Welcome to Traces of Illumination");
+        WaitFor("Hello Ada! Welcome to");
         Assert.True(Shows("1/3: Intro"));
         Assert.True(Shows("Exit Tutorial"));
         SkipTo("... now!");
@@ -107,7 +107,7 @@ public class TutorialTests : PortalGameTest
 
         Assert.Equal("Track03", MusicManager.Instance.CurrentTrackAudioSource.name);
         Press(KeyCode.Tab);
-        WaitFor("There's five different camera distances available in Traces of Illumination.", 20f);
+        WaitFor("There's five different camera distances available in", 20f);
         Assert.True(Shows("2/6: Selecting a Camera Distance"));
         // The section's track takes over at the loop start of the one playing.
         RunUntil(() => MusicManager.Instance.CurrentTrackAudioSource.name == "Track04", 9f);
@@ -210,7 +210,7 @@ public class TutorialTests : PortalGameTest
         Assert.True(Shows("1/9: Look what you've learned so far!"));
         WaitFor("Go to cockpit view ...", 90f);
         Press(KeyCode.Alpha5);
-        WaitFor("If you were a TOI-Pro, you would know how to activate cockpit view!", 20f);
+        WaitFor("-Pro, you would know how to activate cockpit view!", 20f);
         RunUntil(() => Application.loadedLevelName == "AStartup", 20f);
     }
 
