@@ -235,6 +235,17 @@ public class GUIManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Back in the startup level after a game, the main menu comes in again.
+    /// </summary>
+    public void OnLevelWasLoaded(int level)
+    {
+        if (Application.loadedLevelName.Equals(GameManager.Instance.StartupLevel))
+        {
+            this.SwitchGuiState(GuiState.MainMenu);
+        }
+    }
+
+    /// <summary>
     /// Updates all GUI Elements that have text.
     /// </summary>
     public void Localize()

@@ -117,6 +117,24 @@ public class MobileTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void AfterAGameTheMenuComesBackAndPlayStartsAnother()
+    {
+        StartMobile(800, 480);
+        EngineDriver.RunSeconds(1);
+        float menuX = Placement("Play").screenPos.x;
+        EngineDriver.Click("Practice");
+        EngineDriver.RunSeconds(0.2f);
+        RunUntil(() => Application.loadedLevelName == "AMainMenu_Mobile", 60f);
+        EngineDriver.RunSeconds(3.1f);
+        Assert.Contains(Shown("Play"), EngineDriver.Screen());
+        Assert.Equal(menuX, Placement("Play").screenPos.x);
+
+        EngineDriver.Click("Play");
+        EngineDriver.RunSeconds(0.2f);
+        Assert.Equal(Host.Scenes.Levels[0].fileName, Application.loadedLevelName);
+    }
+
+    [Fact]
     public void TheScreenDensityPicksTheMenuSceneAndTurningTheScreenPlacesTheMenuAgain()
     {
         var cases = new[] {
