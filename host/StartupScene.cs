@@ -46,7 +46,8 @@ namespace Host
 
         public static void BuildStartup()
         {
-            Camera("Main Camera", Color.black);
+            // The tracer switch blows the new tracer in with the camera's explosion effect.
+            Camera("Main Camera", Color.black).gameObject.AddComponent<ExplosionCamera>();
             // Quality-dependent placeholders: an effect shown from Good up, and a particle effect scaled by the level.
             var effect = new GameObject("MenuEffect");
             effect.AddComponent<MeshRenderer>();

@@ -23,9 +23,8 @@ public class MatchTests : GameTest, IDisposable
         base.Dispose();
     }
 
-    /// Ann logs in from the host's menu (a test's own call makes her a paying member), joins Bob's team and
-    /// hits play: the server loads the level and spawns the teams until the round runs.
-    private GameGroupData ReadyUntilRiding()
+    /// Ann logs in from the host's menu (a test's own call makes her a paying member) and joins Bob's team.
+    private void LogInAndJoin()
     {
         typeof(GUIMainConfigPersistence).GetField("hasLoadedPreferences", BindingFlags.NonPublic | BindingFlags.Static)
             .SetValue(null, false);
@@ -50,10 +49,30 @@ public class MatchTests : GameTest, IDisposable
         EngineDriver.RunSeconds(1f);
         EngineDriver.Click("Join");
         EngineDriver.RunFrames(3);
+    }
+
+    /// Ann logs in, joins Bob's team and hits play: the server loads the level and spawns the teams until the
+    /// round runs.
+    private GameGroupData ReadyUntilRiding()
+    {
+        LogInAndJoin();
         EngineDriver.Click("[P]lay Multiplayer");
         GameGroupData group = GameManager.Instance.CurrentGameGroup;
         RunUntil(() => group.Level.IsSpawningFinished, 10f);
         return group;
+    }
+
+    [Fact]
+    public void TheTracerSwitchInTheLobbyReachesTheServer()
+    {
+        LogInAndJoin();
+        EngineDriver.Click("Tracer");
+        EngineDriver.RunSeconds(1.5f);
+        EngineDriver.PressKey(KeyCode.S, KeyCode.LeftControl);
+        EngineDriver.RunFrames(3);
+        EngineDriver.Click("Fenmenix's Tron Cycle");
+        EngineDriver.RunFrames(3);
+        Assert.Contains("You have not qualified for this tracer, yet!", EngineDriver.Screen());
     }
 
     [Fact]

@@ -89,7 +89,7 @@ public class MenuTests : PortalGameTest
     }
 
     [Fact]
-    public void ANewPlayerRidesOnlyTheFirstTracerAndSystemSettingsAreKept()
+    public void ANewPlayerRidesTheFirstOrTheHiddenTracerAndSettingsAreKept()
     {
         Restart();
         Click("Tracer");
@@ -98,6 +98,17 @@ public class MenuTests : PortalGameTest
         EngineDriver.PressKey(KeyCode.Alpha2, KeyCode.LeftControl);
         EngineDriver.RunFrames(3);
         Assert.Equal(PlayerData.VehicleType.TRaceONCycleV10, GameManager.Instance.PlayerSelfData.CurrentVehicleType);
+        // The hidden cycle after Ctrl+S, then Ctrl+1 back: the camera's explosion blows each in.
+        EngineDriver.PressKey(KeyCode.S, KeyCode.LeftControl);
+        EngineDriver.RunFrames(3);
+        Click("Fenmenix's Tron Cycle");
+        Transform[] models = TracerManager.Instance.PlayerModels;
+        Assert.True(models[(int)PlayerData.VehicleType.TRaceONCycleFenmenix].gameObject.active);
+        Assert.True(Camera.main.GetComponent<GlowEffect>().enabled);
+        EngineDriver.PressKey(KeyCode.Alpha1, KeyCode.LeftControl);
+        EngineDriver.RunFrames(3);
+        Assert.True(models[(int)PlayerData.VehicleType.TRaceONCycleV10].gameObject.active);
+        Assert.False(models[(int)PlayerData.VehicleType.TRaceONCycleFenmenix].gameObject.active);
 
         Click("System");
         EngineDriver.RunSeconds(1.5f);
