@@ -50,15 +50,19 @@ namespace Host
                         EngineDriver.RunSeconds(seconds + 0.04f);
                         break;
                     }
-                    case "click":
-                        EngineDriver.Click(arg);
+                    case "click": {
+                        int n = Nth(ref arg);
+                        EngineDriver.Click(arg, n);
                         EngineDriver.RunFrames(2);
                         if (GUIRecorder.HasPendingClick) output.WriteLine("nothing showing \"" + arg + "\" was clicked");
                         break;
-                    case "type":
-                        EngineDriver.Type(arg);
+                    }
+                    case "type": {
+                        int n = Nth(ref arg);
+                        EngineDriver.Type(arg, n);
                         EngineDriver.RunFrames(2);
                         break;
+                    }
                     case "slider": {
                         int cut = arg.IndexOf(' ');
                         EngineDriver.SetSlider(int.Parse(arg.Substring(0, cut), CultureInfo.InvariantCulture),
@@ -106,6 +110,17 @@ namespace Host
             }
             output.Flush();
             return true;
+        }
+
+        /// Cuts a closing " #N" (the Nth control showing the text, or the Nth text field, from 0) and the
+        /// quotes around a text that keep its spaces (`click " " #2`); -1 without a number.
+        private static int Nth(ref string arg)
+        {
+            int n, cut = arg.LastIndexOf(" #");
+            if (cut < 0 || !int.TryParse(arg.Substring(cut + 2), NumberStyles.None, CultureInfo.InvariantCulture, out n)) n = -1;
+            else arg = arg.Substring(0, cut);
+            if (arg.Length >= 2 && arg[0] == '"' && arg[arg.Length - 1] == '"') arg = arg.Substring(1, arg.Length - 2);
+            return n;
         }
 
         private static void PressKey(string spec)

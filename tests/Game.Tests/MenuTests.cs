@@ -14,9 +14,9 @@ public class MenuTests : PortalGameTest
 
     private static string Screen() { return EngineDriver.Screen(); }
 
-    private static void Click(string text)
+    private static void Click(string text, int nth = -1)
     {
-        EngineDriver.Click(text);
+        EngineDriver.Click(text, nth);
         EngineDriver.RunFrames(2);
     }
 
@@ -110,6 +110,9 @@ public class MenuTests : PortalGameTest
         Assert.True(models[(int)PlayerData.VehicleType.TRaceONCycleV10].gameObject.active);
         Assert.False(models[(int)PlayerData.VehicleType.TRaceONCycleFenmenix].gameObject.active);
 
+        Click("Game");
+        EngineDriver.RunSeconds(1.5f);
+        Click("On", 1);
         Click("System");
         EngineDriver.RunSeconds(1.5f);
         Click("1: 800x600");
@@ -124,6 +127,7 @@ public class MenuTests : PortalGameTest
         Assert.Equal(AudioSpeakerMode.Quad, SoundManager.Instance.CurrentAudioSpeakerMode);
         Assert.Equal(QualityLevel.Fantastic, QualitySettings.currentLevel);
         Assert.Equal(SoundManager.AudioMode.OnlyEffects, SoundManager.Instance.CurrentAudioMode);
+        Assert.False(QualityManager.Instance.DisableSelfExplosionEffects);
         Assert.Equal(PlayerManager.SecurityLevel.Unregistered, GameManager.Instance.PlayerSelfData.SecurityLevel);
     }
 

@@ -120,20 +120,20 @@ namespace UnityEngine
 
         public static void HoldKey(KeyCode key, float seconds) { Input.QueueHold(key, seconds); }
 
-        /// Clicks a sprite-UI button showing the text at once, else the OnGUI control showing it in the next pass.
-        public static void Click(string text) {
+        /// Clicks a sprite-UI button showing the text at once, else the OnGUI control showing it (the nth of them, from 0, when given) in the next pass.
+        public static void Click(string text, int nth = -1) {
             foreach (Func<string, bool> handler in ClickHandlers) {
-                if (handler(text)) return;
+                if (nth < 0 && handler(text)) return;
             }
-            GUIRecorder.QueueClick(text);
+            GUIRecorder.QueueClick(text, nth);
         }
 
-        /// Types into a sprite-UI text field shown at once, else into the OnGUI text field of the next pass.
-        public static void Type(string text) {
+        /// Types into a sprite-UI text field shown at once, else into the OnGUI text field of the next pass (the nth, from 0, when given).
+        public static void Type(string text, int nth = -1) {
             foreach (Func<string, bool> handler in TypeHandlers) {
-                if (handler(text)) return;
+                if (nth < 0 && handler(text)) return;
             }
-            GUIRecorder.QueueType(text);
+            GUIRecorder.QueueType(text, nth);
         }
 
         public static void SetSlider(int index, float value) { GUIRecorder.QueueSlider(index, value); }

@@ -55,11 +55,13 @@ namespace UnityEngine
 
         // Host input.
         private static string pendingClick;
+        private static int pendingNth = -1;
         private static ClickTarget clickTarget;
         private static bool clickDoneThisPass;
         private static GUIControlRecord clickedRecord;
         private static bool clickedEnabled;
         private static string pendingType;
+        private static int pendingTypeIndex = -1;
         private static string typeTargetName;
         private static int typeTargetIndex;
         private static readonly Dictionary<int, float> pendingSliders = new Dictionary<int, float>();
@@ -150,14 +152,17 @@ namespace UnityEngine
         /// text (exactly, else ignoring case, else containing it; then the same with the hot-key brackets of
         /// "[P]lay" left out) answers the click, and the mouse moves to the control's centre. A click that no
         /// control has answered yet is replaced by a new one. A disabled control takes the click without effect.
+        /// Given nth (from 0), the nth control showing the matched text answers.
         /// </summary>
-        public static void QueueClick(string text) {
+        public static void QueueClick(string text, int nth = -1) {
             pendingClick = text ?? string.Empty;
+            pendingNth = nth;
         }
 
-        /// <summary>The focused text field (else the first one drawn) of the next pass gets this text as its value.</summary>
-        public static void QueueType(string text) {
+        /// <summary>The nth text field (from 0) when given, else the focused one (else the first one drawn), of the next pass gets this text as its value.</summary>
+        public static void QueueType(string text, int nth = -1) {
             pendingType = text ?? string.Empty;
+            pendingTypeIndex = nth;
         }
 
         /// <summary>The n-th slider (0-based, drawing order) of the next pass returns value (clamped to its range).</summary>
@@ -673,7 +678,7 @@ namespace UnityEngine
             if (pendingClick == null || clickDoneThisPass) return false;
             bool match = clickTarget != null
                 ? key == clickTarget.text && occurrence == clickTarget.occurrence
-                : key == pendingClick;
+                : key == pendingClick && (pendingNth < 0 || occurrence == pendingNth);
             if (!match) return false;
             pendingClick = null;
             clickDoneThisPass = true;
@@ -703,7 +708,7 @@ namespace UnityEngine
                     best = r;
                 }
             }
-            return best == null ? null : new ClickTarget { text = best.ClickText, occurrence = best.occurrence };
+            return best == null ? null : new ClickTarget { text = best.ClickText, occurrence = pendingNth >= 0 ? pendingNth : best.occurrence };
         }
 
         private static int MatchRank(string key, string text) {
@@ -727,7 +732,8 @@ namespace UnityEngine
                 if (focusedName != null && r.Name == focusedName) byName = true;
                 if (focusedIndex >= 0 && r.textFieldIndex == focusedIndex) byIndex = true;
             }
-            if (byName) typeTargetName = focusedName;
+            if (pendingTypeIndex >= 0) typeTargetIndex = pendingTypeIndex;
+            else if (byName) typeTargetName = focusedName;
             else if (byIndex) typeTargetIndex = focusedIndex;
         }
 
