@@ -23,6 +23,7 @@ namespace Host
                     case "--portal": portal = args[i + 1]; break;
                     case "--script": script = args[i + 1]; break;
                     case "--fps": fps = int.Parse(args[i + 1]); break;
+                    case "--stream": Application.streamSeconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture); break;
                     case "--screen": {
                         string[] size = args[i + 1].Split('x');
                         width = int.Parse(size[0]);

@@ -132,6 +132,25 @@ public class MenuTests : PortalGameTest
     }
 
     [Fact]
+    public void WhileTheLevelsStreamInTheMenuShowsTheDownloadAndStartsATutorialOnceItIsLoaded()
+    {
+        Application.streamSeconds = 10f;
+        try {
+            Restart();
+            Assert.Contains("Downloading Newbie", Screen());
+            Click("Start Tutorial Part [1]");
+            Assert.StartsWith("disabled", GUIRecorder.LastClickResult);
+            EngineDriver.RunSeconds(9f);
+            Assert.DoesNotContain("Downloading Newbie", Screen());
+            Click("Start Tutorial Part [1]");
+            EngineDriver.RunSeconds(1f);
+            Assert.Equal("Tutorial_Part1", Application.loadedLevelName);
+        } finally {
+            Application.streamSeconds = 0f;
+        }
+    }
+
+    [Fact]
     public void LoggingLevelsComeFromTheSettingsFile()
     {
         Restart();

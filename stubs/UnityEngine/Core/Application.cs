@@ -13,6 +13,8 @@ namespace UnityEngine
         /// The last address handed to OpenURL (nothing is opened).
         public static string lastOpenedURL;
         public static bool isQuitting;
+        /// Seconds the web player takes to stream in all levels, in build order (host option --stream); 0: all are there.
+        public static float streamSeconds;
 
         public static string loadedLevelName { get { return Scene.LoadedLevelName; } }
 
@@ -32,11 +34,16 @@ namespace UnityEngine
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true, Scene.AsyncLoadSeconds); }
 
-        public static bool CanStreamedLevelBeLoaded(string name) { return name != null && Scene.Builders.ContainsKey(name); }
+        public static bool CanStreamedLevelBeLoaded(string name) { return name != null && GetStreamProgressForLevel(name) >= 1f; }
 
         public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < Scene.LevelNames.Count; }
 
-        public static float GetStreamProgressForLevel(string name) { return Scene.Builders.ContainsKey(name) ? 1f : 0f; }
+        /// The share of the data up to and with the level that has come in since the start.
+        public static float GetStreamProgressForLevel(string name) {
+            int index = Scene.LevelNames.IndexOf(name);
+            if (index < 0) return 0f;
+            return streamSeconds <= 0f ? 1f : Mathf.Clamp01(Time.realtimeSinceStartup * Scene.LevelNames.Count / (streamSeconds * (index + 1)));
+        }
 
         public static float GetStreamProgressForLevel(int index) { return 1f; }
 
