@@ -62,12 +62,12 @@ public class VersionForUpdate {
     }
 
     /// <summary>
-    /// True when the portal offers a version and the installed one differs from it.
+    /// True when the portal offers a version later than the installed one.
     /// </summary>
     public bool NeedsUpdate {
         get {
             return currentVersion != null && currentVersion.Length > 0
-                && installedVersion != null && !currentVersion.Equals(installedVersion);
+                && installedVersion != null && string.CompareOrdinal(currentVersion, installedVersion) > 0;
         }
     }
 }

@@ -151,6 +151,12 @@ public class MenuTests : PortalGameTest
     }
 
     [Fact]
+    public void AnOlderVersionFileNeedsNoUpdate()
+    {
+        Assert.False(new VersionForUpdate("0.87\n2026-11-30\n") { InstalledVersion = "0.88" }.NeedsUpdate);
+    }
+
+    [Fact]
     public void LoggingLevelsComeFromTheSettingsFile()
     {
         Restart();
