@@ -14,9 +14,9 @@ public class MenuTests : PortalGameTest
 
     private static string Screen() { return EngineDriver.Screen(); }
 
-    private static void Click(string text)
+    private static void Click(string text, int nth = -1)
     {
-        EngineDriver.Click(text);
+        EngineDriver.Click(text, nth);
         EngineDriver.RunFrames(2);
     }
 
@@ -89,7 +89,7 @@ public class MenuTests : PortalGameTest
     }
 
     [Fact]
-    public void ANewPlayerRidesOnlyTheFirstTracerAndSystemSettingsAreKept()
+    public void ANewPlayerRidesTheFirstOrTheHiddenTracerAndSettingsAreKept()
     {
         Restart();
         Click("Tracer");
@@ -98,7 +98,21 @@ public class MenuTests : PortalGameTest
         EngineDriver.PressKey(KeyCode.Alpha2, KeyCode.LeftControl);
         EngineDriver.RunFrames(3);
         Assert.Equal(PlayerData.VehicleType.TRaceONCycleV10, GameManager.Instance.PlayerSelfData.CurrentVehicleType);
+        // The hidden cycle after Ctrl+S, then Ctrl+1 back: the camera's explosion blows each in.
+        EngineDriver.PressKey(KeyCode.S, KeyCode.LeftControl);
+        EngineDriver.RunFrames(3);
+        Click("Fenmenix's Tron Cycle");
+        Transform[] models = TracerManager.Instance.PlayerModels;
+        Assert.True(models[(int)PlayerData.VehicleType.TRaceONCycleFenmenix].gameObject.active);
+        Assert.True(Camera.main.GetComponent<GlowEffect>().enabled);
+        EngineDriver.PressKey(KeyCode.Alpha1, KeyCode.LeftControl);
+        EngineDriver.RunFrames(3);
+        Assert.True(models[(int)PlayerData.VehicleType.TRaceONCycleV10].gameObject.active);
+        Assert.False(models[(int)PlayerData.VehicleType.TRaceONCycleFenmenix].gameObject.active);
 
+        Click("Game");
+        EngineDriver.RunSeconds(1.5f);
+        Click("On", 1);
         Click("System");
         EngineDriver.RunSeconds(1.5f);
         Click("1: 800x600");
@@ -113,7 +127,33 @@ public class MenuTests : PortalGameTest
         Assert.Equal(AudioSpeakerMode.Quad, SoundManager.Instance.CurrentAudioSpeakerMode);
         Assert.Equal(QualityLevel.Fantastic, QualitySettings.currentLevel);
         Assert.Equal(SoundManager.AudioMode.OnlyEffects, SoundManager.Instance.CurrentAudioMode);
+        Assert.False(QualityManager.Instance.DisableSelfExplosionEffects);
         Assert.Equal(PlayerManager.SecurityLevel.Unregistered, GameManager.Instance.PlayerSelfData.SecurityLevel);
+    }
+
+    [Fact]
+    public void WhileTheLevelsStreamInTheMenuShowsTheDownloadAndStartsATutorialOnceItIsLoaded()
+    {
+        Application.streamSeconds = 10f;
+        try {
+            Restart();
+            Assert.Contains("Downloading Newbie", Screen());
+            Click("Start Tutorial Part [1]");
+            Assert.StartsWith("disabled", GUIRecorder.LastClickResult);
+            EngineDriver.RunSeconds(9f);
+            Assert.DoesNotContain("Downloading Newbie", Screen());
+            Click("Start Tutorial Part [1]");
+            EngineDriver.RunSeconds(1f);
+            Assert.Equal("Tutorial_Part1", Application.loadedLevelName);
+        } finally {
+            Application.streamSeconds = 0f;
+        }
+    }
+
+    [Fact]
+    public void AnOlderVersionFileNeedsNoUpdate()
+    {
+        Assert.False(new VersionForUpdate("0.87\n2026-11-30\n") { InstalledVersion = "0.88" }.NeedsUpdate);
     }
 
     [Fact]
