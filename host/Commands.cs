@@ -20,7 +20,6 @@ namespace Host
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 if (!Execute(line)) return 0;
-                if (Application.isQuitting) return 0;
             }
             return 0;
         }

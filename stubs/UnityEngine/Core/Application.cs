@@ -12,39 +12,22 @@ namespace UnityEngine
         public static string absoluteURL = "";
         /// The last address handed to OpenURL (nothing is opened).
         public static string lastOpenedURL;
-        public static bool isQuitting;
 
         public static string loadedLevelName { get { return Scene.LoadedLevelName; } }
 
-        public static int loadedLevel { get { return Scene.LoadedLevel; } }
-
-        public static int levelCount { get { return Scene.LevelNames.Count; } }
-
-        public static bool isLoadingLevel { get; internal set; }
-
         public static void LoadLevel(string name) { Scene.QueueLoad(name, false); }
 
-        public static void LoadLevel(int index) { Scene.QueueLoad(Scene.LevelNames[index], false); }
-
         public static AsyncOperation LoadLevelAsync(string name) { return Scene.QueueLoad(name, false, Scene.AsyncLoadSeconds); }
-
-        public static void LoadLevelAdditive(string name) { Scene.QueueLoad(name, true); }
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scene.QueueLoad(name, true, Scene.AsyncLoadSeconds); }
 
         public static bool CanStreamedLevelBeLoaded(string name) { return name != null && Scene.Builders.ContainsKey(name); }
 
-        public static bool CanStreamedLevelBeLoaded(int index) { return index >= 0 && index < Scene.LevelNames.Count; }
-
         public static float GetStreamProgressForLevel(string name) { return Scene.Builders.ContainsKey(name) ? 1f : 0f; }
-
-        public static float GetStreamProgressForLevel(int index) { return 1f; }
 
         public static void OpenURL(string url) {
             lastOpenedURL = url;
             Debug.Log("OpenURL: " + url);
         }
-
-        public static void Quit() { isQuitting = true; }
     }
 }

@@ -17,11 +17,6 @@ namespace UnityEngine
 
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
         public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) {
             m_Type0 = requiredComponent;
             m_Type1 = requiredComponent2;
@@ -38,16 +33,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
     {
     }
 }

@@ -18,48 +18,11 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; else base.name = value; }
         }
 
-        public string tag {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
-        public bool CompareTag(string t) { return owner.tag == t; }
-
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-
         public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
-
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
-
-        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
-
-        public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
-
-        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 
         public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
 
-        public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return owner.GetComponentsInChildren(type, includeInactive); }
-
-        public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
-
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-
-        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-
-        public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-
-        public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { owner.BroadcastMessage(methodName, value, options); }
     }
 
     /// Components with an enabled flag that switches their life cycle messages.
@@ -79,8 +42,6 @@ namespace UnityEngine
                 else Lifecycle.Disable(mb);
             }
         }
-
-        public bool isActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.active; } }
     }
 
     public enum SendMessageOptions

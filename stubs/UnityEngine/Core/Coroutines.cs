@@ -32,7 +32,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool finished;
         internal Scheduler.Phase phase;
@@ -40,9 +39,8 @@ namespace UnityEngine
         internal float resumeTime;
         internal object waitingOn;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
             this.owner = owner;
-            this.methodName = methodName;
             stack.Push(routine);
         }
     }
@@ -68,16 +66,12 @@ namespace UnityEngine
             invokes = new List<InvokeEntry>();
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name) {
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
             if (routine == null) return null;
-            var co = new Coroutine(owner, routine, name);
+            var co = new Coroutine(owner, routine);
             running.Add(co);
             Step(co);
             return co;
-        }
-
-        internal static void Stop(MonoBehaviour owner, string name) {
-            foreach (Coroutine co in running) if (co.owner == owner && co.methodName == name) co.finished = true;
         }
 
         internal static void Stop(Coroutine co) { if (co != null) co.finished = true; }
@@ -156,13 +150,6 @@ namespace UnityEngine
             foreach (InvokeEntry e in invokes) {
                 if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) e.cancelled = true;
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) {
-            foreach (InvokeEntry e in invokes) {
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) return true;
-            }
-            return false;
         }
 
         private static void RunInvokes() {

@@ -15,23 +15,11 @@ namespace UnityEngine
 
         public static void LogWarning(object message) { Write("Warning", message); }
 
-        public static void LogWarning(object message, Object context) { Write("Warning", message); }
-
         public static void LogError(object message) { Write("Error", message); }
-
-        public static void LogError(object message, Object context) { Write("Error", message); }
 
         public static void LogException(Exception e) { Write("Exception", e); }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-
-        public static void Break() { }
 
         private static void Write(string kind, object message) {
             if (!verbose && (kind == "Log" || kind == "Warning")) return;

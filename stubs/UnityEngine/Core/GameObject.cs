@@ -60,8 +60,6 @@ namespace UnityEngine
             foreach (Transform child in myTransform.Children) child.gameObject.SetActiveRecursively(state);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public Component AddComponent(Type type) {
             foreach (object attr in type.GetCustomAttributes(typeof(RequireComponent), true)) {
                 RequireComponent req = (RequireComponent)attr;
@@ -78,11 +76,6 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(string className) {
-            Type t = Lifecycle.FindType(className);
-            return t == null ? null : AddComponent(t);
-        }
-
         public Component GetComponent(Type type) {
             foreach (Component c in components) {
                 if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
@@ -92,23 +85,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
 
-        public Component GetComponent(string type) {
-            foreach (Component c in components) {
-                if (!c.isDestroyed && c.GetType().Name == type) return c;
-            }
-            return null;
-        }
-
         public Component[] GetComponents(Type type) {
             var result = new List<Component>();
             foreach (Component c in components) {
                 if (!c.isDestroyed && type.IsInstanceOfType(c)) result.Add(c);
             }
             return result.ToArray();
-        }
-
-        public T[] GetComponents<T>() where T : Component {
-            return Array.ConvertAll(GetComponents(typeof(T)), c => (T)c);
         }
 
         public Component GetComponentInChildren(Type type) {
@@ -124,18 +106,10 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) {
             var result = new List<Component>();
             CollectInChildren(type, includeInactive, result);
             return result.ToArray();
-        }
-
-        public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component {
-            return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)c);
         }
 
         private void CollectInChildren(Type type, bool includeInactive, List<Component> result) {
@@ -145,8 +119,6 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
@@ -158,16 +130,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver) {
                 Debug.LogError(string.Format("SendMessage {0} has no receiver!", methodName));
             }
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) {
-            if (!active) return;
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in myTransform.Children) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         /// Finds an active scene object by name, or by a path such as "Parent/Child".
@@ -186,21 +148,6 @@ namespace UnityEngine
                 if (!go.isDestroyed && go.active && go.name == name) return go;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag) {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) {
-            var result = new List<GameObject>();
-            foreach (GameObject go in Scene.Objects) {
-                if (!go.isDestroyed && go.active && go.tag == tag) result.Add(go);
-            }
-            return result.ToArray();
         }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         private static Dictionary<string, KeyCode> names;
 
         public static Vector3 mousePosition = Vector3.zero;
-        public static bool multiTouchEnabled;
         public static string inputString = "";
 
         /// One press: down in the next frame, up in the one after; modifiers are held alongside.
@@ -33,8 +32,6 @@ namespace UnityEngine
         public static void QueueHold(KeyCode key, float seconds) {
             queue.Add(new Queued { key = key, modifiers = new KeyCode[0], seconds = seconds });
         }
-
-        public static bool HasQueuedKeys { get { return queue.Count > 0; } }
 
         internal static void Reset() {
             queue.Clear();
@@ -101,12 +98,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 
-        public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-
-        public static bool anyKey { get { return held.Count > 0; } }
-
-        public static bool anyKeyDown { get { return down.Count > 0; } }
-
         public static float GetAxis(string axisName) {
             switch (axisName) {
                 case "Horizontal":
@@ -118,17 +109,9 @@ namespace UnityEngine
             }
         }
 
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-        public static bool GetButton(string buttonName) { return false; }
-
-        public static bool GetButtonDown(string buttonName) { return false; }
-
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         private static readonly List<Vector2> queuedTaps = new List<Vector2>();
         private static readonly List<Touch> touches = new List<Touch>();
@@ -205,8 +188,6 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public float deltaTime;
         public int tapCount;
         public TouchPhase phase;
     }

@@ -45,14 +45,6 @@ namespace UnityEngine
 
         internal static bool Has(MonoBehaviour mb, string name) { return FindMethod(mb.GetType(), name, null) != null; }
 
-        internal static Type FindType(string name) {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
-                Type t = a.GetType(name, false);
-                if (t != null) return t;
-            }
-            return null;
-        }
-
         internal static void OnAdded(Component c) {
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb == null || !c.gameObject.active) return;

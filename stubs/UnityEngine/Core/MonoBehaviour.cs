@@ -12,25 +12,8 @@ namespace UnityEngine
         public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) {
-            return Scheduler.Start(this, routine, null);
+            return Scheduler.Start(this, routine);
         }
-
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value) {
-            var m = Lifecycle.FindMethod(GetType(), methodName, value);
-            if (m == null) {
-                Debug.LogError(string.Format("Coroutine '{0}' couldn't be started!", methodName));
-                return null;
-            }
-            object result = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            IEnumerator routine = result as IEnumerator;
-            return routine == null ? null : Scheduler.Start(this, routine, methodName);
-        }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-
-        public void StopCoroutine(string methodName) { Scheduler.Stop(this, methodName); }
 
         public void StopCoroutine(Coroutine routine) { Scheduler.Stop(routine); }
 
@@ -38,18 +21,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) {
-            Scheduler.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
-
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
-
-        public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public static void DestroyObject(Object obj) { Destroy(obj); }
 
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
         public static void DestroyImmediate(Object obj) {
             if (IsNull(obj)) return;
             Scene.DestroyNow(obj);
@@ -59,10 +57,6 @@ namespace UnityEngine
             GameObject go = target as GameObject;
             if (go == null && target is Component) go = ((Component)target).gameObject;
             if (go != null) go.transform.root.gameObject.dontDestroyOnLoad = true;
-        }
-
-        public static Object Instantiate(Object original) {
-            return Cloner.Clone(original, null, null);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {

@@ -139,7 +139,6 @@ namespace UnityEngine
         public float progress;
         internal float startTime;
         internal float seconds;
-        public int priority;
         bool IAwaitable.IsDoneForCoroutine { get { return isDone; } }
     }
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 
-        public static float smoothDeltaTime { get { return deltaTime; } }
-
         internal static void Reset() {
             FrameStep = 0.02f;
             deltaTime = 0f;
