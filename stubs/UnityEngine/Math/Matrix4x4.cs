@@ -12,8 +12,6 @@ namespace UnityEngine
         public float m20, m21, m22, m23;
         public float m30, m31, m32, m33;
 
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
         public static Matrix4x4 identity
         {
             get
@@ -113,23 +111,6 @@ namespace UnityEngine
             return !(lhs == rhs);
         }
 
-        // Full projective transform of a point (divides by w).
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            if (w != 0f && w != 1f)
-            {
-                float inv = 1f / w;
-                x *= inv;
-                y *= inv;
-                z *= inv;
-            }
-            return new Vector3(x, y, z);
-        }
-
         // Affine transform of a point (ignores the projective row).
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
@@ -137,34 +118,6 @@ namespace UnityEngine
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        // Transforms a direction (no translation).
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = v.x;
-            m.m13 = v.y;
-            m.m23 = v.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 v)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = v.x;
-            m.m11 = v.y;
-            m.m22 = v.z;
-            m.m33 = 1f;
-            return m;
         }
 
         public static Matrix4x4 Rotate(Quaternion q)
@@ -192,81 +145,6 @@ namespace UnityEngine
             m.m13 = pos.y;
             m.m23 = pos.z;
             return m;
-        }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            this = TRS(pos, q, s);
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                for (int row = 0; row < 4; row++)
-                    for (int col = 0; col < 4; col++)
-                        r[row, col] = this[col, row];
-                return r;
-            }
-        }
-
-        public float determinant
-        {
-            get
-            {
-                double[] c = Cofactors(this);
-                return (float)(m00 * c[0] + m01 * c[4] + m02 * c[8] + m03 * c[12]);
-            }
-        }
-
-        // Inverse via the adjugate; a singular matrix gives the zero matrix.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[] c = Cofactors(this);
-                double det = m00 * c[0] + m01 * c[4] + m02 * c[8] + m03 * c[12];
-                if (det == 0.0) return zero;
-                double invDet = 1.0 / det;
-                Matrix4x4 r = new Matrix4x4();
-                // inverse[row, col] = cofactor[col, row] / det; c is stored as c[col * 4 + row].
-                for (int row = 0; row < 4; row++)
-                    for (int col = 0; col < 4; col++)
-                        r[row, col] = (float)(c[row * 4 + col] * invDet);
-                return r;
-            }
-        }
-
-        public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-        public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
-
-        // Cofactor C(i, j) of each element, stored at index j * 4 + i.
-        private static double[] Cofactors(Matrix4x4 m)
-        {
-            double[] c = new double[16];
-            for (int i = 0; i < 4; i++)
-            {
-                for (int j = 0; j < 4; j++)
-                {
-                    double[] minor = new double[9];
-                    int k = 0;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == i) continue;
-                        for (int col = 0; col < 4; col++)
-                        {
-                            if (col == j) continue;
-                            minor[k++] = m[r, col];
-                        }
-                    }
-                    double d = minor[0] * (minor[4] * minor[8] - minor[5] * minor[7])
-                             - minor[1] * (minor[3] * minor[8] - minor[5] * minor[6])
-                             + minor[2] * (minor[3] * minor[7] - minor[4] * minor[6]);
-                    c[j * 4 + i] = ((i + j) % 2 == 0) ? d : -d;
-                }
-            }
-            return c;
         }
 
         public override bool Equals(object other)

@@ -60,45 +60,5 @@ namespace UnityEngine
             if (span > 0) return (int)(min + r);
             return (int)(min - r);
         }
-
-        // Uniform point inside the unit sphere (rejection sampling).
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f) return p;
-                }
-            }
-        }
-
-        // Uniform point on the surface of the unit sphere.
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector3 p = insideUnitSphere;
-                    float sqr = p.sqrMagnitude;
-                    if (sqr > 1e-6f) return p / (float)Math.Sqrt(sqr);
-                }
-            }
-        }
-
-        // Uniform point inside the unit circle (rejection sampling).
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f) return p;
-                }
-            }
-        }
     }
 }

@@ -20,27 +20,6 @@ namespace UnityEngine
             m_height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-        {
-            m_x = position.x;
-            m_y = position.y;
-            m_width = size.x;
-            m_height = size.y;
-        }
-
-        public Rect(Rect source)
-        {
-            m_x = source.m_x;
-            m_y = source.m_y;
-            m_width = source.m_width;
-            m_height = source.m_height;
-        }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
         public float x { get { return m_x; } set { m_x = value; } }
         public float y { get { return m_y; } set { m_y = value; } }
         public float width { get { return m_width; } set { m_width = value; } }
@@ -71,69 +50,10 @@ namespace UnityEngine
             set { m_height = value - m_y; }
         }
 
-        public Vector2 position
-        {
-            get { return new Vector2(m_x, m_y); }
-            set { m_x = value.x; m_y = value.y; }
-        }
-
-        public Vector2 size
-        {
-            get { return new Vector2(m_width, m_height); }
-            set { m_width = value.x; m_height = value.y; }
-        }
-
-        // Setting center moves the rectangle and keeps its size.
-        public Vector2 center
-        {
-            get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); }
-            set { m_x = value.x - m_width / 2f; m_y = value.y - m_height / 2f; }
-        }
-
-        public Vector2 min
-        {
-            get { return new Vector2(xMin, yMin); }
-            set { xMin = value.x; yMin = value.y; }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
-            set { xMax = value.x; yMax = value.y; }
-        }
-
-        public void Set(float x, float y, float width, float height)
-        {
-            m_x = x;
-            m_y = y;
-            m_width = width;
-            m_height = height;
-        }
-
         // Left and top edges are inside, right and bottom edges are not.
         public bool Contains(Vector2 point)
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public static bool operator ==(Rect lhs, Rect rhs)
-        {
-            return lhs.m_x == rhs.m_x && lhs.m_y == rhs.m_y && lhs.m_width == rhs.m_width && lhs.m_height == rhs.m_height;
-        }
-
-        public static bool operator !=(Rect lhs, Rect rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public override bool Equals(object other)
