@@ -23,24 +23,6 @@ namespace UnityEngine
             keyCode = KeyCode.None;
         }
 
-        /// <summary>A copy of another event.</summary>
-        public Event(Event other) {
-            if (other == null) {
-                eventType = rawEventType = EventType.Layout;
-                return;
-            }
-            eventType = other.eventType;
-            rawEventType = other.rawEventType;
-            keyCode = other.keyCode;
-            character = other.character;
-            modifiers = other.modifiers;
-            mousePosition = other.mousePosition;
-            delta = other.delta;
-            button = other.button;
-            clickCount = other.clickCount;
-            commandName = other.commandName;
-        }
-
         /// <summary>The event being handled now; never null.</summary>
         public static Event current {
             get {
@@ -57,17 +39,12 @@ namespace UnityEngine
             set { eventType = value; rawEventType = value; }
         }
 
-        /// <summary>The type before Use() marked it Used.</summary>
-        public EventType rawType { get { return rawEventType; } }
-
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
         public EventModifiers modifiers { get; set; }
         public Vector2 mousePosition { get; set; }
         public Vector2 delta { get; set; }
-        public int button { get; set; }
         public int clickCount { get; set; }
-        public string commandName { get; set; }
 
         public bool shift {
             get { return Has(EventModifiers.Shift); }
@@ -84,35 +61,8 @@ namespace UnityEngine
             set { Set(EventModifiers.Alt, value); }
         }
 
-        public bool command {
-            get { return Has(EventModifiers.Command); }
-            set { Set(EventModifiers.Command, value); }
-        }
-
-        public bool capsLock {
-            get { return Has(EventModifiers.CapsLock); }
-            set { Set(EventModifiers.CapsLock, value); }
-        }
-
-        public bool numeric {
-            get { return Has(EventModifiers.Numeric); }
-            set { Set(EventModifiers.Numeric, value); }
-        }
-
-        public bool functionKey {
-            get { return Has(EventModifiers.FunctionKey); }
-            set { Set(EventModifiers.FunctionKey, value); }
-        }
-
         public bool isKey {
             get { return rawEventType == EventType.KeyDown || rawEventType == EventType.KeyUp; }
-        }
-
-        public bool isMouse {
-            get {
-                return rawEventType == EventType.MouseDown || rawEventType == EventType.MouseUp
-                    || rawEventType == EventType.MouseMove || rawEventType == EventType.MouseDrag;
-            }
         }
 
         /// <summary>Marks the event as handled: its type becomes Used.</summary>

@@ -15,7 +15,6 @@ namespace UnityEngine
         private static bool enabledValue = true;
         private static Color colorValue = new Color(1f, 1f, 1f, 1f);
         private static Color backgroundColorValue = new Color(1f, 1f, 1f, 1f);
-        private static Color contentColorValue = new Color(1f, 1f, 1f, 1f);
         private static Matrix4x4 matrixValue = Matrix4x4.identity;
         internal static int depthValue;
 
@@ -42,11 +41,6 @@ namespace UnityEngine
         public static Color backgroundColor {
             get { return backgroundColorValue; }
             set { backgroundColorValue = value; }
-        }
-
-        public static Color contentColor {
-            get { return contentColorValue; }
-            set { contentColorValue = value; }
         }
 
         /// <summary>Transform of the GUI (applied to the recorded rects).</summary>
@@ -76,28 +70,13 @@ namespace UnityEngine
             changed = false;
             colorValue = new Color(1f, 1f, 1f, 1f);
             backgroundColorValue = new Color(1f, 1f, 1f, 1f);
-            contentColorValue = new Color(1f, 1f, 1f, 1f);
             matrixValue = Matrix4x4.identity;
         }
 
         internal static GUIContent Content(string text) { return new GUIContent(text); }
         internal static GUIContent Content(Texture image) { return new GUIContent(image); }
 
-        internal static GUIContent[] Contents(string[] texts) {
-            if (texts == null) return new GUIContent[0];
-            var c = new GUIContent[texts.Length];
-            for (int i = 0; i < texts.Length; i++) c[i] = new GUIContent(texts[i]);
-            return c;
-        }
-
-        internal static GUIContent[] Contents(Texture[] images) {
-            if (images == null) return new GUIContent[0];
-            var c = new GUIContent[images.Length];
-            for (int i = 0; i < images.Length; i++) c[i] = new GUIContent(images[i]);
-            return c;
-        }
-
-        // ---- Label, Box, DrawTexture -------------------------------------------------------------
+        // ---- Label, Box --------------------------------------------------------------------------
 
         public static void Label(Rect position, string text) { Label(position, Content(text), skin.label); }
         public static void Label(Rect position, Texture image) { Label(position, Content(image), skin.label); }
@@ -119,16 +98,7 @@ namespace UnityEngine
             GUIRecorder.Place("Box", content, position);
         }
 
-        public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill, true, 0f); }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image, scaleMode, true, 0f); }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image, scaleMode, alphaBlend, 0f); }
-
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) {
-            if (image == null) return;
-            GUIRecorder.Place("Texture", new GUIContent(image), position);
-        }
-
-        // ---- Button, RepeatButton, Toggle ----------------------------------------------------------
+        // ---- Button, Toggle ------------------------------------------------------------------------
 
         public static bool Button(Rect position, string text) { return Button(position, Content(text), skin.button); }
         public static bool Button(Rect position, Texture image) { return Button(position, Content(image), skin.button); }
@@ -138,16 +108,6 @@ namespace UnityEngine
 
         public static bool Button(Rect position, GUIContent content, GUIStyle style) {
             return GUIRecorder.Clicked(GUIRecorder.Place("Button", content, position));
-        }
-
-        public static bool RepeatButton(Rect position, string text) { return RepeatButton(position, Content(text), skin.button); }
-        public static bool RepeatButton(Rect position, Texture image) { return RepeatButton(position, Content(image), skin.button); }
-        public static bool RepeatButton(Rect position, GUIContent content) { return RepeatButton(position, content, skin.button); }
-        public static bool RepeatButton(Rect position, string text, GUIStyle style) { return RepeatButton(position, Content(text), style); }
-        public static bool RepeatButton(Rect position, Texture image, GUIStyle style) { return RepeatButton(position, Content(image), style); }
-
-        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) {
-            return GUIRecorder.Clicked(GUIRecorder.Place("RepeatButton", content, position));
         }
 
         public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, Content(text), skin.toggle); }
@@ -166,45 +126,6 @@ namespace UnityEngine
             return result;
         }
 
-        // ---- Toolbar, SelectionGrid ---------------------------------------------------------------
-
-        public static int Toolbar(Rect position, int selected, string[] texts) { return Toolbar(position, selected, Contents(texts), skin.button); }
-        public static int Toolbar(Rect position, int selected, Texture[] images) { return Toolbar(position, selected, Contents(images), skin.button); }
-        public static int Toolbar(Rect position, int selected, GUIContent[] content) { return Toolbar(position, selected, content, skin.button); }
-        public static int Toolbar(Rect position, int selected, string[] texts, GUIStyle style) { return Toolbar(position, selected, Contents(texts), style); }
-        public static int Toolbar(Rect position, int selected, Texture[] images, GUIStyle style) { return Toolbar(position, selected, Contents(images), style); }
-
-        public static int Toolbar(Rect position, int selected, GUIContent[] content, GUIStyle style) {
-            if (content == null) content = new GUIContent[0];
-            return DoCells("Toolbar", position, selected, content, content.Length);
-        }
-
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return SelectionGrid(position, selected, Contents(texts), xCount, skin.button); }
-        public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount) { return SelectionGrid(position, selected, Contents(images), xCount, skin.button); }
-        public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { return SelectionGrid(position, selected, content, xCount, skin.button); }
-        public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { return SelectionGrid(position, selected, Contents(texts), xCount, style); }
-        public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount, GUIStyle style) { return SelectionGrid(position, selected, Contents(images), xCount, style); }
-
-        public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount, GUIStyle style) {
-            return DoCells("SelectionGrid", position, selected, content ?? new GUIContent[0], xCount);
-        }
-
-        private static int DoCells(string kind, Rect position, int selected, GUIContent[] content, int columns) {
-            var cells = new GUIControlRecord[content.Length];
-            for (int i = 0; i < content.Length; i++)
-                cells[i] = GUIRecorder.PlaceCell(kind, content[i], position, i, content.Length, columns);
-            return AnswerCells(cells, selected);
-        }
-
-        internal static int AnswerCells(GUIControlRecord[] cells, int selected) {
-            int result = selected;
-            for (int i = 0; i < cells.Length; i++) {
-                if (GUIRecorder.Clicked(cells[i])) result = i;
-            }
-            for (int i = 0; i < cells.Length; i++) cells[i].On = i == result;
-            return result;
-        }
-
         // ---- Text fields --------------------------------------------------------------------------
 
         public static string TextField(Rect position, string text) { return TextField(position, text, -1, skin.textField); }
@@ -212,33 +133,13 @@ namespace UnityEngine
         public static string TextField(Rect position, string text, GUIStyle style) { return TextField(position, text, -1, style); }
 
         public static string TextField(Rect position, string text, int maxLength, GUIStyle style) {
-            return DoTextField(GUIRecorder.Place("TextField", Content(text), position), text, maxLength, null);
+            return DoTextField(GUIRecorder.Place("TextField", Content(text), position), text, maxLength);
         }
 
-        public static string PasswordField(Rect position, string password, char maskChar) { return PasswordField(position, password, maskChar, -1, skin.textField); }
-        public static string PasswordField(Rect position, string password, char maskChar, int maxLength) { return PasswordField(position, password, maskChar, maxLength, skin.textField); }
-        public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style) { return PasswordField(position, password, maskChar, -1, style); }
-
-        public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) {
-            return DoTextField(GUIRecorder.Place("PasswordField", Content(Mask(password, maskChar)), position), password, maxLength, maskChar);
-        }
-
-        public static string TextArea(Rect position, string text) { return TextArea(position, text, -1, skin.textArea); }
-        public static string TextArea(Rect position, string text, int maxLength) { return TextArea(position, text, maxLength, skin.textArea); }
-        public static string TextArea(Rect position, string text, GUIStyle style) { return TextArea(position, text, -1, style); }
-
-        public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) {
-            return DoTextField(GUIRecorder.Place("TextArea", Content(text), position), text, maxLength, null);
-        }
-
-        internal static string DoTextField(GUIControlRecord record, string value, int maxLength, char? mask) {
+        internal static string DoTextField(GUIControlRecord record, string value, int maxLength) {
             string result = GUIRecorder.TextInput(record, value, maxLength);
-            record.Text = mask.HasValue ? Mask(result, mask.Value) : result;
+            record.Text = result;
             return result;
-        }
-
-        internal static string Mask(string text, char maskChar) {
-            return new string(maskChar, text == null ? 0 : text.Length);
         }
 
         // ---- Sliders and scrollbars ---------------------------------------------------------------
@@ -267,29 +168,15 @@ namespace UnityEngine
             return DoScrollbar(GUIRecorder.Place("HorizontalScrollbar", null, position), value, size, leftValue, rightValue);
         }
 
-        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue) {
-            return VerticalScrollbar(position, value, size, topValue, bottomValue, skin.verticalScrollbar);
-        }
-
-        public static float VerticalScrollbar(Rect position, float value, float size, float topValue, float bottomValue, GUIStyle style) {
-            return DoScrollbar(GUIRecorder.Place("VerticalScrollbar", null, position), value, size, topValue, bottomValue);
-        }
-
         internal static float DoScrollbar(GUIControlRecord record, float value, float size, float start, float end) {
             record.Text = GUIRecorder.FormatNumber(value);
             record.Detail = "size:" + GUIRecorder.FormatNumber(size) + " (" + GUIRecorder.FormatNumber(start) + ".." + GUIRecorder.FormatNumber(end) + ")";
             return value;
         }
 
-        // ---- Groups and scroll views --------------------------------------------------------------
+        // ---- Groups -------------------------------------------------------------------------------
 
         public static void BeginGroup(Rect position) { BeginGroup(position, GUIContent.none, GUIStyle.none); }
-        public static void BeginGroup(Rect position, string text) { BeginGroup(position, Content(text), GUIStyle.none); }
-        public static void BeginGroup(Rect position, Texture image) { BeginGroup(position, Content(image), GUIStyle.none); }
-        public static void BeginGroup(Rect position, GUIContent content) { BeginGroup(position, content, GUIStyle.none); }
-        public static void BeginGroup(Rect position, GUIStyle style) { BeginGroup(position, GUIContent.none, style); }
-        public static void BeginGroup(Rect position, string text, GUIStyle style) { BeginGroup(position, Content(text), style); }
-        public static void BeginGroup(Rect position, Texture image, GUIStyle style) { BeginGroup(position, Content(image), style); }
 
         /// <summary>Starts a group: controls inside use coordinates relative to its corner.</summary>
         public static void BeginGroup(Rect position, GUIContent content, GUIStyle style) {
@@ -299,41 +186,6 @@ namespace UnityEngine
         public static void EndGroup() {
             GUIRecorder.EndGroup(GUIFrame.Kind.Group);
         }
-
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) {
-            return BeginScrollView(position, scrollPosition, viewRect, false, false, skin.horizontalScrollbar, skin.verticalScrollbar);
-        }
-
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) {
-            return BeginScrollView(position, scrollPosition, viewRect, alwaysShowHorizontal, alwaysShowVertical, skin.horizontalScrollbar, skin.verticalScrollbar);
-        }
-
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) {
-            return BeginScrollView(position, scrollPosition, viewRect, false, false, horizontalScrollbar, verticalScrollbar);
-        }
-
-        /// <summary>Starts a scroll view: controls inside use the view rect's coordinates, shifted by the scroll position.</summary>
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal,
-                                              bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) {
-            float maxX = System.Math.Max(0f, viewRect.width - position.width);
-            float maxY = System.Math.Max(0f, viewRect.height - position.height);
-            scrollPosition.x = System.Math.Max(0f, System.Math.Min(scrollPosition.x, maxX));
-            scrollPosition.y = System.Math.Max(0f, System.Math.Min(scrollPosition.y, maxY));
-            GUIRecorder.BeginGroup(position, null, null, GUIFrame.Kind.ScrollView,
-                                   position.x - scrollPosition.x - viewRect.x, position.y - scrollPosition.y - viewRect.y);
-            return scrollPosition;
-        }
-
-        public static void EndScrollView() {
-            GUIRecorder.EndGroup(GUIFrame.Kind.ScrollView);
-        }
-
-        public static void EndScrollView(bool handleScrollWheel) {
-            GUIRecorder.EndGroup(GUIFrame.Kind.ScrollView);
-        }
-
-        /// <summary>Scrolls the enclosing scroll view to show a rect (nothing to do here).</summary>
-        public static void ScrollTo(Rect position) { }
 
         // ---- Windows ------------------------------------------------------------------------------
 
@@ -347,11 +199,6 @@ namespace UnityEngine
         public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style) {
             return GUIRecorder.RunWindow(id, clientRect, func, content, style ?? skin.window, false, null);
         }
-
-        /// <summary>Makes the window draggable (nothing to do here).</summary>
-        public static void DragWindow() { }
-
-        public static void DragWindow(Rect position) { }
 
         public static void BringWindowToFront(int windowID) { }
 
@@ -369,10 +216,6 @@ namespace UnityEngine
         /// <summary>Names the next control drawn (for FocusControl).</summary>
         public static void SetNextControlName(string name) {
             GUIRecorder.SetNextControlName(name);
-        }
-
-        public static string GetNameOfFocusedControl() {
-            return GUIRecorder.FocusedControlName;
         }
 
         /// <summary>Gives keyboard focus to the named control: queued typing goes to it.</summary>

@@ -13,18 +13,7 @@ namespace UnityEngine
         public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
         public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
         public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-        public GUIContent(Texture image, string tooltip) { this.image = image; this.tooltip = tooltip; }
-        public GUIContent(string text, Texture image, string tooltip) { this.text = text; this.image = image; this.tooltip = tooltip; }
-
-        public GUIContent(GUIContent src) {
-            if (src != null) {
-                text = src.text;
-                image = src.image;
-                tooltip = src.tooltip;
-            }
-        }
 
         /// <summary>The text; never null.</summary>
         public string text {

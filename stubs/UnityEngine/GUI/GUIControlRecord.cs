@@ -10,9 +10,8 @@ namespace UnityEngine
     /// </summary>
     public class GUIControlRecord
     {
-        /// <summary>Button, RepeatButton, Toggle, Toolbar, SelectionGrid, Label, Box, TextField, PasswordField,
-        /// TextArea, HorizontalSlider, VerticalSlider, HorizontalScrollbar, VerticalScrollbar, Texture (GUI.DrawTexture),
-        /// Window, Draw (GUIStyle.Draw). A group or area with a text is recorded as a Box.</summary>
+        /// <summary>Button, Toggle, Label, Box, TextField, HorizontalSlider, VerticalSlider, HorizontalScrollbar,
+        /// Window. A group or area with a text is recorded as a Box.</summary>
         public string Kind;
         /// <summary>The text shown (a field's value, a slider's value).</summary>
         public string Text = string.Empty;
@@ -29,9 +28,9 @@ namespace UnityEngine
         public int Depth;
         /// <summary>False when drawn with GUI.enabled false.</summary>
         public bool Enabled = true;
-        /// <summary>True for controls a click can answer (buttons, toggles, toolbar and grid cells).</summary>
+        /// <summary>True for controls a click can answer (buttons, toggles).</summary>
         public bool Clickable;
-        /// <summary>Toggle state or selected cell; null for other controls.</summary>
+        /// <summary>Toggle state; null for other controls.</summary>
         public bool? On;
         /// <summary>The name given by GUI.SetNextControlName.</summary>
         public string Name;
@@ -54,9 +53,6 @@ namespace UnityEngine
         internal Rect local;
         internal LayoutEntry entry;
         internal LayoutRoot root;
-        internal int cellIndex = -1;
-        internal int cellCount;
-        internal int cellColumns;
         internal Matrix4x4 matrix;
         internal int textFieldIndex = -1;
         internal int occurrence;

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Controls placed by a layout: vertical and horizontal groups, areas, scroll views, Space and
-    /// FlexibleSpace, Width/Height/Min/Max/Expand options. The rects are worked out when the area, window or
+    /// FlexibleSpace, Width/Height options. The rects are worked out when the area, window or
     /// pass ends, so the recorded rects are plausible; the controls answer input as the GUI ones do.
     /// </summary>
     public static class GUILayout
@@ -33,7 +33,7 @@ namespace UnityEngine
             GUIRecorder.PlaceLayout("Box", content, style ?? GUI.skin.box, options);
         }
 
-        // ---- Button, RepeatButton, Toggle ---------------------------------------------------------
+        // ---- Button, Toggle -----------------------------------------------------------------------
 
         public static bool Button(string text, params GUILayoutOption[] options) { return Button(C(text), GUI.skin.button, options); }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return Button(C(image), GUI.skin.button, options); }
@@ -43,16 +43,6 @@ namespace UnityEngine
 
         public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
             return GUIRecorder.Clicked(GUIRecorder.PlaceLayout("Button", content, style ?? GUI.skin.button, options));
-        }
-
-        public static bool RepeatButton(string text, params GUILayoutOption[] options) { return RepeatButton(C(text), GUI.skin.button, options); }
-        public static bool RepeatButton(Texture image, params GUILayoutOption[] options) { return RepeatButton(C(image), GUI.skin.button, options); }
-        public static bool RepeatButton(GUIContent content, params GUILayoutOption[] options) { return RepeatButton(content, GUI.skin.button, options); }
-        public static bool RepeatButton(string text, GUIStyle style, params GUILayoutOption[] options) { return RepeatButton(C(text), style, options); }
-        public static bool RepeatButton(Texture image, GUIStyle style, params GUILayoutOption[] options) { return RepeatButton(C(image), style, options); }
-
-        public static bool RepeatButton(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
-            return GUIRecorder.Clicked(GUIRecorder.PlaceLayout("RepeatButton", content, style ?? GUI.skin.button, options));
         }
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return Toggle(value, C(text), GUI.skin.toggle, options); }
@@ -65,38 +55,6 @@ namespace UnityEngine
             return GUI.DoToggle(GUIRecorder.PlaceLayout("Toggle", content, style ?? GUI.skin.toggle, options), value);
         }
 
-        // ---- Toolbar, SelectionGrid ---------------------------------------------------------------
-
-        public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return Toolbar(selected, GUI.Contents(texts), GUI.skin.button, options); }
-        public static int Toolbar(int selected, Texture[] images, params GUILayoutOption[] options) { return Toolbar(selected, GUI.Contents(images), GUI.skin.button, options); }
-        public static int Toolbar(int selected, GUIContent[] content, params GUILayoutOption[] options) { return Toolbar(selected, content, GUI.skin.button, options); }
-        public static int Toolbar(int selected, string[] texts, GUIStyle style, params GUILayoutOption[] options) { return Toolbar(selected, GUI.Contents(texts), style, options); }
-        public static int Toolbar(int selected, Texture[] images, GUIStyle style, params GUILayoutOption[] options) { return Toolbar(selected, GUI.Contents(images), style, options); }
-
-        public static int Toolbar(int selected, GUIContent[] content, GUIStyle style, params GUILayoutOption[] options) {
-            if (content == null) content = new GUIContent[0];
-            return DoCells("Toolbar", selected, content, content.Length, style ?? GUI.skin.button, options);
-        }
-
-        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return SelectionGrid(selected, GUI.Contents(texts), xCount, GUI.skin.button, options); }
-        public static int SelectionGrid(int selected, Texture[] images, int xCount, params GUILayoutOption[] options) { return SelectionGrid(selected, GUI.Contents(images), xCount, GUI.skin.button, options); }
-        public static int SelectionGrid(int selected, GUIContent[] content, int xCount, params GUILayoutOption[] options) { return SelectionGrid(selected, content, xCount, GUI.skin.button, options); }
-        public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) { return SelectionGrid(selected, GUI.Contents(texts), xCount, style, options); }
-        public static int SelectionGrid(int selected, Texture[] images, int xCount, GUIStyle style, params GUILayoutOption[] options) { return SelectionGrid(selected, GUI.Contents(images), xCount, style, options); }
-
-        public static int SelectionGrid(int selected, GUIContent[] content, int xCount, GUIStyle style, params GUILayoutOption[] options) {
-            return DoCells("SelectionGrid", selected, content ?? new GUIContent[0], xCount, style ?? GUI.skin.button, options);
-        }
-
-        private static int DoCells(string kind, int selected, GUIContent[] content, int columns, GUIStyle style, GUILayoutOption[] options) {
-            LayoutRoot root;
-            LayoutLeaf leaf = GUIRecorder.AddLayoutCells(content, columns, style, options, out root);
-            var cells = new GUIControlRecord[content.Length];
-            for (int i = 0; i < content.Length; i++)
-                cells[i] = GUIRecorder.PlaceLayoutCell(kind, content[i], leaf, root, i, content.Length, columns);
-            return GUI.AnswerCells(cells, selected);
-        }
-
         // ---- Text fields --------------------------------------------------------------------------
 
         public static string TextField(string text, params GUILayoutOption[] options) { return TextField(text, -1, GUI.skin.textField, options); }
@@ -105,25 +63,7 @@ namespace UnityEngine
 
         public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) {
             GUIControlRecord r = GUIRecorder.PlaceLayout("TextField", C(text ?? string.Empty), style ?? GUI.skin.textField, options);
-            return GUI.DoTextField(r, text, maxLength, null);
-        }
-
-        public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) { return PasswordField(password, maskChar, -1, GUI.skin.textField, options); }
-        public static string PasswordField(string password, char maskChar, int maxLength, params GUILayoutOption[] options) { return PasswordField(password, maskChar, maxLength, GUI.skin.textField, options); }
-        public static string PasswordField(string password, char maskChar, GUIStyle style, params GUILayoutOption[] options) { return PasswordField(password, maskChar, -1, style, options); }
-
-        public static string PasswordField(string password, char maskChar, int maxLength, GUIStyle style, params GUILayoutOption[] options) {
-            GUIControlRecord r = GUIRecorder.PlaceLayout("PasswordField", C(GUI.Mask(password, maskChar)), style ?? GUI.skin.textField, options);
-            return GUI.DoTextField(r, password, maxLength, maskChar);
-        }
-
-        public static string TextArea(string text, params GUILayoutOption[] options) { return TextArea(text, -1, GUI.skin.textArea, options); }
-        public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) { return TextArea(text, maxLength, GUI.skin.textArea, options); }
-        public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return TextArea(text, -1, style, options); }
-
-        public static string TextArea(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) {
-            GUIControlRecord r = GUIRecorder.PlaceLayout("TextArea", C(text ?? string.Empty), style ?? GUI.skin.textArea, options);
-            return GUI.DoTextField(r, text, maxLength, null);
+            return GUI.DoTextField(r, text, maxLength);
         }
 
         // ---- Sliders and scrollbars ---------------------------------------------------------------
@@ -155,15 +95,6 @@ namespace UnityEngine
             return GUI.DoScrollbar(r, value, size, leftValue, rightValue);
         }
 
-        public static float VerticalScrollbar(float value, float size, float topValue, float bottomValue, params GUILayoutOption[] options) {
-            return VerticalScrollbar(value, size, topValue, bottomValue, GUI.skin.verticalScrollbar, options);
-        }
-
-        public static float VerticalScrollbar(float value, float size, float topValue, float bottomValue, GUIStyle style, params GUILayoutOption[] options) {
-            GUIControlRecord r = GUIRecorder.PlaceLayout("VerticalScrollbar", null, style ?? GUI.skin.verticalScrollbar, options);
-            return GUI.DoScrollbar(r, value, size, topValue, bottomValue);
-        }
-
         // ---- Spaces -------------------------------------------------------------------------------
 
         /// <summary>A fixed gap along the current group's direction.</summary>
@@ -179,9 +110,6 @@ namespace UnityEngine
         // ---- Groups -------------------------------------------------------------------------------
 
         public static void BeginHorizontal(params GUILayoutOption[] options) { BeginHorizontal(GUIContent.none, GUIStyle.none, options); }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { BeginHorizontal(GUIContent.none, style, options); }
-        public static void BeginHorizontal(string text, GUIStyle style, params GUILayoutOption[] options) { BeginHorizontal(C(text), style, options); }
-        public static void BeginHorizontal(Texture image, GUIStyle style, params GUILayoutOption[] options) { BeginHorizontal(C(image), style, options); }
 
         public static void BeginHorizontal(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
             GUIRecorder.BeginLayoutGroup(false, content, style, options);
@@ -192,9 +120,6 @@ namespace UnityEngine
         }
 
         public static void BeginVertical(params GUILayoutOption[] options) { BeginVertical(GUIContent.none, GUIStyle.none, options); }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { BeginVertical(GUIContent.none, style, options); }
-        public static void BeginVertical(string text, GUIStyle style, params GUILayoutOption[] options) { BeginVertical(C(text), style, options); }
-        public static void BeginVertical(Texture image, GUIStyle style, params GUILayoutOption[] options) { BeginVertical(C(image), style, options); }
 
         public static void BeginVertical(GUIContent content, GUIStyle style, params GUILayoutOption[] options) {
             GUIRecorder.BeginLayoutGroup(true, content, style, options);
@@ -207,12 +132,6 @@ namespace UnityEngine
         // ---- Areas --------------------------------------------------------------------------------
 
         public static void BeginArea(Rect screenRect) { BeginArea(screenRect, GUIContent.none, GUIStyle.none); }
-        public static void BeginArea(Rect screenRect, string text) { BeginArea(screenRect, C(text), GUIStyle.none); }
-        public static void BeginArea(Rect screenRect, Texture image) { BeginArea(screenRect, C(image), GUIStyle.none); }
-        public static void BeginArea(Rect screenRect, GUIContent content) { BeginArea(screenRect, content, GUIStyle.none); }
-        public static void BeginArea(Rect screenRect, GUIStyle style) { BeginArea(screenRect, GUIContent.none, style); }
-        public static void BeginArea(Rect screenRect, string text, GUIStyle style) { BeginArea(screenRect, C(text), style); }
-        public static void BeginArea(Rect screenRect, Texture image, GUIStyle style) { BeginArea(screenRect, C(image), style); }
 
         /// <summary>Starts a layout at a fixed rect (relative to the current group).</summary>
         public static void BeginArea(Rect screenRect, GUIContent content, GUIStyle style) {
@@ -227,27 +146,6 @@ namespace UnityEngine
 
         public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) {
             return BeginScrollView(scrollPosition, false, false, GUI.skin.horizontalScrollbar, GUI.skin.verticalScrollbar, GUI.skin.scrollView, options);
-        }
-
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) {
-            return BeginScrollView(scrollPosition, alwaysShowHorizontal, alwaysShowVertical, GUI.skin.horizontalScrollbar, GUI.skin.verticalScrollbar, GUI.skin.scrollView, options);
-        }
-
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) {
-            return BeginScrollView(scrollPosition, false, false, horizontalScrollbar, verticalScrollbar, GUI.skin.scrollView, options);
-        }
-
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style) {
-            return BeginScrollView(scrollPosition, false, false, GUI.skin.horizontalScrollbar, GUI.skin.verticalScrollbar, style, null);
-        }
-
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) {
-            return BeginScrollView(scrollPosition, false, false, GUI.skin.horizontalScrollbar, GUI.skin.verticalScrollbar, style, options);
-        }
-
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical,
-                                              GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) {
-            return BeginScrollView(scrollPosition, alwaysShowHorizontal, alwaysShowVertical, horizontalScrollbar, verticalScrollbar, GUI.skin.scrollView, options);
         }
 
         /// <summary>Starts a scroll view in the layout; returns the scroll position, kept within the content of the last pass.</summary>
@@ -278,11 +176,5 @@ namespace UnityEngine
 
         public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Kind.FixedWidth, width); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.FixedHeight, height); }
-        public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
-        public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
-        public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MinHeight, minHeight); }
-        public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MaxHeight, maxHeight); }
-        public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.StretchWidth, expand ? 1f : 0f); }
-        public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.StretchHeight, expand ? 1f : 0f); }
     }
 }

@@ -10,15 +10,13 @@ namespace UnityEngine
     /// </summary>
     internal sealed class GUIFrame
     {
-        internal enum Kind { Screen, Group, Area, Window, ScrollView, LayoutScrollView }
+        internal enum Kind { Screen, Group, Area, Window, LayoutScrollView }
 
         internal readonly Kind kind;
         internal readonly GUIFrame parent;
         internal readonly float offsetX;
         internal readonly float offsetY;
         internal readonly LayoutScroll anchor;
-        private bool hasClip;
-        private float clipX, clipY, clipW, clipH;
 
         internal GUIFrame(Kind kind, GUIFrame parent, float offsetX, float offsetY) {
             this.kind = kind;
@@ -33,21 +31,12 @@ namespace UnityEngine
             this.anchor = anchor;
         }
 
-        /// <summary>Controls outside this rect (in the parent's coordinates) are hidden.</summary>
-        internal void SetClip(Rect rect) {
-            hasClip = true;
-            clipX = rect.x;
-            clipY = rect.y;
-            clipW = rect.width;
-            clipH = rect.height;
-        }
-
         /// <summary>False when a screen rect (before GUI.matrix) lies wholly outside the clip of this scroll view
         /// or an outer one. Groups, areas and windows hide nothing: the text sizes here are estimates, not the
         /// real skin's, so content the real skin fitted may stick out.</summary>
         internal bool Shows(float x, float y, float w, float h) {
             for (GUIFrame f = this; f != null; f = f.parent) {
-                if (f.kind != Kind.ScrollView && f.kind != Kind.LayoutScrollView) continue;
+                if (f.kind != Kind.LayoutScrollView) continue;
                 float cx, cy, cw, ch;
                 if (f.anchor != null) {
                     if (!f.anchor.arranged) continue;
@@ -55,11 +44,6 @@ namespace UnityEngine
                     cy = f.anchor.y;
                     cw = f.anchor.w;
                     ch = f.anchor.h;
-                } else if (f.hasClip) {
-                    cx = f.clipX;
-                    cy = f.clipY;
-                    cw = f.clipW;
-                    ch = f.clipH;
                 } else {
                     continue;
                 }
@@ -129,17 +113,6 @@ namespace UnityEngine
                         minW = maxW = o.value;
                         stretchW = 0f;
                         break;
-                    case GUILayoutOption.Kind.MinWidth:
-                        minW = o.value;
-                        if (maxW < minW) maxW = minW;
-                        break;
-                    case GUILayoutOption.Kind.MaxWidth:
-                        maxW = o.value;
-                        if (minW > maxW) minW = maxW;
-                        break;
-                    case GUILayoutOption.Kind.StretchWidth:
-                        stretchW = o.value;
-                        break;
                 }
             }
         }
@@ -152,17 +125,6 @@ namespace UnityEngine
                     case GUILayoutOption.Kind.FixedHeight:
                         minH = maxH = o.value;
                         stretchH = 0f;
-                        break;
-                    case GUILayoutOption.Kind.MinHeight:
-                        minH = o.value;
-                        if (maxH < minH) maxH = minH;
-                        break;
-                    case GUILayoutOption.Kind.MaxHeight:
-                        maxH = o.value;
-                        if (minH > maxH) minH = maxH;
-                        break;
-                    case GUILayoutOption.Kind.StretchHeight:
-                        stretchH = o.value;
                         break;
                 }
             }
@@ -203,8 +165,6 @@ namespace UnityEngine
         internal GUIStyle style;
         internal GUIContent content;
         internal float space;
-        internal GUIContent[] cells;
-        internal int columns;
 
         internal override void CalcWidth() {
             stretchW = 0f;
@@ -218,14 +178,7 @@ namespace UnityEngine
                     return;
             }
             float min, max;
-            if (cells != null) {
-                float cell = 0f;
-                foreach (GUIContent c in cells) cell = Math.Max(cell, style.CalcSize(c).x);
-                int cols = Math.Max(1, Math.Min(columns, Math.Max(1, cells.Length)));
-                min = max = cell * cols;
-            } else {
-                style.CalcMinMaxWidth(content, out min, out max);
-            }
+            style.CalcMinMaxWidth(content, out min, out max);
             minW = min;
             maxW = max;
             stretchW = style.stretchWidth ? 1f : 0f;
@@ -247,16 +200,7 @@ namespace UnityEngine
                     stretchH = inVertical ? FlexibleWeight : 0f;
                     return;
             }
-            float hh;
-            if (cells != null) {
-                float cell = 0f;
-                foreach (GUIContent c in cells) cell = Math.Max(cell, style.CalcSize(c).y);
-                int cols = Math.Max(1, Math.Min(columns, Math.Max(1, cells.Length)));
-                int rows = Math.Max(1, (cells.Length + cols - 1) / cols);
-                hh = cell * rows;
-            } else {
-                hh = style.isHeightDependantOnWidth ? style.CalcHeight(content, w) : style.CalcSize(content).y;
-            }
+            float hh = style.isHeightDependantOnWidth ? style.CalcHeight(content, w) : style.CalcSize(content).y;
             minH = maxH = hh;
             stretchH = style.stretchHeight ? 1f : 0f;
             if (style.fixedHeight > 0f) {
@@ -528,11 +472,7 @@ namespace UnityEngine
                 if (o == null) continue;
                 switch (o.kind) {
                     case GUILayoutOption.Kind.FixedWidth: if (width) size = o.value; break;
-                    case GUILayoutOption.Kind.MinWidth: if (width) size = Math.Max(size, o.value); break;
-                    case GUILayoutOption.Kind.MaxWidth: if (width) size = Math.Min(size, o.value); break;
                     case GUILayoutOption.Kind.FixedHeight: if (!width) size = o.value; break;
-                    case GUILayoutOption.Kind.MinHeight: if (!width) size = Math.Max(size, o.value); break;
-                    case GUILayoutOption.Kind.MaxHeight: if (!width) size = Math.Min(size, o.value); break;
                 }
             }
         }

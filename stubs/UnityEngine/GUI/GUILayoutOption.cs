@@ -1,12 +1,12 @@
 // Unity engine stand-in: GUILayoutOption, a size option for a GUILayout control (GUILayout.Width and others).
 namespace UnityEngine
 {
-    /// <summary>A layout option made by GUILayout.Width, Height, MinWidth, ExpandWidth and the others.</summary>
+    /// <summary>A layout option made by GUILayout.Width or Height.</summary>
     public sealed class GUILayoutOption
     {
         internal enum Kind
         {
-            FixedWidth, FixedHeight, MinWidth, MaxWidth, MinHeight, MaxHeight, StretchWidth, StretchHeight,
+            FixedWidth, FixedHeight,
         }
 
         internal readonly Kind kind;

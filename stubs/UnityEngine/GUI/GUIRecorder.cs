@@ -84,14 +84,8 @@ namespace UnityEngine
         /// <summary>True while queued text waits for a text field.</summary>
         public static bool HasPendingType { get { return pendingType != null; } }
 
-        /// <summary>True while a queued slider value waits for its slider.</summary>
-        public static bool HasPendingSlider { get { return pendingSliders.Count > 0; } }
-
         /// <summary>The controls of the last Repaint pass, in drawing order (higher GUI.depth first, then call order).</summary>
         public static IList<GUIControlRecord> LastScreen { get { return lastScreen.AsReadOnly(); } }
-
-        /// <summary>True while an OnGUI pass runs.</summary>
-        public static bool InPass { get { return inPass; } }
 
         internal static GUISkin DefaultSkin {
             get {
@@ -361,44 +355,6 @@ namespace UnityEngine
             return r;
         }
 
-        /// <summary>Records one cell of a toolbar or selection grid whose whole rect is given.</summary>
-        internal static GUIControlRecord PlaceCell(string kind, GUIContent content, Rect rect, int index, int count, int columns) {
-            GUIControlRecord r = Place(kind, content, rect);
-            r.cellIndex = index;
-            r.cellCount = count;
-            r.cellColumns = columns;
-            return r;
-        }
-
-        /// <summary>Records one cell of a toolbar or selection grid placed by the layout (one entry for all cells).</summary>
-        internal static GUIControlRecord PlaceLayoutCell(string kind, GUIContent content, LayoutLeaf leaf, LayoutRoot root,
-                                                         int index, int count, int columns) {
-            GUIControlRecord r = NewRecord(kind, content);
-            r.frame = CurrentFrame;
-            r.entry = leaf;
-            r.root = root;
-            r.cellIndex = index;
-            r.cellCount = count;
-            r.cellColumns = columns;
-            return r;
-        }
-
-        /// <summary>Adds the layout entry of a toolbar or selection grid.</summary>
-        internal static LayoutLeaf AddLayoutCells(GUIContent[] cells, int columns, GUIStyle style, GUILayoutOption[] options, out LayoutRoot root) {
-            var leaf = new LayoutLeaf {
-                kind = LayoutLeaf.Kind.Control,
-                style = style ?? GUIStyle.none,
-                content = GUIContent.none,
-                cells = cells ?? new GUIContent[0],
-                columns = columns,
-                options = options,
-                margin = (style ?? GUIStyle.none).margin ?? LayoutEntry.NoOffset,
-            };
-            root = CurrentRoot();
-            root.Top.Add(leaf);
-            return leaf;
-        }
-
         internal static void AddSpace(float pixels) {
             CurrentRoot().Top.Add(new LayoutLeaf { kind = LayoutLeaf.Kind.Space, space = pixels });
         }
@@ -495,7 +451,6 @@ namespace UnityEngine
             if (content != null && (content.text.Length > 0 || content.image != null)) Place("Box", content, rect);
             int before = frames.Count;
             var frame = new GUIFrame(GUIFrame.Kind.Area, CurrentFrame, rect.x, rect.y);
-            frame.SetClip(rect);
             frames.Add(frame);
             var root = new LayoutRoot(LayoutRoot.Kind.Area, frame, new Rect(0f, 0f, rect.width, rect.height),
                                       style != null ? style.padding : null);
@@ -530,7 +485,6 @@ namespace UnityEngine
         internal static void BeginGroup(Rect rect, GUIContent content, GUIStyle style, GUIFrame.Kind kind, float ox, float oy) {
             if (content != null && (content.text.Length > 0 || content.image != null)) Place("Box", content, rect);
             var frame = new GUIFrame(kind, CurrentFrame, ox, oy);
-            frame.SetClip(rect);
             frames.Add(frame);
             UpdateMouse();
         }
@@ -552,7 +506,6 @@ namespace UnityEngine
             int rootsBefore = roots.Count;
             int? savedWindow = currentWindow;
             var frame = new GUIFrame(GUIFrame.Kind.Window, screenFrame, rect.x, rect.y);
-            frame.SetClip(rect);
             frames.Add(frame);
             var root = new LayoutRoot(LayoutRoot.Kind.Window, frame, new Rect(0f, 0f, rect.width, rect.height),
                                       style != null ? style.padding : null);
@@ -570,7 +523,6 @@ namespace UnityEngine
                     Vector2 size = root.ArrangeToFit(rect.width, rect.height, options);
                     result = new Rect(rect.x, rect.y, size.x, size.y);
                     record.local = result;
-                    frame.SetClip(result);
                 } else {
                     root.Arrange();
                 }
@@ -597,25 +549,6 @@ namespace UnityEngine
             return new Vector2(s.x, s.y);
         }
 
-        /// <summary>A screen point in the coordinates of the current frame (GUI.matrix undone).</summary>
-        internal static Vector2 FromScreen(Vector2 p) {
-            Matrix4x4 m = GUI.matrix;
-            Vector3 o = m.MultiplyPoint3x4(new Vector3(0f, 0f, 0f));
-            Vector3 ax = m.MultiplyPoint3x4(new Vector3(1f, 0f, 0f));
-            Vector3 ay = m.MultiplyPoint3x4(new Vector3(0f, 1f, 0f));
-            float a = ax.x - o.x, b = ay.x - o.x, c = ax.y - o.y, d = ay.y - o.y;
-            float det = a * d - b * c;
-            float px = p.x - o.x, py = p.y - o.y;
-            float gx = p.x, gy = p.y;
-            if (Math.Abs(det) > 1e-6f) {
-                gx = (d * px - b * py) / det;
-                gy = (-c * px + a * py) / det;
-            }
-            float ox, oy;
-            CurrentFrame.Origin(out ox, out oy);
-            return new Vector2(gx - ox, gy - oy);
-        }
-
         // ------------------------------------------------------------------------------------------
         // Rects
         // ------------------------------------------------------------------------------------------
@@ -630,12 +563,6 @@ namespace UnityEngine
 
         private static void Resolve(GUIControlRecord r) {
             Rect local = r.entry != null ? new Rect(r.entry.x, r.entry.y, r.entry.w, r.entry.h) : r.local;
-            if (r.cellIndex >= 0 && r.cellCount > 0) {
-                int cols = Math.Max(1, Math.Min(r.cellColumns, r.cellCount));
-                int rows = (r.cellCount + cols - 1) / cols;
-                float cw = local.width / cols, ch = local.height / rows;
-                local = new Rect(local.x + cw * (r.cellIndex % cols), local.y + ch * (r.cellIndex / cols), cw, ch);
-            }
             float ox = 0f, oy = 0f;
             if (r.frame != null) r.frame.Origin(out ox, out oy);
             float x = local.x + ox, y = local.y + oy;
@@ -789,8 +716,6 @@ namespace UnityEngine
             keyboardControlId = focusedName == null ? 0 : -1;
         }
 
-        internal static string FocusedControlName { get { return focusedName ?? string.Empty; } }
-
         internal static int KeyboardControl {
             get { return keyboardControlId; }
             set {
@@ -809,12 +734,6 @@ namespace UnityEngine
             if (!ownerKnown) return;
             depthByOwner[currentOwner] = depth;
             for (int i = segmentStart; i < records.Count; i++) records[i].Depth = depth;
-        }
-
-        /// <summary>GUIStyle.Draw with content: recorded as a "Draw" control.</summary>
-        internal static void RecordStyleDraw(Rect position, GUIContent content, GUIStyle style) {
-            if (content == null || (content.text.Length == 0 && content.image == null)) return;
-            Place("Draw", content, position);
         }
     }
 }

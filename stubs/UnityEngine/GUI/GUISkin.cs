@@ -7,15 +7,13 @@ namespace UnityEngine
     /// <summary>
     /// A set of styles. The built-in styles have plausible default sizes. FindStyle and GetStyle answer every
     /// name: a style the skin does not have yet is made from the closest built-in style (by its name: toggle,
-    /// button, textfield, box, window, else label), keeps the name asked for and is kept in customStyles.
+    /// button, textfield, box, window, else label), keeps the name asked for and is kept in the skin.
     /// </summary>
     public class GUISkin : Object
     {
         private readonly Dictionary<string, GUIStyle> styleCache =
             new Dictionary<string, GUIStyle>(StringComparer.OrdinalIgnoreCase);
         private readonly List<GUIStyle> custom = new List<GUIStyle>();
-
-        public Font font;
 
         public GUIStyle box;
         public GUIStyle label;
@@ -81,18 +79,6 @@ namespace UnityEngine
             verticalScrollbarUpButton = Make("verticalscrollbarupbutton", 0, 0, 0, 0, 0, 0, 0, 0);
             verticalScrollbarDownButton = Make("verticalscrollbardownbutton", 0, 0, 0, 0, 0, 0, 0, 0);
             scrollView = Make("scrollview", 0, 0, 0, 0, 0, 0, 0, 0);
-        }
-
-        /// <summary>The styles the skin holds besides the built-in ones (made on demand by FindStyle too).</summary>
-        public GUIStyle[] customStyles {
-            get { return custom.ToArray(); }
-            set {
-                custom.Clear();
-                if (value != null)
-                    foreach (GUIStyle s in value)
-                        if (s != null) custom.Add(s);
-                styleCache.Clear();
-            }
         }
 
         /// <summary>The style with that name (any case); made from a default if the skin lacks it.</summary>

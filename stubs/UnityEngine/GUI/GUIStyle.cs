@@ -94,9 +94,6 @@ namespace UnityEngine
             set { styleName = value ?? string.Empty; }
         }
 
-        /// <summary>The height of one line of text.</summary>
-        public float lineHeight { get { return LineHeight; } }
-
         /// <summary>True when the height depends on the width (word wrap).</summary>
         public bool isHeightDependantOnWidth {
             get { return fixedHeight == 0f && wordWrap && imagePosition != ImagePosition.ImageOnly; }
@@ -184,38 +181,6 @@ namespace UnityEngine
                 if (content.image != null && imagePosition == ImagePosition.ImageLeft) w += content.image.width;
                 minWidth = Math.Min(maxWidth, w);
             }
-        }
-
-        /// <summary>The size of a control showing the content within the given inner size, padding added.</summary>
-        public Vector2 CalcScreenSize(Vector2 contentSize) {
-            return new Vector2(
-                fixedWidth > 0f ? fixedWidth : contentSize.x + padding.horizontal,
-                fixedHeight > 0f ? fixedHeight : contentSize.y + padding.vertical);
-        }
-
-        /// <summary>Draws the background only: nothing to record.</summary>
-        public void Draw(Rect position, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) {
-        }
-
-        /// <summary>Draws the content: recorded as a "Draw" control.</summary>
-        public void Draw(Rect position, string text, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) {
-            Draw(position, new GUIContent(text), isHover, isActive, on, hasKeyboardFocus);
-        }
-
-        public void Draw(Rect position, Texture image, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) {
-            Draw(position, new GUIContent(image), isHover, isActive, on, hasKeyboardFocus);
-        }
-
-        public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) {
-            GUIRecorder.RecordStyleDraw(position, content, this);
-        }
-
-        public void Draw(Rect position, GUIContent content, int controlID) {
-            GUIRecorder.RecordStyleDraw(position, content, this);
-        }
-
-        public void Draw(Rect position, GUIContent content, int controlID, bool on) {
-            GUIRecorder.RecordStyleDraw(position, content, this);
         }
 
         public override string ToString() {

@@ -1,34 +1,18 @@
 // Unity engine stand-in: GUIUtility, control ids, hot and keyboard control, point conversion and GUI.matrix helpers.
 namespace UnityEngine
 {
-    /// <summary>Helpers for GUI code: control ids, hot/keyboard control, coordinates, rotating and scaling GUI.matrix.</summary>
+    /// <summary>Helpers for GUI code: control ids, hot control, coordinates, rotating and scaling GUI.matrix.</summary>
     public static class GUIUtility
     {
         /// <summary>The control being dragged (set and cleared by the scripts).</summary>
         public static int hotControl { get; set; }
 
-        /// <summary>The control with keyboard focus; 0 clears the focus.</summary>
-        public static int keyboardControl {
-            get { return GUIRecorder.KeyboardControl; }
-            set { GUIRecorder.KeyboardControl = value; }
-        }
-
         /// <summary>A control id, the same for the same call order in each pass.</summary>
-        public static int GetControlID(FocusType focus) { return GUIRecorder.NextControlId(); }
         public static int GetControlID(int hint, FocusType focus) { return GUIRecorder.NextControlId(); }
-        public static int GetControlID(GUIContent contents, FocusType focus) { return GUIRecorder.NextControlId(); }
-        public static int GetControlID(FocusType focus, Rect position) { return GUIRecorder.NextControlId(); }
-        public static int GetControlID(int hint, FocusType focus, Rect position) { return GUIRecorder.NextControlId(); }
-        public static int GetControlID(GUIContent contents, FocusType focus, Rect position) { return GUIRecorder.NextControlId(); }
 
         /// <summary>A point of the current group in screen coordinates.</summary>
         public static Vector2 GUIToScreenPoint(Vector2 guiPoint) {
             return GUIRecorder.ToScreen(guiPoint);
-        }
-
-        /// <summary>A screen point in the coordinates of the current group.</summary>
-        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) {
-            return GUIRecorder.FromScreen(screenPoint);
         }
 
         /// <summary>Rotates GUI.matrix by angle degrees around a pivot (current group coordinates).</summary>

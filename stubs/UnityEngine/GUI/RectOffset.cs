@@ -24,16 +24,6 @@ namespace UnityEngine
         /// <summary>top + bottom.</summary>
         public int vertical { get { return top + bottom; } }
 
-        /// <summary>The rect grown by these offsets.</summary>
-        public Rect Add(Rect rect) {
-            return new Rect(rect.x - left, rect.y - top, rect.width + horizontal, rect.height + vertical);
-        }
-
-        /// <summary>The rect shrunk by these offsets.</summary>
-        public Rect Remove(Rect rect) {
-            return new Rect(rect.x + left, rect.y + top, rect.width - horizontal, rect.height - vertical);
-        }
-
         internal RectOffset Copy() { return new RectOffset(left, right, top, bottom); }
 
         public override string ToString() {
