@@ -53,7 +53,6 @@ namespace UnityEngine
         public float weight;
         public float speed = 1f;
         public float time;
-        public int layer;
         public WrapMode wrapMode;
 
         internal AnimationState(Animation owner, AnimationClip clip, string name) {
@@ -70,18 +69,6 @@ namespace UnityEngine
         }
 
         public float length { get { return clip == null ? 0f : clip.length; } }
-
-        /// <summary>time / length.</summary>
-        public float normalizedTime {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
-
-        /// <summary>speed / length: the change of normalizedTime a second.</summary>
-        public float normalizedSpeed {
-            get { return length > 0f ? speed / length : 0f; }
-            set { speed = value * length; }
-        }
     }
 
     /// <summary>
@@ -104,7 +91,6 @@ namespace UnityEngine
 
         public AnimationClip clip;
         public bool playAutomatically = true;
-        public bool animatePhysics;
         public WrapMode wrapMode = WrapMode.Default;
 
         public Animation() { stateOwner = GetInstanceID(); }
@@ -124,11 +110,6 @@ namespace UnityEngine
                 foreach (AnimationState s in states) if (s.enabled) return true;
                 return false;
             }
-        }
-
-        public bool IsPlaying(string name) {
-            AnimationState s = this[name];
-            return s != null && s.enabled;
         }
 
         public bool Play() { return Play(AnimationPlayMode.Stop); }
@@ -164,37 +145,6 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>As Play: there is no blending, the state plays at once.</summary>
-        public void CrossFade(string animation) { Play(animation); }
-
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
-
-        public void Stop() {
-            Sync();
-            foreach (AnimationState s in states) {
-                s.queued = false;
-                Rewind(s);
-            }
-        }
-
-        public void Stop(string name) {
-            AnimationState s = this[name];
-            if (s != null) {
-                s.queued = false;
-                Rewind(s);
-            }
-        }
-
-        public void Rewind() {
-            Sync();
-            foreach (AnimationState s in states) s.time = 0f;
-        }
-
-        public void Rewind(string name) {
-            AnimationState s = this[name];
-            if (s != null) s.time = 0f;
-        }
-
         /// <summary>Adds the clip under a new name (replacing a state of that name).</summary>
         public void AddClip(AnimationClip clip, string newName) {
             Sync();
@@ -207,24 +157,6 @@ namespace UnityEngine
             Sync();
             states.RemoveAll(s => s.name == clipName);
         }
-
-        public void RemoveClip(AnimationClip clip) {
-            Sync();
-            states.RemoveAll(s => ReferenceEquals(s.clip, clip));
-        }
-
-        public int GetClipCount() {
-            Sync();
-            return states.Count;
-        }
-
-        public AnimationClip GetClip(string name) {
-            AnimationState s = this[name];
-            return s == null ? null : s.clip;
-        }
-
-        /// <summary>Nothing to sample: there are no curves.</summary>
-        public void Sample() { }
 
         public IEnumerator GetEnumerator() {
             Sync();

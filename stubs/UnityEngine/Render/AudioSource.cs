@@ -1,6 +1,4 @@
 // Unity engine stand-in: AudioSource, data only: nothing is heard; isPlaying and time follow the frame steps.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     /// <summary>
@@ -20,18 +18,14 @@ namespace UnityEngine
         private float position;
         private float delayLeft;
         private bool playing;
-        private bool paused;
         private bool wasLive;
-        private List<float> oneShotsLeft = new List<float>();
         // The instance that owns the play state above: Instantiate copies every field, and a copy
         // starts silent as a new source does.
         private int stateOwner;
 
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public bool ignoreListenerVolume;
         public bool ignoreListenerPause;
 
         public AudioSource() { stateOwner = GetInstanceID(); }
@@ -53,11 +47,11 @@ namespace UnityEngine
             set { sourceVolume = Mathf.Clamp01(value); }
         }
 
-        /// <summary>True while the clip or a one-shot plays (also during a Play delay); false while paused.</summary>
+        /// <summary>True while the clip plays (also during a Play delay).</summary>
         public bool isPlaying {
             get {
                 Sync();
-                return !paused && (playing || oneShotsLeft.Count > 0);
+                return playing;
             }
         }
 
@@ -74,18 +68,11 @@ namespace UnityEngine
             }
         }
 
-        public int timeSamples {
-            get { return currentClip == null ? 0 : (int)(time * currentClip.frequency); }
-            set { time = currentClip == null || currentClip.frequency <= 0 ? 0f : (float)value / currentClip.frequency; }
-        }
-
-        /// <summary>Plays the clip from its start, or goes on after Pause.</summary>
+        /// <summary>Plays the clip from its start.</summary>
         public void Play() { Play(0f); }
 
         /// <summary>Plays after a delay given in samples at 44.1 kHz (Unity 3 form).</summary>
         public void Play(ulong delay) { Play(delay / 44100f); }
-
-        public void PlayDelayed(float delay) { Play(delay < 0f ? 0f : delay); }
 
         private void Play(float delaySeconds) {
             Sync();
@@ -94,35 +81,15 @@ namespace UnityEngine
                 return;
             }
             if (currentClip == null) return;
-            if (paused && playing && delaySeconds <= 0f) {
-                paused = false;
-                return;
-            }
-            paused = false;
             playing = true;
             position = 0f;
             delayLeft = delaySeconds;
-        }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        /// <summary>Plays the clip once beside the source's own clip; it counts in isPlaying until it ends.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale) {
-            Sync();
-            if (clip == null || !IsLive) return;
-            oneShotsLeft.Add(clip.length);
         }
 
         /// <summary>Stops and rewinds.</summary>
         public void Stop() {
             OwnState();
             Halt();
-        }
-
-        /// <summary>Keeps the place; Play goes on from it.</summary>
-        public void Pause() {
-            Sync();
-            if (playing || oneShotsLeft.Count > 0) paused = true;
         }
 
         /// <summary>
@@ -143,12 +110,7 @@ namespace UnityEngine
 
         private void Step(float dt) {
             Sync();
-            if (paused || (AudioListener.pause && !ignoreListenerPause)) return;
-            float rate = pitch < 0f ? -pitch : pitch;
-            for (int i = oneShotsLeft.Count - 1; i >= 0; i--) {
-                oneShotsLeft[i] -= dt * rate;
-                if (oneShotsLeft[i] <= 0f) oneShotsLeft.RemoveAt(i);
-            }
+            if (AudioListener.pause && !ignoreListenerPause) return;
             if (!playing) return;
             if (delayLeft > 0f) {
                 if (dt <= delayLeft) {
@@ -178,17 +140,14 @@ namespace UnityEngine
 
         private void Halt() {
             playing = false;
-            paused = false;
             position = 0f;
             delayLeft = 0f;
-            oneShotsLeft.Clear();
         }
 
         /// <summary>A copy made by Instantiate starts as a new source: silent, not yet seen on.</summary>
         private void OwnState() {
             if (stateOwner == GetInstanceID()) return;
             stateOwner = GetInstanceID();
-            oneShotsLeft = new List<float>();
             wasLive = false;
             Halt();
         }

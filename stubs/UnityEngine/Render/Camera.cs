@@ -24,7 +24,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
         public Color backgroundColor = new Color(49f / 255f, 77f / 255f, 121f / 255f, 5f / 255f);
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public int cullingMask = -1;
@@ -47,9 +46,6 @@ namespace UnityEngine
         /// <summary>The enabled cameras on active objects.</summary>
         public static Camera[] allCameras { get { return Enabled().ToArray(); } }
 
-        /// <summary>The camera drawing now: never, as nothing is drawn.</summary>
-        public static Camera current { get { return null; } }
-
         /// <summary>rect in pixels of the Screen, clipped to it.</summary>
         public Rect pixelRect {
             get {
@@ -63,10 +59,6 @@ namespace UnityEngine
             }
         }
 
-        public float pixelWidth { get { return pixelRect.width; } }
-
-        public float pixelHeight { get { return pixelRect.height; } }
-
         /// <summary>Width / height of pixelRect unless set.</summary>
         public float aspect {
             get {
@@ -77,8 +69,6 @@ namespace UnityEngine
             set { fixedAspect = value; }
         }
 
-        public void ResetAspect() { fixedAspect = -1f; }
-
         /// <summary>Viewport (0..1 over rect) x and y, and z the distance in front of the camera.</summary>
         public Vector3 WorldToViewportPoint(Vector3 position) {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
@@ -87,10 +77,6 @@ namespace UnityEngine
             float nx = halfW != 0f ? local.x / halfW : 0f;
             float ny = halfH != 0f ? local.y / halfH : 0f;
             return new Vector3((nx + 1f) * 0.5f, (ny + 1f) * 0.5f, local.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position) {
-            return ViewportToScreenPoint(WorldToViewportPoint(position));
         }
 
         /// <summary>The world point at viewport x, y and z world units in front of the camera.</summary>
@@ -110,14 +96,6 @@ namespace UnityEngine
             return new Vector3(p.width != 0f ? (position.x - p.x) / p.width : 0f,
                 p.height != 0f ? (position.y - p.y) / p.height : 0f, position.z);
         }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position) {
-            Rect p = pixelRect;
-            return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
-        }
-
-        /// <summary>Nothing to draw.</summary>
-        public void Render() { }
 
         /// <summary>Half the view's height at distance z in front of the camera.</summary>
         private float HalfHeightAt(float z) {

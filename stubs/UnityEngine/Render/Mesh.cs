@@ -10,20 +10,6 @@ namespace UnityEngine
         public int[] triangles = new int[0];
 
         public Mesh() { }
-
-        public int vertexCount { get { return vertices == null ? 0 : vertices.Length; } }
-
-        public void Clear() {
-            vertices = new Vector3[0];
-            normals = new Vector3[0];
-            uv = new Vector2[0];
-            colors = new Color[0];
-            triangles = new int[0];
-        }
-
-        public void RecalculateNormals() { }
-
-        public void RecalculateBounds() { }
     }
 
     /// <summary>Holds the mesh a renderer would draw; mesh and sharedMesh are the same reference.</summary>

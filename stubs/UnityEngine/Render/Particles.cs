@@ -23,33 +23,18 @@ namespace UnityEngine
         public float minEmission = 50f;
         public float maxEmission = 50f;
         public float emitterVelocityScale = 0.05f;
-        public Vector3 worldVelocity;
-        public Vector3 localVelocity;
-        public Vector3 rndVelocity;
         public bool useWorldSpace = true;
-        public bool rndRotation;
-        public float angularVelocity;
-        public float rndAngularVelocity;
 
         public bool enabled {
             get { return isEnabled; }
             set { isEnabled = value; }
         }
-
-        /// <summary>Nothing to emit: no particle exists.</summary>
-        public void Emit() { }
-
-        public void Emit(int count) { }
-
-        public void ClearParticles() { }
     }
 
     /// <summary>How particles would move and change over their life; kept as set.</summary>
     public class ParticleAnimator : Component
     {
         public bool doesAnimateColor = true;
-        public Vector3 worldRotationAxis;
-        public Vector3 localRotationAxis;
         public float sizeGrow;
         public Vector3 rndForce;
         public Vector3 force;
@@ -66,8 +51,6 @@ namespace UnityEngine
     {
         public ParticleRenderMode particleRenderMode = ParticleRenderMode.Billboard;
         public float lengthScale = 2f;
-        public float velocityScale;
-        public float cameraVelocityScale;
         public float maxParticleSize = 0.25f;
     }
 }

@@ -1,6 +1,4 @@
 // Unity engine stand-in: QualitySettings and the old QualityLevel enum, data only: the level is stored, nothing is drawn.
-using System;
-
 namespace UnityEngine
 {
     /// <summary>The six quality levels of Unity 2/3, lowest first.</summary>
@@ -35,28 +33,17 @@ namespace UnityEngine
             if (PlayerPrefs.HasKey(LevelKey)) level = Clamp(PlayerPrefs.GetInt(LevelKey, (int)level));
         }
 
-        /// <summary>The level names, lowest first.</summary>
-        public static string[] names { get { return Enum.GetNames(typeof(QualityLevel)); } }
-
-        public static int GetQualityLevel() { return (int)level; }
-
         /// <summary>Kept in the player preferences, as the player keeps it between starts.</summary>
         public static void SetQualityLevel(int index) {
             level = Clamp(index);
             PlayerPrefs.SetInt(LevelKey, (int)level);
         }
 
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
-
         /// <summary>One level up; stays at Fantastic.</summary>
         public static void IncreaseLevel() { level = Clamp((int)level + 1); }
 
-        public static void IncreaseLevel(bool applyExpensiveChanges) { IncreaseLevel(); }
-
         /// <summary>One level down; stays at Fastest.</summary>
         public static void DecreaseLevel() { level = Clamp((int)level - 1); }
-
-        public static void DecreaseLevel(bool applyExpensiveChanges) { DecreaseLevel(); }
 
         private static QualityLevel Clamp(int value) {
             if (value < (int)QualityLevel.Fastest) return QualityLevel.Fastest;

@@ -11,8 +11,6 @@ namespace UnityEngine
 
         internal Shader(string name) { this.name = name; }
 
-        public bool isSupported { get { return true; } }
-
         /// <summary>The shader of that name; every name is known, and one name gives one shader.</summary>
         public static Shader Find(string name) {
             if (name == null) return null;
