@@ -10,7 +10,6 @@ namespace UnityEngine
         public int playerLimit;
         public string[] ip = new string[0];
         public int port;
-        public bool passwordProtected;
         public string comment = "";
         public string guid = "";
     }

@@ -16,9 +16,6 @@ namespace UnityEngine
         private static NetworkPlayer self = ServerPlayer;
         private static NetworkPlayer server = ServerPlayer;
         private static int nextViewID = 1;
-        private static bool queueRunning = true;
-        private static List<Action> held = new List<Action>();
-        private static HashSet<int> mutedGroups = new HashSet<int>();
         private static List<KeyValuePair<int, Action>> pending = new List<KeyValuePair<int, Action>>();
         private static readonly Dictionary<string, MethodInfo[]> rpcCache = new Dictionary<string, MethodInfo[]>();
 
@@ -29,9 +26,6 @@ namespace UnityEngine
             self = ServerPlayer;
             server = ServerPlayer;
             nextViewID = 1;
-            queueRunning = true;
-            held = new List<Action>();
-            mutedGroups = new HashSet<int>();
             pending = new List<KeyValuePair<int, Action>>();
             levelPrefix = 0;
             MasterServer.ClearHostList();
@@ -42,9 +36,6 @@ namespace UnityEngine
         public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
 
         public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
-
-        /// This peer: the number the remote end gave it while connected, else "0".
-        public static NetworkPlayer player { get { return self; } }
 
         /// The server while connected.
         public static NetworkPlayer[] connections { get { return isClient ? new[] { server } : new NetworkPlayer[0]; } }
@@ -57,32 +48,12 @@ namespace UnityEngine
 
         public static void SetLevelPrefix(int prefix) { levelPrefix = prefix; }
 
-        /// While false, RPCs from the remote end wait; they run when it turns true again.
-        public static bool isMessageQueueRunning {
-            get { return queueRunning; }
-            set {
-                queueRunning = value;
-                while (queueRunning && held.Count > 0) {
-                    Action a = held[0];
-                    held.RemoveAt(0);
-                    a();
-                }
-            }
-        }
-
-        /// Switches off (or on again) sending the RPCs of views in the group to the remote end.
-        public static void SetSendingEnabled(int group, bool enabled) {
-            if (enabled) mutedGroups.Remove(group); else mutedGroups.Add(group);
-        }
-
         /// In process the ping is 0 for this peer and the server while connected; -1 for anyone else.
         public static int GetLastPing(NetworkPlayer player) {
             return player == self || (isClient && player == server) ? 0 : -1;
         }
 
         public static int GetAveragePing(NetworkPlayer player) { return GetLastPing(player); }
-
-        public static NetworkViewID AllocateViewID() { return AllocateViewID(self); }
 
         /// For the remote end: a fresh view ID owned by the given player.
         public static NetworkViewID AllocateViewID(NetworkPlayer owner) { return new NetworkViewID(nextViewID++, owner); }
@@ -144,10 +115,6 @@ namespace UnityEngine
 
         /// For the remote end: runs an RPC on the local view with the id, sent by the given player.
         public static void DeliverRPC(NetworkViewID viewID, string name, object[] args, NetworkPlayer sender) {
-            if (!queueRunning) {
-                held.Add(() => DeliverRPC(viewID, name, args, sender));
-                return;
-            }
             NetworkView view = NetworkView.Find(viewID);
             if (view == null) {
                 Debug.LogWarning(string.Format("View ID {0} not found during lookup. Strange behaviour may occur", viewID));
@@ -160,7 +127,7 @@ namespace UnityEngine
         internal static void Send(NetworkView view, string name, RPCMode mode, object[] args) {
             if (mode == RPCMode.All || mode == RPCMode.AllBuffered) Invoke(view, name, args, self);
             if (isClient) {
-                if (!mutedGroups.Contains(view.group)) remote.ReceiveRPC(view.viewID, name, mode, self, args);
+                remote.ReceiveRPC(view.viewID, name, mode, self, args);
             } else if (mode == RPCMode.Server) {
                 Debug.LogError("Can't send RPC function since no connection was started");
             }
@@ -169,7 +136,7 @@ namespace UnityEngine
         /// To this peer: runs here at once; to anyone else: goes to the server.
         internal static void Send(NetworkView view, string name, NetworkPlayer target, object[] args) {
             if (target == self) Invoke(view, name, args, self);
-            else if (isClient && !mutedGroups.Contains(view.group)) remote.ReceiveRPC(view.viewID, name, RPCMode.Server, self, args);
+            else if (isClient) remote.ReceiveRPC(view.viewID, name, RPCMode.Server, self, args);
         }
 
         /// Calls the [RPC] methods of that name on the view's object, adding a NetworkMessageInfo where the method takes one.

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public string ipAddress { get { return address ?? "127.0.0.1"; } }
         public int port { get { return portNumber; } }
-        public string guid { get { return index.ToString(); } }
 
         public override string ToString() { return index.ToString(); }
 

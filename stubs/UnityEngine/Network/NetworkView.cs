@@ -4,7 +4,6 @@ namespace UnityEngine
     public class NetworkView : Behaviour
     {
         public int group;
-        public Component observed;
         public NetworkStateSynchronization stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
         private NetworkViewID id;
         // The instance the id belongs to: a copy made by Instantiate gets an id of its own.
@@ -24,8 +23,6 @@ namespace UnityEngine
                 idOwnerInstance = GetInstanceID();
             }
         }
-
-        public bool isMine { get { return viewID.isMine; } }
 
         public NetworkPlayer owner { get { return viewID.owner; } }
 

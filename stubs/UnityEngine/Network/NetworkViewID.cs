@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
 
-        public bool isMine { get { return ownerPlayer == Network.player; } }
-
         public NetworkPlayer owner { get { return ownerPlayer; } }
 
         public override string ToString() { return id == 0 ? "Unassigned" : "AllocatedID: " + id; }

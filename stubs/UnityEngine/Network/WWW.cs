@@ -1,4 +1,4 @@
-// Unity engine stand-in: WWW, a real HTTP request (GET, or POST with bytes or a form) that starts at once in the background; `yield return www` waits until it is done.
+// Unity engine stand-in: WWW, a real HTTP request (GET, or POST with bytes) that starts at once in the background; `yield return www` waits until it is done.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -28,49 +28,29 @@ namespace UnityEngine
             if (tasks.Length > 0) Task.WaitAll(tasks, milliseconds);
         }
 
-        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url) : this(url, null) { }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
-        private WWW(string url, byte[] postData, Dictionary<string, string> headers) {
+        public WWW(string url, byte[] postData) {
             requestUrl = url;
-            Task fetch = Task.Run(() => Fetch(postData, headers));
+            Task fetch = Task.Run(() => Fetch(postData));
             lock (pending) pending.Add(fetch);
         }
 
         public string url { get { return requestUrl; } }
 
-        public bool isDone { get { return done; } }
-
-        public float progress { get { return done ? 1f : 0f; } }
-
         /// Null on success; "404 Not Found" and the like for HTTP errors, or why the connection failed.
         public string error { get { return done ? failure : null; } }
-
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
 
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
 
         bool IAwaitable.IsDoneForCoroutine { get { return done; } }
 
-        private async Task Fetch(byte[] postData, Dictionary<string, string> headers) {
+        private async Task Fetch(byte[] postData) {
             try {
                 using (var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, requestUrl)) {
                     if (postData != null) {
                         request.Content = new ByteArrayContent(postData);
                         request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-                    }
-                    if (headers != null) {
-                        foreach (var h in headers) {
-                            if (request.Content != null && h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase)) {
-                                request.Content.Headers.Remove(h.Key);
-                                request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                            } else {
-                                request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                            }
-                        }
                     }
                     using (HttpResponseMessage response = await client.SendAsync(request)) {
                         body = await response.Content.ReadAsByteArrayAsync();

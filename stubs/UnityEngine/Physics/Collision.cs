@@ -14,9 +14,6 @@ namespace UnityEngine
         /// The receiver's velocity less the other's.
         public Vector3 relativeVelocity { get; private set; }
         public Collider collider { get; private set; }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-        public Transform transform { get { return collider.transform; } }
-        public GameObject gameObject { get { return collider.gameObject; } }
         public ContactPoint[] contacts { get; private set; }
 
         public IEnumerator GetEnumerator() { return contacts.GetEnumerator(); }

@@ -39,27 +39,8 @@ namespace UnityEngine
             if (ignore) ignored.Add(key); else ignored.Remove(key);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, Mathf.Infinity, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, distance, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, distance, layerMask);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) {
             return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) {
-            return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers);
         }
 
         /// The nearest enabled collider (triggers too, as in Unity 2/3) on an active object of the mask's layers.
@@ -93,10 +74,6 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask) {
             RaycastHit hit;
             return Linecast(start, end, out hit, layerMask);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) {
-            return Linecast(start, end, out hitInfo, DefaultRaycastLayers);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) {

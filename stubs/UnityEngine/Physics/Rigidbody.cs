@@ -23,10 +23,6 @@ namespace UnityEngine
             set { linearVelocity = value; WakeUp(); }
         }
 
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-
         public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 
         /// Changes the velocity at once by what the force gives over one fixed step; kinematic bodies take no force.
