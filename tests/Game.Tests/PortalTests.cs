@@ -104,6 +104,7 @@ public class PortalTests : GameTest, IDisposable
         Assert.Contains("Your version: 0.88", screen);
         Assert.Contains("Faster menus", screen);
         Assert.Contains("Fixed: lost walls", screen);
+        Assert.Contains("Available Since: " + new DateTime(2026, 11, 30).ToString("d"), screen);
 
         EngineDriver.Click("Ignore Update");
         EngineDriver.RunFrames(2);
@@ -116,6 +117,12 @@ public class PortalTests : GameTest, IDisposable
         EngineDriver.RunFrames(2);
         Assert.Null(GUIUpdateGame.Instance.Version);
         Assert.EndsWith("/Download/tabid/178/Default.aspx", Application.lastOpenedURL);
+
+        // The build's own version opens nothing.
+        File.WriteAllText(versionFile, "0.88\n2026-11-30\n");
+        WebAccess.Instance.StartCoroutine(WebAccess.Instance.CheckCurrentVersion());
+        EngineDriver.RunSeconds(6f);
+        Assert.Null(GUIUpdateGame.Instance.Version);
         File.Delete(versionFile);
     }
 
