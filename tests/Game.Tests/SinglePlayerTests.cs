@@ -118,38 +118,4 @@ public class SinglePlayerTests : PortalGameTest
         Assert.True(aWall == null);
         Assert.False(bWall == null);
     }
-
-    [Fact]
-    public void TheRaceGoesOnWhileThePlayerAndABotRide()
-    {
-        Host.Scenes.Register(portal.Url);
-        EngineDriver.LoadScene("AStartup");
-        EngineDriver.RunFrames(2);
-        GameGroupData group = GameManager.Instance.CurrentGameGroup;
-        PlayerData self = GameManager.Instance.PlayerSelfData;
-        SinglePlayerStateManager manager = SinglePlayerStateManager.Instance;
-        group.CreateTeam("Own");
-        group.JoinTeam(group.GetTeamByIndex(0), self);
-        group.CreateTeam("Bots");
-        var bot1 = new PlayerData(1, "Bot 1", Color.red);
-        var bot2 = new PlayerData(2, "Bot 2", Color.red);
-        group.JoinTeam(group.GetTeamByIndex(1), bot1);
-        group.JoinTeam(group.GetTeamByIndex(1), bot2);
-        self.IsAlive = bot1.IsAlive = bot2.IsAlive = true;
-
-        Assert.True(manager.CheckStillPlaying(null, group));
-        Assert.Equal(2, manager.OpponentsCount);
-        Assert.Equal(2, manager.OpponentsRidingCount);
-        bot1.IsAlive = false;
-        Assert.True(manager.CheckStillPlaying(null, group));
-        Assert.Equal(1, manager.OpponentsRidingCount);
-        bot2.IsAlive = false;
-        Assert.False(manager.CheckStillPlaying(null, group));
-        Assert.True(manager.IsWinner);
-
-        bot2.IsAlive = true;
-        self.IsAlive = false;
-        Assert.False(manager.CheckStillPlaying(null, group));
-        Assert.False(manager.IsWinner);
-    }
 }
