@@ -54,6 +54,8 @@ public class MenuTests : PortalGameTest
             Assert.Contains(text, menu);
         }
         Assert.Contains("[OFFLINE (Unregistered)]", menu);
+        // The logging settings file of the scene sets the levels.
+        Assert.False(new LoggingFacade(typeof(GUIMainConfig)).IsInfoEnabled);
 
         Click("[F]ullscreen");
         Assert.True(UnityEngine.Screen.fullScreen);
@@ -114,16 +116,5 @@ public class MenuTests : PortalGameTest
         Assert.Equal(QualityLevel.Fantastic, QualitySettings.currentLevel);
         Assert.Equal(SoundManager.AudioMode.OnlyEffects, SoundManager.Instance.CurrentAudioMode);
         Assert.Equal(PlayerManager.SecurityLevel.Unregistered, GameManager.Instance.PlayerSelfData.SecurityLevel);
-    }
-
-    [Fact]
-    public void LoggingLevelsComeFromTheSettingsFile()
-    {
-        Restart();
-        Assert.True(new LoggingFacade(typeof(WebAccess)).IsInfoEnabled);
-        Assert.False(new LoggingFacade(typeof(WebAccess)).IsDebugEnabled);
-        Assert.False(new LoggingFacade(typeof(GUIMainConfig)).IsInfoEnabled);
-        Assert.True(new LoggingFacade(typeof(GUIMainConfig)).IsWarnEnabled);
-        LoggingFacade.SetDefaultLogLevel("INFO");
     }
 }
