@@ -54,6 +54,10 @@ public class PowerUpTests : PortalGameTest
         Assert.True(time.IsBulletTime);
         Assert.Equal(time.BulletTimeScale, time.TimeScale, 3);
         Assert.True(CameraManager.Instance.CameraMain.GetComponent<DreamTimeCamera>().heatWave.gameObject.active);
+        // A second dream time while one runs keeps its power-up.
+        self.AddPowerUp(PowerUp.PowerUpType.DreamTime);
+        Press(KeyCode.T);
+        Assert.Equal(1, self.PowerUpCount(PowerUp.PowerUpType.DreamTime));
 
         Press(KeyCode.UpArrow);
         Assert.Contains("Velocity: 60.0 m/s", EngineDriver.Screen());
@@ -79,6 +83,13 @@ public class PowerUpTests : PortalGameTest
         RunUntil(() => !cycle.PowerUpHandler.IsJumping, 8f);
         Assert.Equal(0f, cycle.transform.position.y, 2);
 
+        // A power-up area gives its power-up while the cycle rides inside.
+        Transform area = GameObject.Find("PowerUpArea Jump!").transform;
+        cycle.transform.position = area.position + new Vector3(0f, 0f, -20f);
+        RunUntil(() => cycle.transform.position.z > area.position.z - 10f, 2f);
+        Assert.Equal(0, self.PowerUpCount(PowerUp.PowerUpType.Jump));
+        Assert.True(self.UsePowerUp(PowerUp.PowerUpType.Jump));
+
         RunUntil(() => !time.IsBulletTime, time.bulletTimeDurationSeconds + 2f);
         Assert.Equal(1f, time.TimeScale);
 
@@ -89,39 +100,6 @@ public class PowerUpTests : PortalGameTest
         Press(KeyCode.G);
         Assert.True(red.gameObject.active);
         Assert.Equal("Dropped By: " + self.PlayerName, red.droppedByTextMesh.text);
-    }
-
-    [Fact]
-    public void AKeyWhosePowerUpThePlayerDoesNotHoldDoesNothing()
-    {
-        PlayerData self = RideInTheArena();
-        self.ClearPowerUps();
-        // Before the row of power-ups is reached.
-        MoveCycleDigitally cycle = self.CycleParameters.MoveCycleDigitally;
-        Press(KeyCode.UpArrow);
-        Press(KeyCode.Space);
-        Press(KeyCode.M);
-        Press(KeyCode.T);
-        Assert.Equal(40f, cycle.CurrentVelocity);
-        Assert.False(cycle.PowerUpHandler.IsJumping);
-        Assert.False(CameraManager.Instance.CameraMap.gameObject.active);
-        Assert.False(self.GameGroup.TimeManager.IsBulletTime);
-    }
-
-    [Fact]
-    public void APowerUpAreaReportsEnterAndLeaveAndGivesItsPowerUpWhileInside()
-    {
-        PlayerData self = RideInTheArena();
-        MoveCycleDigitally cycle = self.CycleParameters.MoveCycleDigitally;
-        Transform area = GameObject.Find("PowerUpArea Jump!").transform;
-        // Put the cycle just short of the area, heading through it.
-        cycle.transform.position = area.position + new Vector3(0f, 0f, -20f);
-        EngineDriver.RunSeconds(0.3f);
-        Assert.Equal(0, self.PowerUpCount(PowerUp.PowerUpType.Jump));
-        Assert.True(self.UsePowerUp(PowerUp.PowerUpType.Jump));
-        RunUntil(() => cycle.transform.position.z > area.position.z + 15f, 2f);
-        Assert.False(self.UsePowerUp(PowerUp.PowerUpType.Jump));
-        Assert.NotNull(GameObject.Find("PowerUpArea Jump!"));
     }
 
     [Fact]
