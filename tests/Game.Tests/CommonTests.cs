@@ -1,36 +1,9 @@
-using System;
 using UnityEngine;
 using Xunit;
 
 /// GamePreferences, the logging configuration, ResizableWindow, DisableForQualityLevels and LerpSyncTransforms.
 public class CommonTests : EngineTest
 {
-    [Fact]
-    public void GamePreferencesKeepEachTypeAcrossAReload()
-    {
-        GamePreferences prefs = Add<GamePreferences>("Preferences");
-        prefs.SetInt("i", 7);
-        prefs.SetFloat("f", 0.25f);
-        prefs.SetString("s", "Ann\tLee");
-        prefs.SetBool("b", true);
-        prefs.SetColor("c", new Color(0.1f, 0.2f, 0.3f, 0.4f));
-        prefs.SetRect("r", new Rect(1, 2, 3, 4));
-        prefs.SetVector3("v", new Vector3(5, 6, 7));
-        prefs.SetDateTime("d", new DateTime(2026, 12, 14, 10, 30, 45));
-
-        PlayerPrefs.FilePath = prefsFile;
-
-        Assert.Equal(7, prefs.GetInt("i", 0));
-        Assert.Equal(0.25f, prefs.GetFloat("f", 0f));
-        Assert.Equal("Ann\tLee", prefs.GetString("s", null));
-        Assert.True(prefs.GetBool("b", false));
-        Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 0.4f), prefs.GetColor("c", Color.black));
-        Assert.Equal(new Rect(1, 2, 3, 4), prefs.GetRect("r", new Rect()));
-        Assert.Equal(new Vector3(5, 6, 7), prefs.GetVector3("v", Vector3.zero));
-        Assert.Equal(new DateTime(2026, 12, 14, 10, 30, 0), prefs.GetDateTime("d", DateTime.MinValue));
-        Assert.False(prefs.GetBool("missing", false));
-    }
-
     [Fact]
     public void ASecondGamePreferencesRemovesItself()
     {

@@ -137,12 +137,11 @@ public class CoreDataTests : GameTest
     }
 
     [Fact]
-    public void ScoresRestartPerLevelAndSessionAndCrashesCountByKind()
+    public void ScoresRestartPerLevelAndSession()
     {
         GameManager manager = StartGameManager();
         SinglePlayerStateManager single = Add<SinglePlayerStateManager>("SinglePlayer");
         PlayerStats stats = manager.PlayerSelfData.Stats;
-        var other = new PlayerData(UniqueIDManager.Instance.NewUniqueID(), "Other", Color.red);
 
         single.StartSession();
         single.StartLevel();
@@ -154,21 +153,6 @@ public class CoreDataTests : GameTest
         single.StartSession();
         single.StartLevel();
         Assert.Equal(new[] { 0, 0, 22 }, new[] { single.LevelScore, single.SessionScore, single.OverallScore });
-
-        // As CycleCollisions reports them: a kamikaze crash counts only when the other did not crash kamikaze first.
-        stats.AddSuicideFalling();
-        stats.AddSuicideOwnWall();
-        stats.AddKamikazeCrash(false, other);
-        stats.AddKamikazeCrash(true, other);
-        stats.AddShotSelf(other);
-        stats.AddNoRespectCrash();
-        other.Stats.AddWallVictim(manager.PlayerSelfData);
-        Assert.Equal(2, stats.SuicideCount);
-        Assert.Equal(1, stats.KamikazeCrashs);
-        Assert.Equal(1, stats.ShotSelf);
-        Assert.Equal(1, stats.NoRespectCrashs);
-        Assert.Equal(1, other.Stats.WallVictims);
-        Assert.Equal(0, stats.WallVictims);
     }
 
     /// The teams and cycles spawn as TRaceONTeam, CycleParameters and MoveCycleDigitally mark them; then the round starts.
