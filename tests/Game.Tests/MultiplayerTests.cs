@@ -5,7 +5,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-/// Multiplayer against the game server stand-in: login, host list, lobby, chat, changes, disconnect.
+/// Multiplayer from the host's menu scene against the game server stand-in: login, host list, lobby, chat, changes, disconnect.
 public class MultiplayerTests : GameTest, IDisposable
 {
     private readonly GameServerStandIn server;
@@ -13,7 +13,6 @@ public class MultiplayerTests : GameTest, IDisposable
     public MultiplayerTests()
     {
         server = GameServerStandIn.Install();
-        EngineDriver.RegisterScene("AStartup", () => { });
     }
 
     public new void Dispose()
@@ -22,74 +21,30 @@ public class MultiplayerTests : GameTest, IDisposable
         base.Dispose();
     }
 
-    /// The menu scene's objects, with the login data remembered in the preferences and multiplayer chosen.
+    /// The host's menu scene, with the login data remembered in the preferences and multiplayer chosen.
     private static NetworkManager Menu(string userName, string password)
     {
         // A fresh start of the program: the loaded-preferences flag lives as long as the program.
         typeof(GUIMainConfigPersistence).GetField("hasLoadedPreferences", BindingFlags.NonPublic | BindingFlags.Static)
             .SetValue(null, false);
-        GamePreferences prefs = Add<GamePreferences>("Preferences");
-        prefs.SetString("PlayerName", "Rider");
-        prefs.SetString("UserName", userName);
-        prefs.SetString("UserData", RenraVelUnityUtils.Encrypt(password));
-        prefs.SetInt("SelectedGameType", (int)GUIMainConfig.GameType.Multiplayer);
-        NetworkManager network = Add<NetworkManager>("NetworkManager");
-        network.mpGameTypeName = "LightCycles";
-        network.minPlayersPerGameGroup = 0;
-        Add<PlayerManager>("PlayerManager");
-        var sound = new GameObject("SoundManager");
-        sound.active = false;
-        SoundManager sounds = sound.AddComponent<SoundManager>();
-        sounds.audioSources = new AudioSource[0];
-        AudioSource effect = sound.AddComponent<AudioSource>();
-        sounds.userLoggedIn = sounds.userLoggedOut = sounds.chatPrivateMsgArrived = sounds.chatGlobalMsgArrived = effect;
-        sounds.chatTeamMsgArrived = sounds.chatGameGroupMsgArrived = sounds.chatSystemMsgArrived = effect;
-        sounds.lobbyLoop = sound.AddComponent<AudioSource>();
-        sounds.lobbyLoopWhilePlaying = sound.AddComponent<AudioSource>();
-        sound.active = true;
-        Add<QualityManager>("QualityManager");
-        Add<GUISystemMessages>("SystemMessages");
-        // The portal is not part of these jobs: no Start, and the web session fails at once.
-        WebAccess web = Add<WebAccess>("WebAccess");
-        web.enabled = false;
-        web.serverBase = "http://127.0.0.1:1/";
-
-        var template = new GameObject("GameGroupTemplate");
-        GameGroupData data = template.AddComponent<GameGroupData>();
-        data.levels = levels;
-        data.tutorialLevels = new[] { levels[0], levels[0], levels[0] };
-        EngineDriver.MakePrefab(template);
-        GameManager manager = Add<GameManager>("GameManager");
-        manager.gameGroupTemplate = data;
-
-        var menu = new GameObject("GUIMainConfig");
-        menu.active = false;
-        menu.AddComponent<GUIMainConfig>();
-        menu.AddComponent<NetworkView>();
-        menu.AddComponent<GUIMainConfigLayout>().mySkin = new GUISkin();
-        menu.AddComponent<GUIMainConfigMultiplayer>();
-        menu.AddComponent<GUIMainConfigIndividualization>();
-        menu.AddComponent<GUIMainConfigLevels>();
-        menu.AddComponent<GUIMainConfigTracers>();
-        menu.AddComponent<GUIMainConfigEvaluation>();
-        menu.active = true;
-        var chat = new GameObject("Chat");
-        chat.active = false;
-        GUIChatManager chatManager = chat.AddComponent<GUIChatManager>();
-        chatManager.GUIMainConfiguration = menu.transform;
-        chatManager.skin = new GUISkin();
-        chat.active = true;
-        EngineDriver.RunFrame();
+        PlayerPrefs.SetString("PlayerName", "Rider");
+        PlayerPrefs.SetString("UserName", userName);
+        PlayerPrefs.SetString("UserData", RenraVelUnityUtils.Encrypt(password));
+        PlayerPrefs.SetInt("SelectedGameType", (int)GUIMainConfig.GameType.Multiplayer);
+        // The portal is not part of these jobs: the web session fails at once.
+        Host.Scenes.Register("http://127.0.0.1:1/");
+        EngineDriver.LoadScene("AStartup");
+        PlayerData self = GameManager.Instance.PlayerSelfData;
         // The failed web session locks the game; then the test's own call: only a paid level sees the
         // multiplayer menu.
         DateTime end = DateTime.Now.AddSeconds(10);
-        while (manager.PlayerSelfData.SecurityLevel != PlayerManager.SecurityLevel.Illegal && DateTime.Now < end) {
+        while (self.SecurityLevel != PlayerManager.SecurityLevel.Illegal && DateTime.Now < end) {
             Thread.Sleep(5);
             EngineDriver.RunFrame();
         }
-        manager.PlayerSelfData.SecurityLevel = PlayerManager.SecurityLevel.PayingCustomer;
+        self.SecurityLevel = PlayerManager.SecurityLevel.PayingCustomer;
         EngineDriver.RunFrame();
-        return network;
+        return NetworkManager.Instance;
     }
 
     private static void Login()
