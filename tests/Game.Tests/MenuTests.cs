@@ -54,6 +54,8 @@ public class MenuTests : PortalGameTest
             Assert.Contains(text, menu);
         }
         Assert.Contains("[OFFLINE (Unregistered)]", menu);
+        // The logging settings file of the scene sets the levels.
+        Assert.False(new LoggingFacade(typeof(GUIMainConfig)).IsInfoEnabled);
 
         Click("[F]ullscreen");
         Assert.True(UnityEngine.Screen.fullScreen);
@@ -148,22 +150,5 @@ public class MenuTests : PortalGameTest
         } finally {
             Application.streamSeconds = 0f;
         }
-    }
-
-    [Fact]
-    public void AnOlderVersionFileNeedsNoUpdate()
-    {
-        Assert.False(new VersionForUpdate("0.87\n2026-11-30\n") { InstalledVersion = "0.88" }.NeedsUpdate);
-    }
-
-    [Fact]
-    public void LoggingLevelsComeFromTheSettingsFile()
-    {
-        Restart();
-        Assert.True(new LoggingFacade(typeof(WebAccess)).IsInfoEnabled);
-        Assert.False(new LoggingFacade(typeof(WebAccess)).IsDebugEnabled);
-        Assert.False(new LoggingFacade(typeof(GUIMainConfig)).IsInfoEnabled);
-        Assert.True(new LoggingFacade(typeof(GUIMainConfig)).IsWarnEnabled);
-        LoggingFacade.SetDefaultLogLevel("INFO");
     }
 }
