@@ -23,7 +23,6 @@ namespace GameServer
 
         private readonly ServerData data;
         private readonly List<Action> outbox = new List<Action>();
-        private readonly List<string> chatLog = new List<string>();
         private bool hasClient;
         private NetworkPlayer client;
         private ServerData.User clientUser;
@@ -67,9 +66,6 @@ namespace GameServer
             MasterServer.hostSource = null;
             Current = null;
         }
-
-        /// <summary>Each chat message handed to a receiver: "Sender -> Receiver (mode): text".</summary>
-        public IList<string> ChatLog { get { return chatLog.AsReadOnly(); } }
 
         /// <summary>
         /// For a test's own call only: the security level the user gets at its next login. The data
@@ -372,7 +368,6 @@ namespace GameServer
             foreach (ServerData.User u in receivers) {
                 if (u == clientUser && type != ChatPrivate) continue;
                 string line = string.Format("{0} -> {1} ({2}): {3}", clientUser.playerName, u.playerName, mode, msg);
-                chatLog.Add(line);
                 Log(line);
                 if (u == clientUser) ToClient("RPCReceiveChatMsg", msg, type, clientUser.id);
             }

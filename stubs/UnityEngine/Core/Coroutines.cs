@@ -54,7 +54,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float time;
-            public float rate;
             public bool cancelled;
         }
 
@@ -142,13 +141,13 @@ namespace UnityEngine
             if (phase == Phase.AfterUpdate) RunInvokes();
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate) {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, rate = rate });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay) {
+            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) {
             foreach (InvokeEntry e in invokes) {
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) e.cancelled = true;
+                if (ReferenceEquals(e.owner, owner) && e.method == method) e.cancelled = true;
             }
         }
 
@@ -157,7 +156,7 @@ namespace UnityEngine
                 if (e.cancelled) continue;
                 if (e.owner == null) { e.cancelled = true; continue; }
                 if (Time.time < e.time) continue;
-                if (e.rate > 0f) e.time += e.rate; else e.cancelled = true;
+                e.cancelled = true;
                 Lifecycle.Call(e.owner, e.method, null);
             }
             invokes.RemoveAll(e => e.cancelled);

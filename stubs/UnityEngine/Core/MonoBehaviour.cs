@@ -19,7 +19,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
-        public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
+        public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time); }
 
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
     }

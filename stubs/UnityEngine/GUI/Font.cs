@@ -4,6 +4,5 @@ namespace UnityEngine
     /// <summary>A font asset; only its name is kept.</summary>
     public class Font : Object
     {
-        public Font() { }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, GUIStyle> styleCache =
             new Dictionary<string, GUIStyle>(StringComparer.OrdinalIgnoreCase);
-        private readonly List<GUIStyle> custom = new List<GUIStyle>();
 
         public GUIStyle box;
         public GUIStyle label;
@@ -88,18 +87,9 @@ namespace UnityEngine
             if (style != null) return style;
             if (styleCache.TryGetValue(styleName, out style)) return style;
             if (style == null) {
-                foreach (GUIStyle s in custom) {
-                    if (string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase)) {
-                        style = s;
-                        break;
-                    }
-                }
-            }
-            if (style == null) {
                 style = new GUIStyle(Closest(styleName));
                 style.name = styleName;
                 if (styleName.IndexOf("title", StringComparison.OrdinalIgnoreCase) >= 0) style.fontSize = 20;
-                custom.Add(style);
             }
             styleCache[styleName] = style;
             return style;
