@@ -68,7 +68,7 @@ public class MusicManager : MonoBehaviour {
 			log.DebugFormat("Next track: {0} (playing: {1})", value, currentTrack);
 			nextTrack = value;
 			AudioSource current = CurrentTrackAudioSource;
-			if (nextTrack != currentTrack && (current == null || !current.isPlaying)) {
+			if (current == null || !current.isPlaying) {
 				StartTrack(nextTrack, 0);
 			}
 		}
@@ -207,14 +207,16 @@ public class MusicManager : MonoBehaviour {
 		}
 	}
 
-	/// <summary> Stops the playing track and forgets any waiting one; the next track starts at full volume. </summary>
+	/// <summary>
+	/// Stops the playing track and forgets any waiting one; the stopped track stays the current
+	/// one, and the next track starts at full volume.
+	/// </summary>
 	private void StopMusic() {
 		AudioSource current = CurrentTrackAudioSource;
 		if (current != null) {
 			current.Stop();
 		}
 		log.DebugFormat("Music stopped ({0})", currentTrack);
-		currentTrack = -1;
 		nextTrack = -1;
 		volumeFactor = 1f;
 	}

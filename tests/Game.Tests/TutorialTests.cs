@@ -215,6 +215,28 @@ public class TutorialTests : PortalGameTest
     }
 
     [Fact]
+    public void LeavingWhileTheFirstProSectionsSlowMotionRunsLetsTheGameTimeRunAgain()
+    {
+        StartPart(3);
+        Answer("Go to cockpit view ...", KeyCode.Alpha1);
+        Answer("Turn left ...", KeyCode.LeftArrow);
+        Answer("Turn right ...", KeyCode.RightArrow);
+        Answer("Make another left turn ...", KeyCode.LeftArrow);
+        Answer("Now look left!", KeyCode.Q);
+        Answer("Look right!", KeyCode.E);
+        // From "Huh???" on, a left turn starts the slow motion.
+        Answer("Switch back to the default camera distance!", KeyCode.LeftArrow);
+        TimeManager time = GameManager.Instance.CurrentGameGroup.TimeManager;
+        Assert.True(time.IsBulletTime);
+        EngineDriver.Click("Exit Tutorial");
+        RunUntil(() => Application.loadedLevelName == "AStartup", 10f);
+        // The music has faded out and stopped before the slow motion's end.
+        EngineDriver.RunSeconds(16f);
+        Assert.False(time.IsBulletTime);
+        Assert.Equal(1f, time.TimeScale);
+    }
+
+    [Fact]
     public void TheProPartOpensOnlyTheSectionsReachedBeforeWhichCtrlRResets()
     {
         PlayerPrefs.SetInt("MaxAllowedProStep", 8);
