@@ -85,10 +85,14 @@ namespace Host
                                 arg, go.transform.position, go.transform.eulerAngles, go.active));
                         break;
                     }
-                    case "playsession":
-                        PlaySessionManager.Instance.StartPlaySession(int.Parse(arg, CultureInfo.InvariantCulture), GameManager.Instance.CurrentGameGroup);
+                    case "playsession": {
+                        int index = int.Parse(arg, CultureInfo.InvariantCulture);
+                        if (index < 0 || index >= PlaySessionManager.Instance.playSessionGameGroups.Length)
+                            throw new ArgumentException("unknown play session: " + arg);
+                        PlaySessionManager.Instance.StartPlaySession(index, GameManager.Instance.CurrentGameGroup);
                         EngineDriver.RunFrames(2);
                         break;
+                    }
                     case "endplaysession":
                         PlaySessionManager.Instance.EndCurrentPlaySession();
                         EngineDriver.RunFrames(2);

@@ -96,6 +96,16 @@ public class PracticeTests : PortalGameTest
         Assert.Equal("Level01_Arena", Application.loadedLevelName);
     }
 
+    [Fact]
+    public void TheHostSaysAPlaySessionNumberPastTheGroupsIsUnknownAndGoesOn()
+    {
+        StartMenu();
+        var output = new System.IO.StringWriter();
+        Assert.True(new Host.Commands(output).Execute("playsession 5"));
+        Assert.Equal("unknown play session: 5", output.ToString().Trim());
+        Assert.False(GameManager.Instance.CurrentGameGroup.Level.IsPlaying);
+    }
+
     private static string[] Names(GameGroupData group, int index)
     {
         return group.GetTeamByIndex(index).TeamMembers.ConvertAll(p => p.PlayerName).ToArray();
