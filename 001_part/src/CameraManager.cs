@@ -25,6 +25,9 @@ public class CameraManager : MonoBehaviour {
 	private int currentOverviewCamera;
 	private bool isSpectatorMode;
 	private bool isSpectatorModeFinished;
+	// The player the local spectator follows; the spectator is in that player's spectators.
+	private PlayerData watchedPlayer;
+	private PlayerData spectator;
 
 	public static CameraManager Instance {
 		get { return instance; }
@@ -107,11 +110,18 @@ public class CameraManager : MonoBehaviour {
 
 	/// <summary>
 	/// Starts watching as a spectator: with a player given, the main camera follows that player's
-	/// cycle; without one the overview cameras are used, as the caller has switched them on.
+	/// cycle and self is listed as his spectator; without one the overview cameras are used, as the
+	/// caller has switched them on.
 	/// </summary>
 	public void StartSpectatorMode(PlayerData self, PlayerData watched) {
 		log.InfoFormat("{0} starts spectator mode, watching {1}", self, watched == null ? "the overview" : watched.ToString());
 		isSpectatorMode = true;
+		StopWatching();
+		if (watched != null) {
+			watched.Spectators.Add(self);
+			watchedPlayer = watched;
+			spectator = self;
+		}
 		if (watched != null && watched.CycleParameters != null && !useMobileCam) {
 			CameraOverviewActivation(false);
 			CameraJumpActivation(false);
@@ -126,10 +136,24 @@ public class CameraManager : MonoBehaviour {
 		log.InfoFormat("{0} leaves spectator mode", self);
 		isSpectatorMode = false;
 		isSpectatorModeFinished = true;
+		StopWatching();
 		CameraOverviewActivation(false);
 		CameraJumpActivation(false);
 		CameraMainActivation(false);
 		CameraBlackActivation(true);
+	}
+
+	/// <summary> The level's end ends the watching too. </summary>
+	private void OnDestroy() {
+		StopWatching();
+	}
+
+	/// <summary> Takes the spectator off the list of the player he watched. </summary>
+	private void StopWatching() {
+		if (watchedPlayer != null) {
+			watchedPlayer.Spectators.Remove(spectator);
+			watchedPlayer = null;
+		}
 	}
 
 	/// <summary> Gives the team's spawn cameras the background colour of this level's main camera. </summary>

@@ -208,6 +208,11 @@ public class PlayerData
 		get { return spectators.Count; }
 	}
 
+	/// <summary>The players watching this one as spectators.</summary>
+	public List<PlayerData> Spectators {
+		get { return spectators; }
+	}
+
 	/// <summary>The names of the players watching this one, comma separated.</summary>
 	public string GetSpectatorList()
 	{

@@ -105,12 +105,14 @@ public class MatchTests : GameTest, IDisposable
         EngineDriver.Click("View");
         EngineDriver.RunFrames(2);
         CameraManager cameras = CameraManager.Instance;
+        PlayerData bob = PlayerManager.Instance.FindPlayerByName("Bob", false);
         Assert.True(cameras.IsSpectatorMode);
-        Assert.Same(PlayerManager.Instance.FindPlayerByName("Bob", false).CycleParameters.cameraReference,
-            cameras.CameraMainFollowSide.target);
+        Assert.Same(bob.CycleParameters.cameraReference, cameras.CameraMainFollowSide.target);
+        Assert.Contains("Spectator(s): Ann", EngineDriver.Screen());
 
         EngineDriver.Click("Overview");
         EngineDriver.RunFrames(2);
+        Assert.DoesNotContain("Spectator(s)", EngineDriver.Screen());
         Assert.False(cameras.CameraMain.gameObject.active);
         Assert.True(cameras.overviewCameras[0].gameObject.active);
         EngineDriver.Click(">");
@@ -118,10 +120,13 @@ public class MatchTests : GameTest, IDisposable
         Assert.True(cameras.overviewCameras[1].gameObject.active);
         Assert.Contains("Leave Spectator Mode", EngineDriver.Screen());
 
-        // Cleo crashes: only Ann's team is left, bullet time, then the level ends.
+        // Cleo crashes: only Ann's team is left, bullet time, then the level ends; Ann watches Bob until then.
+        EngineDriver.Click("View");
         RunUntil(() => group.TimeManager.IsBulletTime, 5f);
+        Assert.Equal(1, bob.SpectatorCount);
         RunUntil(() => Application.loadedLevelName == "AStartup", 5f);
         EngineDriver.RunFrames(3);
+        Assert.Equal(0, bob.SpectatorCount);
         Assert.Equal("end", server.MatchLog[server.MatchLog.Count - 1]);
         Assert.False(group.TimeManager.IsBulletTime);
         Assert.Contains("[P]lay Multiplayer", EngineDriver.Screen());
@@ -134,10 +139,12 @@ public class MatchTests : GameTest, IDisposable
         ReadyUntilRiding();
         PlayerData self = GameManager.Instance.PlayerSelfData;
         RunUntil(() => !self.IsAlive, 5f);
-        EngineDriver.Click("Overview");
+        EngineDriver.Click("View");
         EngineDriver.RunFrames(2);
 
         EngineDriver.Click("Leave Spectator Mode");
+        EngineDriver.RunFrames(2);
+        Assert.Equal(0, PlayerManager.Instance.FindPlayerByName("Bob", false).SpectatorCount);
         RunUntil(() => Application.loadedLevelName == "AStartup", 3f);
         EngineDriver.RunFrames(3);
         Assert.DoesNotContain("end", server.MatchLog);
