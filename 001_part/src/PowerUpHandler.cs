@@ -431,6 +431,7 @@ public class PowerUpHandler : MonoBehaviour
         {
             smokeParticles.emit = true;
         }
+        GUIPerformance.Instance.HasSmokeActivated = true;
         CancelInvoke("StopSmoke");
         Invoke("StopSmoke", smokeSeconds);
     }
@@ -441,6 +442,7 @@ public class PowerUpHandler : MonoBehaviour
         {
             smokeParticles.emit = false;
         }
+        GUIPerformance.Instance.HasSmokeActivated = false;
     }
 
     /// <summary> Uses a Drop Wall power-up: all own trace-walls go at once, the trace stays off until the next turn. </summary>

@@ -9,6 +9,8 @@ public class GameplayRulesTests : GameTest
     public void APowerUpIsUsedFromStockOrFreeInsideItsArea()
     {
         GameManager manager = StartGameManager();
+        // The smoke's start and stop tell the performance samples.
+        Add<GUIPerformance>("GUIPerformance");
         PlayerData self = manager.PlayerSelfData;
         PowerUpHandler handler = StartCycle(self);
         ParticleEmitter smoke = handler.smokeParticles;

@@ -71,6 +71,8 @@ public class PowerUpTests : PortalGameTest
         Assert.True(shot.position.z - cycle.transform.position.z > ahead + 10f);
         Press(KeyCode.M);
         Assert.True(CameraManager.Instance.CameraMap.gameObject.active);
+        Press(KeyCode.F);
+        Assert.True(cycle.PowerUpHandler.smokeParticles.emit);
 
         Press(KeyCode.Space);
         EngineDriver.RunSeconds(0.5f);
@@ -81,6 +83,9 @@ public class PowerUpTests : PortalGameTest
 
         RunUntil(() => !time.IsBulletTime, time.bulletTimeDurationSeconds + 2f);
         Assert.Equal(1f, time.TimeScale);
+        // The performance sample taken while the smoke ran says so.
+        Assert.False(cycle.PowerUpHandler.smokeParticles.emit);
+        Assert.Contains(portal.Snapshot().Performance, p => p.Fields["hasSmokeActivated"] == "1");
 
         // Collected power-ups are gone from the level; an eaten apple shows who ate it until dropped.
         Assert.Null(GameObject.Find("PowerUp Smoke"));
