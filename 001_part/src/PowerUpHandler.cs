@@ -510,7 +510,7 @@ public class PowerUpHandler : MonoBehaviour
     /// <summary>
     /// Uses a Dream Time power-up, unless the game group is in bullet time already: the group's
     /// time slows down for its bullet time, and the user's camera shows the dream-time effects
-    /// meanwhile.
+    /// meanwhile, or until the user's cycle crashes.
     /// </summary>
     private void StartDreamTime()
     {
@@ -526,15 +526,15 @@ public class PowerUpHandler : MonoBehaviour
             DreamTimeCamera dreamTimeCamera = CameraManager.Instance.CameraMain.GetComponent<DreamTimeCamera>();
             dreamTimeCamera.target = transform;
             dreamTimeCamera.moveCycleDigitally = moveCycleDigitally;
-            // Runs on the camera, which follows the bullet time to its end.
-            dreamTimeCamera.StartCoroutine(ShowDreamTime(dreamTimeCamera, timeManager));
+            // Runs on the camera, which follows the bullet time to its end or the cycle to its crash.
+            dreamTimeCamera.StartCoroutine(ShowDreamTime(dreamTimeCamera, timeManager, cycleParameters.PlayerData));
         }
     }
 
-    private static IEnumerator ShowDreamTime(DreamTimeCamera dreamTimeCamera, TimeManager timeManager)
+    private static IEnumerator ShowDreamTime(DreamTimeCamera dreamTimeCamera, TimeManager timeManager, PlayerData rider)
     {
         dreamTimeCamera.SwitchHeatWave(true, timeManager.bulletTimeFadeSeconds);
-        while (timeManager.IsBulletTime)
+        while (timeManager.IsBulletTime && rider.IsAlive)
         {
             yield return null;
         }

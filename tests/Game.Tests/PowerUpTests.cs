@@ -97,6 +97,22 @@ public class PowerUpTests : PortalGameTest
     }
 
     [Fact]
+    public void ACrashInDreamTimeEndsTheDreamTimeEffectsAndTheGameGoesOnToGameOver()
+    {
+        PlayerData self = RideInTheArena();
+        RunUntil(() => self.PowerUpCount(PowerUp.PowerUpType.DreamTime) == 1, 5f);
+        Press(KeyCode.T);
+        EngineDriver.RunSeconds(1f);
+        GameObject heatWave = CameraManager.Instance.CameraMain.GetComponent<DreamTimeCamera>().heatWave.gameObject;
+        Assert.True(heatWave.active);
+        self.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(GameObject.Find("WallNorth").GetComponent<Collider>(), null);
+        // The game-over slow motion runs on without the crashed cycle's dream time.
+        RunUntil(() => !heatWave.active, 2f);
+        Assert.True(self.GameGroup.TimeManager.IsBulletTime);
+        RunUntil(() => EngineDriver.Screen().Contains("GAME OVER!"), 10f);
+    }
+
+    [Fact]
     public void AKeyWhosePowerUpThePlayerDoesNotHoldDoesNothing()
     {
         PlayerData self = RideInTheArena();
