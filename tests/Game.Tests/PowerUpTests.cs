@@ -75,6 +75,8 @@ public class PowerUpTests : PortalGameTest
         Assert.True(shot.position.z - cycle.transform.position.z > ahead + 10f);
         Press(KeyCode.M);
         Assert.True(CameraManager.Instance.CameraMap.gameObject.active);
+        Press(KeyCode.F);
+        Assert.True(cycle.PowerUpHandler.smokeParticles.emit);
 
         Press(KeyCode.Space);
         EngineDriver.RunSeconds(0.5f);
@@ -92,6 +94,9 @@ public class PowerUpTests : PortalGameTest
 
         RunUntil(() => !time.IsBulletTime, time.bulletTimeDurationSeconds + 2f);
         Assert.Equal(1f, time.TimeScale);
+        // The performance sample taken while the smoke ran says so.
+        Assert.False(cycle.PowerUpHandler.smokeParticles.emit);
+        Assert.Contains(portal.Snapshot().Performance, p => p.Fields["hasSmokeActivated"] == "1");
 
         // Collected power-ups are gone from the level; an eaten apple shows who ate it until dropped.
         Assert.Null(GameObject.Find("PowerUp Smoke"));
@@ -100,6 +105,22 @@ public class PowerUpTests : PortalGameTest
         Press(KeyCode.G);
         Assert.True(red.gameObject.active);
         Assert.Equal("Dropped By: " + self.PlayerName, red.droppedByTextMesh.text);
+    }
+
+    [Fact]
+    public void ACrashInDreamTimeEndsTheDreamTimeEffectsAndTheGameGoesOnToGameOver()
+    {
+        PlayerData self = RideInTheArena();
+        RunUntil(() => self.PowerUpCount(PowerUp.PowerUpType.DreamTime) == 1, 5f);
+        Press(KeyCode.T);
+        EngineDriver.RunSeconds(1f);
+        GameObject heatWave = CameraManager.Instance.CameraMain.GetComponent<DreamTimeCamera>().heatWave.gameObject;
+        Assert.True(heatWave.active);
+        self.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(GameObject.Find("WallNorth").GetComponent<Collider>(), null);
+        // The game-over slow motion runs on without the crashed cycle's dream time.
+        RunUntil(() => !heatWave.active, 2f);
+        Assert.True(self.GameGroup.TimeManager.IsBulletTime);
+        RunUntil(() => EngineDriver.Screen().Contains("GAME OVER!"), 10f);
     }
 
     [Fact]
