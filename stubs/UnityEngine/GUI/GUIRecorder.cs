@@ -83,12 +83,6 @@ namespace UnityEngine
         /// <summary>True while a queued click waits for a control showing its text.</summary>
         public static bool HasPendingClick { get { return pendingClick != null; } }
 
-        /// <summary>True while queued text waits for a text field.</summary>
-        public static bool HasPendingType { get { return pendingType != null; } }
-
-        /// <summary>The controls of the last Repaint pass, in drawing order (higher GUI.depth first, then call order).</summary>
-        public static IList<GUIControlRecord> LastScreen { get { return lastScreen.AsReadOnly(); } }
-
         internal static GUISkin DefaultSkin {
             get {
                 if (defaultSkin == null) defaultSkin = new GUISkin { name = "DefaultSkin" };
@@ -102,7 +96,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs the OnGUI passes of one frame: a pass for each key event (Event.current set to it), then a
-        /// Repaint pass, whose record becomes <see cref="LastScreen"/>.
+        /// Repaint pass, whose record becomes the screen.
         /// </summary>
         public static void RunFrame(IList<Event> keyEvents, Action callAllOnGUI) {
             if (keyEvents != null) {
