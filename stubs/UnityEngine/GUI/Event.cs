@@ -47,17 +47,17 @@ namespace UnityEngine
         public int clickCount { get; set; }
 
         public bool shift {
-            get { return Has(EventModifiers.Shift); }
+            get { return (modifiers & EventModifiers.Shift) != 0; }
             set { Set(EventModifiers.Shift, value); }
         }
 
         public bool control {
-            get { return Has(EventModifiers.Control); }
+            get { return (modifiers & EventModifiers.Control) != 0; }
             set { Set(EventModifiers.Control, value); }
         }
 
         public bool alt {
-            get { return Has(EventModifiers.Alt); }
+            get { return (modifiers & EventModifiers.Alt) != 0; }
             set { Set(EventModifiers.Alt, value); }
         }
 
@@ -74,8 +74,6 @@ namespace UnityEngine
         public EventType GetTypeForControl(int controlID) {
             return eventType;
         }
-
-        private bool Has(EventModifiers m) { return (modifiers & m) != 0; }
 
         private void Set(EventModifiers m, bool on) {
             modifiers = on ? (modifiers | m) : (modifiers & ~m);

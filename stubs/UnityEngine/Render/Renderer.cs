@@ -75,11 +75,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials {
-            get { return (Material[])shared.Clone(); }
-            set { shared = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
         /// <summary>This renderer's own copy of the first material.</summary>
         public Material material {
             get {
@@ -95,7 +90,7 @@ namespace UnityEngine
                 for (int i = 0; i < shared.Length; i++) OwnCopy(i);
                 return (Material[])shared.Clone();
             }
-            set { sharedMaterials = value; }
+            set { shared = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
 
         private Material OwnCopy(int index) {
