@@ -1,6 +1,4 @@
 using System;
-using System.Reflection;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -26,25 +24,8 @@ public class MatchTests : GameTest, IDisposable
     /// Ann logs in from the host's menu (a test's own call makes her a paying member) and joins Bob's team.
     private void LogInAndJoin()
     {
-        typeof(GUIMainConfigPersistence).GetField("hasLoadedPreferences", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, false);
-        PlayerPrefs.SetString("PlayerName", "Rider");
-        PlayerPrefs.SetString("UserName", "ann");
-        PlayerPrefs.SetString("UserData", RenraVelUnityUtils.Encrypt("ann-pass"));
-        PlayerPrefs.SetInt("SelectedGameType", (int)GUIMainConfig.GameType.Multiplayer);
         server.SetUserSecurityLevel("ann", (int)PlayerManager.SecurityLevel.PayingCustomer);
-        // The portal is not part of this job: the web session fails and locks the game; then the test's own
-        // call: only a paid level sees the multiplayer menu.
-        Host.Scenes.Register("http://127.0.0.1:1/");
-        EngineDriver.LoadScene("AStartup");
-        PlayerData self = GameManager.Instance.PlayerSelfData;
-        DateTime end = DateTime.Now.AddSeconds(10);
-        while (self.SecurityLevel != PlayerManager.SecurityLevel.Illegal && DateTime.Now < end) {
-            Thread.Sleep(5);
-            EngineDriver.RunFrame();
-        }
-        self.SecurityLevel = PlayerManager.SecurityLevel.PayingCustomer;
-        EngineDriver.RunFrame();
+        MultiplayerTests.Menu("ann", "ann-pass");
         EngineDriver.Click("[L]ogin");
         EngineDriver.RunSeconds(1f);
         EngineDriver.Click("Join");

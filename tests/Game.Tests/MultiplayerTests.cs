@@ -22,7 +22,7 @@ public class MultiplayerTests : GameTest, IDisposable
     }
 
     /// The host's menu scene, with the login data remembered in the preferences and multiplayer chosen.
-    private static NetworkManager Menu(string userName, string password)
+    internal static NetworkManager Menu(string userName, string password)
     {
         // A fresh start of the program: the loaded-preferences flag lives as long as the program.
         typeof(GUIMainConfigPersistence).GetField("hasLoadedPreferences", BindingFlags.NonPublic | BindingFlags.Static)
