@@ -189,14 +189,24 @@ public class MusicManager : MonoBehaviour {
 
 	private void StartFade(float targetFactor, float seconds, bool stopAtEnd, bool harsh) {
 		fadeNumber++;
+		if (stopAtEnd) {
+			// A fade-out ends the music that plays or waits now; a track queued during it plays.
+			nextTrack = -1;
+		}
 		StartCoroutine(Fade(fadeNumber, volumeFactor, targetFactor, seconds, stopAtEnd, harsh));
 	}
 
 	private IEnumerator Fade(int number, float fromFactor, float toFactor, float seconds, bool stopAtEnd, bool harsh) {
+		int track = currentTrack;
 		float startTime = Time.realtimeSinceStartup;
 		float frac = 0;
 		while (frac < 1 && number == fadeNumber) {
 			yield return null;
+			if (stopAtEnd && currentTrack != track) {
+				// The queued track took over at its loop start: it plays at full volume.
+				volumeFactor = 1f;
+				yield break;
+			}
 			frac = Mathf.Clamp01((Time.realtimeSinceStartup - startTime) / seconds);
 			// The harsh curve falls fastest at the start; the smooth one eases in and out.
 			float curve = harsh ? 1 - (1 - frac) * (1 - frac) : Mathfx.Hermite(0, 1, frac);
@@ -208,8 +218,8 @@ public class MusicManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stops the playing track and forgets any waiting one; the stopped track stays the current
-	/// one, and the next track starts at full volume.
+	/// Stops the playing track, which stays the current one; a waiting track then starts at full
+	/// volume.
 	/// </summary>
 	private void StopMusic() {
 		AudioSource current = CurrentTrackAudioSource;
@@ -217,7 +227,6 @@ public class MusicManager : MonoBehaviour {
 			current.Stop();
 		}
 		log.DebugFormat("Music stopped ({0})", currentTrack);
-		nextTrack = -1;
 		volumeFactor = 1f;
 	}
 }

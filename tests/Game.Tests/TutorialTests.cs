@@ -126,6 +126,27 @@ public class TutorialTests : PortalGameTest
         Assert.Equal(TutorialStateManager.TutorialLevel.Amateur, Tutorial.CurrentTutorialLevel);
     }
 
+    /// The fade of a finished section's last step ends its track; the next section's track, queued
+    /// during the fade, plays after it at full volume.
+    [Fact]
+    public void ATrackQueuedWhileAFadeOutRunsPlaysAfterIt()
+    {
+        var go = new GameObject("MusicManager");
+        go.active = false;
+        MusicManager music = go.AddComponent<MusicManager>();
+        music.soundTracks = new[] { Host.Scenes.Sound(go, "Track00", 8f, true), Host.Scenes.Sound(go, "Track01", 8f, true) };
+        go.active = true;
+        music.NextTrack = 0;
+        EngineDriver.RunSeconds(1f);
+        music.HarshFadeOut(4f);
+        EngineDriver.RunSeconds(2f);
+        music.NextTrack = 1;
+        EngineDriver.RunSeconds(2.5f);
+        Assert.False(music.soundTracks[0].isPlaying);
+        Assert.True(music.soundTracks[1].isPlaying);
+        Assert.Equal(1f, music.soundTracks[1].volume);
+    }
+
     [Fact]
     public void APayingCustomersMenuChoosesThePartAndPlaysIt()
     {
