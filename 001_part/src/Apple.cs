@@ -312,11 +312,12 @@ public class Apple : MonoBehaviour, ItemWithScore, DelegateVisibilityReceiver {
 		particleAnimator.force           = originalForce;
 		particleAnimator.sizeGrow        = originalSizeGrow;
 		
-		((SphereCollider) collider).center = originalCenter;
-		((SphereCollider) collider).radius = originalRadius;
-		
 		// This is a fixed wait, independent of dropTime; only the default values match.
 		yield return new WaitForSeconds(1.2F);
+		
+		// The apple can be collected again only now, after the burst.
+		((SphereCollider) collider).center = originalCenter;
+		((SphereCollider) collider).radius = originalRadius;
 		
 		// Change back the particles again:
 		particles.particleEmitter.minEnergy = originalMinEnergy;

@@ -479,7 +479,7 @@ public class CameraController : MonoBehaviour
 
         // no check in these scales
         if (SelectedScale == CameraScale.CockpitScale ||
-            SelectedScale == CameraScale.Explosion)
+            currentScale == CameraScale.Explosion)
             return;
 			
 			
@@ -511,12 +511,14 @@ public class CameraController : MonoBehaviour
             // HEIGHT/DISTANCE FIX FOR COCKPIT VIEW YOU GUYS WANT :D
             currentHeight = Mathf.Lerp(currentHeight, height, 0.8f);
             currentDistance = Mathf.Lerp(currentDistance, distance, 0.5f);
+            profMethod.CallIsFinished();
             return;
         }
         
         // is the forward noten view never change distance
         if (LinecastBoth(posA + target.forward * forwardNoChangeDistance * 0.2f, posA + target.forward * forwardNoChangeDistance, ignoreRaycastMask))
         {
+            profMethod.CallIsFinished();
             return;        	
         }
         
@@ -526,10 +528,10 @@ public class CameraController : MonoBehaviour
 				// The camera and target points are raised temporarily via Translate and then
 				// restored. Only the raised world positions are kept for the casts.
 				myTransform.Translate(0,addHeightCamera,0);
-				cameraPosition = myTransform.position + myTransform.up * addHeightCamera;
+				cameraPosition = myTransform.position;
 				myTransform.Translate(0,-addHeightCamera,0);
 				target.Translate(0,addHeightTarget,0);
-				targetPos = target.position + target.up * addHeightTarget;
+				targetPos = target.position;
 				target.Translate(0,-addHeightTarget,0);
 			} 	
         
@@ -567,6 +569,7 @@ public class CameraController : MonoBehaviour
                     log.DebugFormat("SWITCHED BACK from {0} to {1}",currentScale,key);
                     distanceDamping = normalDistanceDamping;
                     heightDamping = normalHeightDamping;                     
+                    profMethod.CallIsFinished();
                     return;
                 }
             }
@@ -585,6 +588,7 @@ public class CameraController : MonoBehaviour
                     heightDamping = correctionHeightDamping;
                     distanceDamping = correctionDistanceDamping;
                     positionSmoothTime = correctionPositionSmoothTime;
+                    profMethod.CallIsFinished();
                     return;
                 }
             }

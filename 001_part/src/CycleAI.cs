@@ -139,6 +139,7 @@ public class CycleAI : MonoBehaviour
 		{
 			log.DebugFormat("Going straight for something nice");
 			lastTimeStamp += 0.2f;
+			watch.CallIsFinished();
 			return;
 		} 
 		else if (difficultyLevel > 5) 
@@ -176,6 +177,7 @@ public class CycleAI : MonoBehaviour
 						controller.TurnLeft();
 					}
 					
+					watch.CallIsFinished();
 					return;
 				} else {
 					log.DebugFormat("Dangerous stuff: {0}", unwanted.collider.gameObject.name);
@@ -195,6 +197,7 @@ public class CycleAI : MonoBehaviour
 						controller.TurnRight();
 					}
 					
+					watch.CallIsFinished();
 					return;
 				} else {
 					log.DebugFormat("Dangerous stuff: {0}", unwanted.collider.gameObject.name);

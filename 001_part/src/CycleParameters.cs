@@ -89,7 +89,7 @@ public class CycleParameters : MonoBehaviour {
 				playerData.ProactiveLevel = proactiveLevel;
 			}
 		}
-		CheckQuality(true);
+		StartCoroutine(CheckQuality(true));
 	}
 	
 	public void SetWallTransitionFade(float frac) {
@@ -128,7 +128,7 @@ public class CycleParameters : MonoBehaviour {
 				yield return new WaitForSeconds(this.reactionTime);
 			}
 			if (hasStarted || QualitySettings.currentLevel != previousLevel) {
-				if (GameManager.Instance != null && playerData.Equals(GameManager.Instance.PlayerSelfData)) {
+				if (GameManager.Instance != null && GameManager.Instance.PlayerSelfData.Equals(playerData)) {
 					if (minPlayerHiLevel.CompareTo(QualitySettings.currentLevel) <= 0) {
 						this.cycleModelHi.SetActiveRecursively(true);
 						this.cycleModelLo.SetActiveRecursively(false);

@@ -130,9 +130,8 @@ public class DreamTimeCamera : MonoBehaviour
 		{
 			Vector3 p = heatWave.transform.localPosition;
 
-			// The heat wave always moves straight to the close position. The far position is only
-			// applied when switching on.
-			p.z = bulletSwitchClosePos;
+			// The heat wave moves from the far position (f = 0) to the close one (f = 1).
+			p.z = Mathf.Lerp(bulletSwitchFarPos, bulletSwitchClosePos, f);
 			heatWave.transform.localPosition = p;
 		} 
 		else if (heatWave != null) 

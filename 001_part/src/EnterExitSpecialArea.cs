@@ -18,14 +18,12 @@ public class EnterExitSpecialArea : MonoBehaviour {
 	
 	private void OnTriggerEnter(Collider tracer) {
 
-		// Reparenting happens before the check, so any entering collider is moved, not just
-		// cycles.
-		tracer.transform.parent = newTracersParent;
-		
 		if (tracer.GetComponent<MoveCycleDigitally>() == null) {
 			log.WarnFormat("WTF!?!?!? Man, {0} really shouldn't trigger {1} - I will ignore this, but fix that level!!!", tracer.name, name);
 			return;
 		}
+		
+		tracer.transform.parent = newTracersParent;
 		
 		MoveCycleDigitally cycle = tracer.GetComponent<MoveCycleDigitally>();
 		

@@ -192,14 +192,14 @@ public class ExplosionCamera : MonoBehaviour
 
 		log.DebugFormat("Exploding opponent {0}", distanceFactor);
 
-		fadeToWhite = false;
-
-		// While the player's own explosion is showing, opponent explosions are ignored. Note that
-		// fadeToWhite has already been cleared by this point.
+		// While the player's own explosion is showing, opponent explosions are ignored, and a
+		// running fade to white goes on.
 		if (isExplodeSelf || QualitySettings.currentLevel < QualityManager.Instance.OpponentExplosionMinQuality) 
 		{
 			return;
 		}
+
+		fadeToWhite = false;
 
 		glowEffect.enabled = true;
 

@@ -228,7 +228,7 @@ public class GUIChatManager : ResizableWindow {
         // While a level is playing, the toggle button is anchored two button rows above the
         // bottom-right corner, with 5 pixel gaps. Otherwise it is placed two rows below the
         // configured menu button position.
-        Rect buttonRect = GameManager.Instance.CurrentGameGroup.Level.IsPlaying ?
+        Rect buttonRect = !GameManager.Instance.HasNoGameGroup && GameManager.Instance.CurrentGameGroup.Level.IsPlaying ?
             new Rect(Screen.width - (GUIMainConfig.Layout.buttonWidth + 5), Screen.height - (2 * (GUIMainConfig.Layout.buttonHeight + 5)), GUIMainConfig.Layout.buttonWidth, GUIMainConfig.Layout.buttonHeight) :
             new Rect(GUIMainConfig.Layout.XPosButtons, GUIMainConfig.Layout.YPosButtons + (2 * (GUIMainConfig.Layout.buttonHeight + 5)), GUIMainConfig.Layout.buttonWidth, GUIMainConfig.Layout.buttonHeight);
         if (GUI.Button(buttonRect, showChat ? "Hide Chat" : "Display Chat")) {
@@ -481,6 +481,10 @@ public class GUIChatManager : ResizableWindow {
             int receiver = 0;
             switch (this.defaultMessageType) {
                 case MessageType.ChatGameGroup:
+                    if (GameManager.Instance.HasNoGameGroup) {
+                        this.ApplyLocalHelpText("You are in no game session, your message was discarded!", MessageType.MsgGame);
+                        return;
+                    }
                     receiver = GameManager.Instance.CurrentGameGroup.UniqueID;
                     break;
                 case MessageType.ChatTeam:
@@ -659,7 +663,7 @@ public class GUIChatManager : ResizableWindow {
 
 	public void SendNetworkMessage(string msg) {
         if (Network.isClient || Network.isServer) {
-            this.StartCoroutine(this.SendReceiveSystemMsgDelayed(RPCMode.All, msg, MessageType.MsgServer));
+            this.StartCoroutine(this.SendReceiveSystemMsgDelayed(RPCMode.All, msg, MessageType.MsgNetwork));
         }
     }
 

@@ -141,7 +141,7 @@ public class GUIMainConfigLevels : GUIMainConfigHelper
                     if (GameManager.Instance.PlayerSelfData.MaxQualifiedLevel >= lvlData.MetaData.levelID) {
                         GUILayout.BeginVertical();
                         DrawVoteBar(currentGameGroup, playersInGameGroup, lvlData, notAvailMsgStyle);
-                        if (GameManager.Instance.PlayerSelfData.MaxQualifiedLevel + 1 == lvlData.MetaData.levelID) {
+                        if (GameManager.Instance.PlayerSelfData.MaxQualifiedLevel == lvlData.MetaData.levelID) {
                             GUILayout.Label("You have qualified to play next level", notAvailMsgStyle);
                         }
                         GUILayout.EndVertical();

@@ -329,7 +329,7 @@ public class GUIManager : MonoBehaviour
         this.borderGameSubTitle.Hide(!invisibleInPlaying);
 
         // non production hint should only be shown when developing in unity
-        invisibleInPlaying = false;
+        invisibleInPlaying &= Application.isEditor;
 
         // The label can already be destroyed by Localize in production, so it is checked before
         // use.

@@ -449,9 +449,9 @@ public class GUIPerformance : ResizableWindow
 			yield return new WaitForEndOfFrame();
 		}
 
-		// Reset explosion count to 1 if ongoing
+		// Reset explosion count to the ongoing ones
 		if (maxExplosionCount > 0) {
-			maxExplosionCount = 1;
+			maxExplosionCount = explosionCount;
 		}
 		// Later samples are attributed to the level loaded now.
 		levelName = Application.loadedLevelName;

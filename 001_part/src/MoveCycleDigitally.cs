@@ -483,7 +483,7 @@ public class MoveCycleDigitally : MonoBehaviour
         {
             deltaPosUp = (float)((currentVelocityUp - PowerUpHandler.Gravity*(turnDelay/2))*turnDelay);
         }
-        float deltaPosSide = currentVelocitySide*deltaTime;
+        float deltaPosSide = currentVelocitySide*turnDelay;
         Vector3 turnPositionAdjustment = turnIndicator.localPosition;
         turnPositionAdjustment = Vector3.Lerp(turnPositionAdjustment,
             new Vector3(deltaPosSide, deltaPosUp, deltaPos), deltaTime*turnIndicatorDamping);
@@ -1451,7 +1451,7 @@ public class MoveCycleDigitally : MonoBehaviour
         wallJointController.ColorMaterial.color = cycleParameters.PlayerData.WallColor;
         currentWallJointObject.name = String.Format("{1}s_LightWall_{0}_Joint", wallSegmentID, cycleParameters.PlayerData.PlayerName);
 
-        if (level != null)
+        if (level != null && level.wallRoot != null)
         {
             currentWallJointObject.parent = level.wallRoot.transform;
         }

@@ -358,12 +358,11 @@ public class PowerUp : MonoBehaviour, DelegateVisibilityReceiver
         {
         	log.Debug("IsBumping");
 
-            // The shake uses the fixed bumpIntensity range, not currentBumpIntensity. The decaying
-            // value only decides when shaking stops.
+            // The shake decays with currentBumpIntensity, which also decides when shaking stops.
             transform.position = new Vector3(
-                    myTruePosition.x + Random.Range(-bumpIntensity, bumpIntensity),
-                    myTruePosition.y + Random.Range(-bumpIntensity, bumpIntensity),
-                    myTruePosition.z + Random.Range(-bumpIntensity, bumpIntensity));
+                    myTruePosition.x + Random.Range(-currentBumpIntensity, currentBumpIntensity),
+                    myTruePosition.y + Random.Range(-currentBumpIntensity, currentBumpIntensity),
+                    myTruePosition.z + Random.Range(-currentBumpIntensity, currentBumpIntensity));
 
             // Lower the bump intensity with time
             currentBumpIntensity = Mathf.Lerp(currentBumpIntensity, 0f, Time.deltaTime * bumpDamping);
@@ -429,10 +428,13 @@ public class PowerUp : MonoBehaviour, DelegateVisibilityReceiver
 
     public void BumpOnLand()
     {
-        isBumping = true;
         // The current position is stored as the rest point that the shake centres on and snaps
-        // back to. Calling this again mid-shake takes the offset position as the new rest point.
-        myTruePosition = transform.position;
+        // back to. Calling this again mid-shake keeps the rest point.
+        if (!isBumping)
+        {
+            myTruePosition = transform.position;
+        }
+        isBumping = true;
         currentBumpIntensity = bumpIntensity;
         
     }

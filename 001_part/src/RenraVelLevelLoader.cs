@@ -564,7 +564,7 @@ public class RenraVelLevelLoader : AnimEffectBox {
                 }
             } else if (numberOfLoadedLevels > currentNumberOfLevelsLoaded
                        && numberOfLoadedLevels <= loaderLevels.Length) {
-                currentNumberOfLevelsLoaded = numberOfLoadedLevels;
+                currentNumberOfLevelsLoaded++;
                 if (AllAnimationsDone) {
                     StartAnimation(AnimType.Bump);
                 }

@@ -282,7 +282,7 @@ public class SinglePlayerStateManager : MonoBehaviour {
 
         isSavingHiScore = false;
         hasSavedHiScore = false;        
-        IEnumerator wait = gameGroup.TimeManager.WaitForSecondsRealtime( waitTimeNextLevel );
+        IEnumerator wait = gameGroup.TimeManager.WaitForSecondsRealtime( waitTimeWon );
         // The loop ends early once UserActionOccured clears the flag, so a quick click skips the
         // rest of the delay instead of being ignored.
         while ( wait.MoveNext() && isWaitingForUserAction ) {
@@ -466,11 +466,12 @@ public class SinglePlayerStateManager : MonoBehaviour {
         }
 
         isSavingHiScore = false;
-        // The success message below is set even when a save failed; HasSavedHiScore is the
-        // reliable result.
         hasSavedHiScore = !savingHiScoreFailed;
         
-        callback.ProgressMessage = "High-Score successfully saved - get ready and hit continue!";
+        // A failed save keeps its message.
+        if ( hasSavedHiScore ) {
+            callback.ProgressMessage = "High-Score successfully saved - get ready and hit continue!";
+        }
     }
 
     private IEnumerator SaveHiScoresWorkWWW( string scoreTypeCode, string levelName, string msg, float time ) {

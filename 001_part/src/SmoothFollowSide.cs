@@ -209,6 +209,7 @@ public class SmoothFollowSide : MonoBehaviour {
 					log.DebugFormat("Switched back from {0} to {1}", currentScale, scale);
 					distanceDamping = normalDistanceDamping;
 					heightDamping = normalHeightDamping;
+					renravelProfilerMethod.CallIsFinished();
 					return;
 				}
 			}			
@@ -223,6 +224,7 @@ public class SmoothFollowSide : MonoBehaviour {
 					heightDamping = correctionHeightDamping;
 					distanceDamping = correctionDistanceDamping;
 					log.DebugFormat("{2}: Switched down from {0} to {1}", selectedScale, scale, frame);
+					renravelProfilerMethod.CallIsFinished();
 					return;
 				}
 			}						

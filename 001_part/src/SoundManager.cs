@@ -301,7 +301,7 @@ public class SoundManager : MonoBehaviour
                 }
             }
         }
-        else if (!NetworkManager.Instance.HasConnected || (!GameManager.Instance.HasNoGameGroup && !GameManager.Instance.CurrentGameGroup.Level.IsPlaying))
+        else if (!NetworkManager.Instance.HasConnected || GameManager.Instance.HasNoGameGroup || !GameManager.Instance.CurrentGameGroup.Level.IsPlaying)
         {
             // Not connected, or in a group whose level is not playing: the plain lobby loop should
             // sound. This branch and the next need both lobby sources assigned.

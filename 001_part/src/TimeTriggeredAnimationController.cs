@@ -30,13 +30,11 @@ public class TimeTriggeredAnimationController : MonoBehaviour
     /// <summary> Start a delayed animation </summary>
     public IEnumerator StartAnimationAfterDelay()
     {
-        // This logs the name of this object's own Animation component, not triggeredAnimation, so
-        // it throws when no Animation is attached here.
-        log.DebugFormat("Timer triggered for {0}", animation.name);
+        log.DebugFormat("Timer triggered for {0}", triggeredAnimation.name);
         
         yield return new WaitForSeconds(delayAfterStart);
         
-        log.DebugFormat("Now starting animation {0}", animation.name);
+        log.DebugFormat("Now starting animation {0}", triggeredAnimation.name);
         
         // AnimationPlayMode.Stop halts other animations on the same component before playing.
         triggeredAnimation.Play(AnimationPlayMode.Stop);

@@ -65,8 +65,7 @@ public partial class TutorialStateManager : AnimEffectBox {
         yield return new WaitForSeconds(1);
         yield return new WaitForSeconds(MusicManager.Instance.TimeToNextLoopStart - 0.5f);
         if (HasNotCrashedYet()) {
-            // Offsets are relative to the current track ID read at each change, so each value is
-            // added to whatever is playing then.
+            // Offsets are relative to this section's own track, not to whatever is playing then.
             MusicManager.Instance.NextTrack = GetCurrentSoundTrackID() + 1;
             yield return new WaitForSeconds(1);
             yield return new WaitForSeconds(MusicManager.Instance.TimeToNextLoopStart - 0.5f);

@@ -250,9 +250,11 @@ public partial class TutorialStateManager : AnimEffectBox
                     }
                 }
 
-                // This call has no null check after the waits; it relies on the cycle still
-                // existing after its speed-ups.
-                righties[i].MoveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Left);
+                // Checked once more, as the cycle may have crashed during the last wait.
+                if (righties[i] != null)
+                {
+                    righties[i].MoveCycleDigitally.QueueTurn(MoveCycleDigitally.Direction.Left);
+                }
             }
 
             yield return new WaitForSeconds(MusicManager.Instance.TimeToNextBar);

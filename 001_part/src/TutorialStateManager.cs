@@ -616,8 +616,8 @@ public partial class TutorialStateManager : AnimEffectBox {
 						this.lastKeyCode = KeyCode.Return;
 						break;
 					case '\t':
-						// A tab character is treated as Return.
-						this.lastKeyCode = KeyCode.Return;
+						// The tab character that follows a Tab press is that press, not Return.
+						this.lastKeyCode = KeyCode.Tab;
 						break;
 					}
 				}

@@ -221,6 +221,8 @@ public class WebAccess : MonoBehaviour
 
     public void RegisterPlaySession(GUIMainConfig.GameType gameType, int? tutorialStep) {
         if (!NetworkManager.Instance.IsStandaloneServer) {
+            // Unknown until the portal answers; a status waits for it.
+            playSessionID = -1;
             StartCoroutine(RegisterPlaySessionCo(gameType, tutorialStep));
         }
     }
@@ -261,7 +263,7 @@ public class WebAccess : MonoBehaviour
 
     private IEnumerator RegisterPlaySessionStatusCo(int status, int secondsInPlaySession)
     {
-        while (gameSessionID < 0) {
+        while (gameSessionID < 0 || playSessionID < 0) {
             yield return new WaitForSeconds(1);
         }
         
@@ -653,7 +655,7 @@ public class WebAccess : MonoBehaviour
                     }
                 }
                 catch (FormatException exc) {
-                    singlePlayerStateManager.SavingHiScoreFailed(www.error);
+                    singlePlayerStateManager.SavingHiScoreFailed(www.text);
                     log.ErrorFormat("Could not parse {0} when saving highscores", www.text);
                     log.Debug("Caught exception:", exc);
                 }

@@ -42,8 +42,8 @@ public class GUIPerformanceTest : MonoBehaviour
                     if (go != null)
                         go.SetActiveRecursively(!objectsDisabled);
             }
-            // A second tap starts another load coroutine; nothing here prevents it.
-            if (200 < finger.x && finger.x < 300 && finger.y < 100 && nextScene != null)
+            // A tap while loading starts no second load.
+            if (!loading && 200 < finger.x && finger.x < 300 && finger.y < 100 && nextScene != null)
             {
                 loading = true;
                 // The counter is reset so the label counts the frames spent loading.

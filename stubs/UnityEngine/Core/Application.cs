@@ -15,6 +15,8 @@ namespace UnityEngine
         /// Seconds the web player takes to stream in all levels, in build order (host option --stream); 0: all are there.
         public static float streamSeconds;
 
+        public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor; } }
+
         public static string loadedLevelName { get { return Scene.LoadedLevelName; } }
 
         public static void LoadLevel(string name) { Scene.QueueLoad(name, false); }
