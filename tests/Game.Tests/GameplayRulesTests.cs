@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// Power-ups through PowerUpHandler and PlayerData.
+/// Power-ups through PowerUpHandler and PlayerData; a new cycle's model; a level's timed animation.
 public class GameplayRulesTests : GameTest
 {
     [Fact]
@@ -39,5 +39,35 @@ public class GameplayRulesTests : GameTest
         Press(handler, KeyCode.F);
         Assert.False(smoke.emit);
         Assert.Equal(0, self.PowerUpCount(PowerUp.PowerUpType.Smoke));
+    }
+
+    [Fact]
+    public void ANewCycleShowsTheModelOfTheQualityLevelAtOnce()
+    {
+        StartGameManager();
+        QualitySettings.currentLevel = QualityLevel.Fastest;
+        PowerUpHandler handler = StartCycle(new PlayerData(7, "Bot", Color.red));
+        CycleParameters parameters = handler.GetComponent<CycleParameters>();
+        Assert.False(parameters.cycleModelHi.active);
+        Assert.True(parameters.cycleModelLo.active);
+    }
+
+    [Fact]
+    public void ATimedAnimationOfALevelPlaysAfterItsDelay()
+    {
+        var animated = new GameObject("Gate");
+        Animation gate = animated.AddComponent<Animation>();
+        gate.clip = new AnimationClip("Open", 2f);
+        gate.playAutomatically = false;
+        var trigger = new GameObject("GateTimer");
+        trigger.active = false;
+        TimeTriggeredAnimationController timer = trigger.AddComponent<TimeTriggeredAnimationController>();
+        timer.triggeredAnimation = gate;
+        timer.delayAfterStart = 1f;
+        trigger.active = true;
+        EngineDriver.RunSeconds(0.5f);
+        Assert.False(gate.isPlaying);
+        EngineDriver.RunSeconds(1f);
+        Assert.True(gate.isPlaying);
     }
 }

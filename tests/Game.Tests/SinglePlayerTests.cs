@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// Single player through the host's scenes: the menu's play button, the level, the teams, riding,
 /// crashes, the HUD, the level end and Try Again; then the rules they rest on.
@@ -117,5 +119,51 @@ public class SinglePlayerTests : PortalGameTest
         Assert.True(a.CycleParameters == null);
         Assert.True(aWall == null);
         Assert.False(bWall == null);
+    }
+
+    [Fact]
+    public void AfterTheOwnCrashTheCameraCanWatchAnotherRiderAndAFadeToWhiteOutlastsTheOthersExplosions()
+    {
+        GameGroupData group = PlayUntilRiding();
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        PlayerData bot = group.PlayersInTeams.Find(p => p != self && p.IsAlive);
+        ExplosionCamera explosion = CameraManager.Instance.CameraMainFollowSide.GetComponent<ExplosionCamera>();
+        self.CycleParameters.GetComponent<CycleCollisions>().CycleCrashed(GameObject.Find("WallNorth").collider, null);
+        // In the own explosion an opponent's explosion is ignored, and a fade to white goes on.
+        explosion.FadeToWhite();
+        explosion.ExplodeOpponent(1f);
+        EngineDriver.RunFrames(2);
+        GlowEffect glow = explosion.GetComponent<GlowEffect>();
+        Assert.True(glow.enabled);
+        Assert.True(glow.glowIntensity > 0f);
+
+        // The view checks go on for a watched rider while the camera is still in the explosion view.
+        var errors = new StringWriter();
+        TextWriter stderr = Console.Error;
+        Console.SetError(errors);
+        try {
+            CameraManager.Instance.StartSpectatorMode(self, bot);
+            EngineDriver.RunSeconds(1f);
+        } finally {
+            Console.SetError(stderr);
+        }
+        Assert.DoesNotContain("IndexOutOfRangeException", errors.ToString());
+    }
+
+    [Fact]
+    public void ATurnInALevelWithoutAWallRootGivesTheNewWallAndJointToTheRider()
+    {
+        GameGroupData group = PlayUntilRiding();
+        PlayerData self = GameManager.Instance.PlayerSelfData;
+        LevelStatus.GetLevelByData(group.CurrentLevel).wallRoot = null;
+        MoveCycleDigitally cycle = Cycle(self);
+        int walls = cycle.ActiveWalls.Count;
+        EngineDriver.PressKey(KeyCode.LeftArrow);
+        EngineDriver.RunSeconds(0.5f);
+        Assert.Equal(270f, cycle.transform.eulerAngles.y, 1);
+        Assert.Equal(walls + 1, cycle.ActiveWalls.Count);
+        foreach (WallTimer part in Object.FindObjectsOfType(typeof(WallTimer))) {
+            if (part.name.StartsWith(self.PlayerName + "s_LightWall_")) Assert.Same(self, part.OwnerPlayer);
+        }
     }
 }

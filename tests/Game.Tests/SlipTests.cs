@@ -69,7 +69,7 @@ public class SlipTests : PortalGameTest
     }
 
     [Fact]
-    public void TheFirstLevelNeedsNoLevelBeforeIt()
+    public void TheFirstLevelNeedsNoLevelBeforeItAndIsTheOneQualifiedFor()
     {
         Host.Scenes.Register(portal.Url);
         EngineDriver.LoadScene("AStartup");
@@ -80,6 +80,7 @@ public class SlipTests : PortalGameTest
         EngineDriver.RunFrames(2);
         string screen = EngineDriver.Screen();
         Assert.DoesNotContain("Finish the level before this one to play Arena.", screen);
+        Assert.Contains("You have qualified to play next level", screen);
         Assert.Contains("Finish the level before this one to play Bridges.", screen);
     }
 }
