@@ -303,8 +303,8 @@ public class SoundManager : MonoBehaviour
         }
         else if (!NetworkManager.Instance.HasConnected || GameManager.Instance.HasNoGameGroup || !GameManager.Instance.CurrentGameGroup.Level.IsPlaying)
         {
-            // Not connected, or in a group whose level is not playing: the plain lobby loop should
-            // sound. This branch and the next need both lobby sources assigned.
+            // Not connected, in no group, or in a group whose level is not playing: the plain lobby
+            // loop should sound. This branch and the next need both lobby sources assigned.
             if (lobbyLoopWhilePlaying.isPlaying || !lobbyLoop.isPlaying)
             {
                 StartCoroutine(DisableLobbySoundChecks());
