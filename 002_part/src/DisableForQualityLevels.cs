@@ -17,16 +17,16 @@ public class DisableForQualityLevels : MonoBehaviour
 
     public IEnumerator DisableLevels()
     {
-        // hasStarted forces the first pass, so the starting value here does not matter.
+        // firstPass forces the first update, so the starting value here does not matter.
         QualityLevel previousLevel = QualityLevel.Fantastic;
-        bool hasStarted = true;
+        bool firstPass = true;
         while (true)
         {
-            if (hasStarted || QualitySettings.currentLevel != previousLevel)
+            if (firstPass || QualitySettings.currentLevel != previousLevel)
             {
                 ActivateForCurrentQuality();
                 previousLevel = QualitySettings.currentLevel;
-                hasStarted = false;
+                firstPass = false;
             }
             // The quality level is polled every reactionTime seconds, so a change takes effect up
             // to that delay later.

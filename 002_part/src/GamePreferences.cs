@@ -52,13 +52,12 @@ public class GamePreferences : MonoBehaviour
     /// </summary>
     public Color GetColor(string key, Color defVal)
     {
-        var c = new Color(
+        return new Color(
             GetFloat(key + ".r", defVal.r),
             GetFloat(key + ".g", defVal.g),
             GetFloat(key + ".b", defVal.b),
             GetFloat(key + ".a", defVal.a)
             );
-        return c;
     }
 
     /// <summary>
@@ -74,13 +73,12 @@ public class GamePreferences : MonoBehaviour
 
     public Rect GetRect(string key, Rect defVal)
     {
-        var c = new Rect(
+        return new Rect(
             GetFloat(key + ".x", defVal.x),
             GetFloat(key + ".y", defVal.y),
             GetFloat(key + ".width", defVal.width),
             GetFloat(key + ".height", defVal.height)
             );
-        return c;
     }
 
     /// <summary>
@@ -96,12 +94,11 @@ public class GamePreferences : MonoBehaviour
 
     public Vector3 GetVector3(string key, Vector3 defVal)
     {
-        var c = new Vector3(
+        return new Vector3(
             GetFloat(key + ".x", defVal.x),
             GetFloat(key + ".y", defVal.y),
             GetFloat(key + ".z", defVal.z)
             );
-        return c;
     }
 
     public void SetBool(string key, bool val)
@@ -127,10 +124,10 @@ public class GamePreferences : MonoBehaviour
     public DateTime GetDateTime(string key, DateTime defVal)
     {
         // A null default tells an absent key apart from a stored value.
-        var temp = GetString(key, null);
-        return temp == null
+        var stored = GetString(key, null);
+        return stored == null
             ? defVal
-            : DateTime.ParseExact(temp, "yyyy-MM-dd HH:mm",CultureInfo.InvariantCulture);
+            : DateTime.ParseExact(stored, "yyyy-MM-dd HH:mm",CultureInfo.InvariantCulture);
     }
 
     public void SetInt(string key, int val)

@@ -112,11 +112,9 @@ Logging framework configuration file:
     /// Constructs path for configfile
     private static string GetConfigFilePathForClient()
     {
-        string configurationFilePath = null;
         // Application.dataPath is a UnityEngine call, so the first log call has to happen where
         // Unity allows that call, normally the main thread.
-        configurationFilePath = UnityEngine.Application.dataPath + PATH_CONFIG;
-        return configurationFilePath;
+        return UnityEngine.Application.dataPath + PATH_CONFIG;
     }
 
 	
@@ -148,11 +146,9 @@ Logging framework configuration file:
             // Every level check and every log call goes through initialization, so the first use
             // of any logger sets up the facade.
             LoggingWrapperInit();
-            bool result = false;
             // With the default INFO level, trace is disabled unless a TRACE level is set for this
             // type or as the default.
-            result = IsEnabled(LogLevel.TRACE);
-            return result;
+            return IsEnabled(LogLevel.TRACE);
         }
     }
 
@@ -176,9 +172,7 @@ Logging framework configuration file:
         get
         {
             LoggingWrapperInit();
-            bool result = false;
-            result = IsEnabled(LogLevel.DEBUG);
-            return result;
+            return IsEnabled(LogLevel.DEBUG);
         }
     }
 
@@ -203,9 +197,7 @@ Logging framework configuration file:
         get
         {
             LoggingWrapperInit();
-            bool result = true;
-            result = IsEnabled(LogLevel.INFO);
-            return result;
+            return IsEnabled(LogLevel.INFO);
         }
     }
 
@@ -230,9 +222,7 @@ Logging framework configuration file:
         get
         {
             LoggingWrapperInit();
-            bool result = true;
-            result = IsEnabled(LogLevel.WARN);
-            return result;
+            return IsEnabled(LogLevel.WARN);
         }
     }
 
@@ -256,9 +246,7 @@ Logging framework configuration file:
         get
         {
             LoggingWrapperInit();
-            bool result = true;
-            result = IsEnabled(LogLevel.ERROR);
-            return result;
+            return IsEnabled(LogLevel.ERROR);
         }
     }
 
@@ -282,9 +270,7 @@ Logging framework configuration file:
         get
         {
             LoggingWrapperInit();
-            bool result = true;
-            result = IsEnabled(LogLevel.FATAL);
-            return result;
+            return IsEnabled(LogLevel.FATAL);
         }
     }
 
@@ -851,7 +837,7 @@ Logging framework configuration file:
 		// The level is looked up on every call rather than cached, so changing the levels at
 		// runtime applies at once.
 		if(lookupLoggers.ContainsKey(typeFullName)) {
-			LogLevel targetLevel = ((LogLevel)lookupLoggers[typeFullName]);
+			LogLevel targetLevel = lookupLoggers[typeFullName];
 			// Example: a type set to WARN gives WARN <= ERROR, which is enabled, but WARN <= INFO
 			// is false, which is disabled.
 			return targetLevel <= level;
