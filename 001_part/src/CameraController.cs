@@ -226,7 +226,7 @@ public class CameraController : MonoBehaviour
 			}
 
             // start profiling
-            RenraVelProfilerMethod profMethod = (RenraVelProfiler.Instance).StartCallStopWatch("CameraController",(gameObject).name,"LateUpdate");
+            RenraVelProfilerMethod profMethod = RenraVelProfiler.Instance.StartCallStopWatch("CameraController",gameObject.name,"LateUpdate");
 			
 			if (moveCycleDigitally != null)
 			{
@@ -284,7 +284,7 @@ public class CameraController : MonoBehaviour
 			{
 				if (moveCycleDigitally == null || !moveCycleDigitally.PowerUpHandler.IsJumping || moveCycleDigitally.PowerUpHandler.JumpTimeOverForCam)
 				{
-                    currentLeftRightRotation = Mathf.Lerp(currentLeftRightRotation, (float)0,
+                    currentLeftRightRotation = Mathf.Lerp(currentLeftRightRotation, 0f,
                                                           rotationFadeDamping * timeDelta);
 				}
 				else
@@ -333,8 +333,7 @@ public class CameraController : MonoBehaviour
 			currentDistance = Mathf.Lerp(currentDistance, wantedDistance, distanceDamping * timeDelta);
 			rotatorAngle = Mathf.LerpAngle(rotatorAngle, rotationAngle, rotationDamping * timeDelta);
 			
-			float m_height = height;
-			currentHeight = Mathf.Lerp(currentHeight, m_height, heightDamping * timeDelta);
+			currentHeight = Mathf.Lerp(currentHeight, height, heightDamping * timeDelta);
 
 		    if (currentScale != CameraScale.Explosion)
 			{
@@ -343,7 +342,7 @@ public class CameraController : MonoBehaviour
                 // Pitch is asin(height / distance) converted to degrees, with both the ratio and
                 // the result clamped. For height 10 and distance 30 that gives about 19.5 degrees.
                 // A zero or negative distance is replaced by 0.01 so the division stays finite.
-                rotatorAngles.x = Mathf.Clamp(57.29578f*Mathf.Asin(Mathf.Clamp(currentHeight/(currentDistance > 0 ? currentDistance : 0.01f),-1,1)),0.1f,175);
+                rotatorAngles.x = Mathf.Clamp(Mathf.Rad2Deg*Mathf.Asin(Mathf.Clamp(currentHeight/(currentDistance > 0 ? currentDistance : 0.01f),-1,1)),0.1f,175);
   			    rotator.localEulerAngles = rotatorAngles;
 			}
 			// EXPLOSION !
@@ -353,8 +352,7 @@ public class CameraController : MonoBehaviour
 				rotatorAngles.x = Mathf.LerpAngle(rotatorAngles.x,5,timeDelta*explosionRotationDamping);
 				// In explosion view the camera orbits at a spinning speed that decays toward zero,
 				// while the pitch eases toward 5 degrees.
-				float newAngle = (rotatorAngles.y + explosionCurrentRotationSpeed*timeDelta) % 360;
-				rotatorAngles.y = newAngle;
+				rotatorAngles.y = (rotatorAngles.y + explosionCurrentRotationSpeed*timeDelta) % 360;
 				rotator.localEulerAngles = rotatorAngles;
 				explosionCurrentRotationSpeed = Mathf.Lerp(explosionCurrentRotationSpeed, 0, timeDelta*explosionRotationDamping);
 			}
@@ -455,7 +453,7 @@ public class CameraController : MonoBehaviour
 			// calculate rotator angles
 			Vector3 rotatorAngles = rotator.localEulerAngles;
 			rotatorAngles.y = myCurrentRotationAngle;
-            rotatorAngles.x = Mathf.Clamp(57.29578f*Mathf.Asin(Mathf.Clamp(currentHeight/(currentDistance > 0 ? currentDistance : 0.01f),-1,1)),0.1f,175);
+            rotatorAngles.x = Mathf.Clamp(Mathf.Rad2Deg*Mathf.Asin(Mathf.Clamp(currentHeight/(currentDistance > 0 ? currentDistance : 0.01f),-1,1)),0.1f,175);
 			rotator.localEulerAngles = rotatorAngles;
 			
 			// calculate camera world-position using euklidic distance between (currentDistance,0) and (0,currentHeight) and setting transform.position.z to negative value
@@ -484,7 +482,7 @@ public class CameraController : MonoBehaviour
 			
 			
         // start profiling
-        RenraVelProfilerMethod profMethod = (RenraVelProfiler.Instance).StartCallStopWatch("CameraController",(gameObject).name,"CheckView");
+        RenraVelProfilerMethod profMethod = RenraVelProfiler.Instance.StartCallStopWatch("CameraController",gameObject.name,"CheckView");
 			
         Vector3 cameraPosition = myTransform.position;
         Vector3 targetPos = target.position;
@@ -692,21 +690,20 @@ public class CameraController : MonoBehaviour
         // The direction's integer value, presumably -1, 0 or 1, selects the side. None therefore
         // gives zero yaw.
         float rotationAngle = (int)direction*(NoLeftRightRotation ? 0 : leftRightRotations[(int)camScale]);
-        float rotatorAngle = rotationAngle;
-        float m_height = heights[(int)camScale];
-        float m_distance = distances[(int)camScale];
+        float scaleHeight = heights[(int)camScale];
+        float scaleDistance = distances[(int)camScale];
         
         // calculate camera world-position
         Vector3 originalValues = rotator.localEulerAngles;
         Vector3 origianlValuesCamLocPos = myTransform.localPosition;
         Vector3 rotatorAngles = rotator.localEulerAngles;
-        rotatorAngles.y = rotatorAngle;
+        rotatorAngles.y = rotationAngle;
         
-        rotatorAngles.x = Mathf.Clamp(57.29578f*Mathf.Asin(Mathf.Clamp(m_height/(m_distance > 0 ? m_distance : 0.01f),-1,1)),0.1f,175);
+        rotatorAngles.x = Mathf.Clamp(Mathf.Rad2Deg*Mathf.Asin(Mathf.Clamp(scaleHeight/(scaleDistance > 0 ? scaleDistance : 0.01f),-1,1)),0.1f,175);
         rotator.localEulerAngles = rotatorAngles;
         
         Vector3 newLocalPosition = myTransform.localPosition;
-        newLocalPosition.z = -Vector2.Distance(new Vector2(m_distance, 0), new Vector2(0, m_height));
+        newLocalPosition.z = -Vector2.Distance(new Vector2(scaleDistance, 0), new Vector2(0, scaleHeight));
         myTransform.localPosition = newLocalPosition;
         Vector3 tryedPos = myTransform.position;
         

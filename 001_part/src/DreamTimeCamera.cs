@@ -80,7 +80,7 @@ public class DreamTimeCamera : MonoBehaviour
 				if (f > 1.0f) 
 				{
 					bulletTimeActive = true;
-					log.DebugFormat("Switching on finished {0}", new System.Object[] {f});
+					log.DebugFormat("Switching on finished {0}", f);
 					return;
 				} 
 				else 
@@ -114,7 +114,7 @@ public class DreamTimeCamera : MonoBehaviour
 						vortexEffect.enabled = false;
 					}
 
-					log.DebugFormat("Shrinking finished {0}", new System.Object[] {f});
+					log.DebugFormat("Shrinking finished {0}", f);
 					return;
 				} 
 				else 
@@ -220,7 +220,7 @@ public class DreamTimeCamera : MonoBehaviour
 	{
 		if (target == null) 
 		{
-			log.WarnFormat("target not set for {0}", new System.Object[] { name });
+			log.WarnFormat("target not set for {0}", name);
 			return;
 		}
 

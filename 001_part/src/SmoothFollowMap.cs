@@ -42,7 +42,7 @@ public class SmoothFollowMap : MonoBehaviour
 		}
 			
 		// Compute the new positions
-		float h = target.position.y + height;
+		float wantedHeight = target.position.y + height;
 		float currentHeight = transform.position.y;
 			
 		// Get the deltatime. We've to compensate time slowdown or speedup 
@@ -50,7 +50,7 @@ public class SmoothFollowMap : MonoBehaviour
 		
 		// Lerp towards the new position
 		currentDistance = Mathf.Lerp(currentDistance, distance, distanceDamping * dt);
-		currentHeight = Mathf.Lerp(currentHeight, h, heightDamping * dt);
+		currentHeight = Mathf.Lerp(currentHeight, wantedHeight, heightDamping * dt);
 		
 		// The rotation is fixed at identity, so the camera always sits back along world -z from
 		// the target, whatever way the target faces.

@@ -195,8 +195,8 @@ public class SmoothFollowSide : MonoBehaviour {
 		lastCheck = Time.realtimeSinceStartup;
 		frame++;
 		RenraVelProfilerMethod renravelProfilerMethod = RenraVelProfiler.Instance.StartCallStopWatch("SmoothFollowSide", gameObject.name, "CheckView");		
-		Vector3 cyclePos = myTransform.position;
-		cyclePos.y += addHeightCamera;
+		Vector3 cameraPos = myTransform.position;
+		cameraPos.y += addHeightCamera;
 		Vector3 targetPos = target.position;
 		targetPos.y += addHeightTarget;	
 		Quaternion cycleRot = target.rotation;
@@ -216,8 +216,8 @@ public class SmoothFollowSide : MonoBehaviour {
 		}
 
 		// Then, see if chosen view fits
-		if (Physics.Linecast(cyclePos, targetPos) ||
-			Physics.Linecast(cyclePos + cycleRot * Vector3.forward * checkForwardDistance, targetPos)) {			
+		if (Physics.Linecast(cameraPos, targetPos) ||
+			Physics.Linecast(cameraPos + cycleRot * Vector3.forward * checkForwardDistance, targetPos)) {			
 			for (CameraScale scale = currentScale; scale >= CameraScale.CockpitScale; scale--) {
 				if (ConditionalSwitchScale(targetPos, cycleRot, scale)) {
 					rotationDamping = correctionRotationDamping;
@@ -242,15 +242,15 @@ public class SmoothFollowSide : MonoBehaviour {
 	/// The first parameter receives the raised target position. If the current side is blocked, the
 	/// mirrored side is tried, and rotationDirection is flipped when that one is clear.
 	/// </summary>
-	private bool ConditionalSwitchScale(Vector3 cyclePos, Quaternion cycleRot, CameraScale testScale) {
+	private bool ConditionalSwitchScale(Vector3 targetPos, Quaternion cycleRot, CameraScale testScale) {
 		if (noLeftRightRotation) {
-			if (TestView(cyclePos, cycleRot, testScale, MoveCycleDigitally.Direction.None)) {
+			if (TestView(targetPos, cycleRot, testScale, MoveCycleDigitally.Direction.None)) {
 				SetScale(testScale);
 				return true;
 			}
 		} else {
 			log.DebugFormat("{1}: Testing {0}", testScale, frame);
-			if (TestView(cyclePos, cycleRot, testScale, rotationDirection)) {
+			if (TestView(targetPos, cycleRot, testScale, rotationDirection)) {
 				log.DebugFormat("{1}: {0} does it - setting scale", testScale, frame);
 				SetScale(testScale);
 				return true;
@@ -259,7 +259,7 @@ public class SmoothFollowSide : MonoBehaviour {
 			// Neither direction of looking, switch left/right view
 			MoveCycleDigitally.Direction invertedRotationDirection = 
 				(MoveCycleDigitally.Direction)(-(int)rotationDirection);
-			if (TestView(cyclePos, cycleRot, testScale, invertedRotationDirection)) {
+			if (TestView(targetPos, cycleRot, testScale, invertedRotationDirection)) {
 				log.DebugFormat("{1}: {0} does it with switched rotation - setting scale and switching rotation", 
 					testScale, frame);
 				rotationDirection = invertedRotationDirection;
@@ -274,17 +274,17 @@ public class SmoothFollowSide : MonoBehaviour {
 	/// Computes where the camera would sit at this scale, without smoothing. For far scale, that is
 	/// 30 back along the yaw and 10 above the target. Both lines of sight must be clear.
 	/// </summary>
-	public bool TestView(Vector3 cyclePos, Quaternion cycleRot, CameraScale camScale, MoveCycleDigitally.Direction direction) {
+	public bool TestView(Vector3 targetPos, Quaternion cycleRot, CameraScale camScale, MoveCycleDigitally.Direction direction) {
 		float testRotation = (int)direction * (noLeftRightRotation ? 0 : leftRightRotations[(int)camScale]);
 		float wantedRotation = target.eulerAngles.y + testRotation;
 		float wantedHeight = target.position.y + heights[(int)camScale];
 		Quaternion currentRotationQuaternion = Quaternion.Euler(0, wantedRotation, 0);
-		Vector3 testCamPos = cyclePos;
+		Vector3 testCamPos = targetPos;
 		testCamPos -= currentRotationQuaternion * Vector3.forward * distances[(int)camScale];
 		testCamPos.y = wantedHeight;
 	
-		return !Physics.Linecast(testCamPos, cyclePos)
-			&& !Physics.Linecast(testCamPos + target.rotation * Vector3.forward * checkForwardDistance, cyclePos);
+		return !Physics.Linecast(testCamPos, targetPos)
+			&& !Physics.Linecast(testCamPos + target.rotation * Vector3.forward * checkForwardDistance, targetPos);
 	}
 
 	/// <summary>
