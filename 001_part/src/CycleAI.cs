@@ -151,7 +151,7 @@ public class CycleAI : MonoBehaviour
 				rightTarget = refPointRight3Far.position;
 			}
 
-			bool FarLeftClean;
+			bool obstacleHit;
 			RaycastHit hitInfo;
 			RaycastHit unwanted;
 
@@ -161,13 +161,13 @@ public class CycleAI : MonoBehaviour
 			if (Physics.Linecast(refPointCenter.position, leftTarget, out hitInfo, ignoreRaycastMask)) 
 			{
 				// To cater to the CPU, the second line-cast is only done if the first line-cast is satisfied
-				FarLeftClean = Physics.Linecast(refPointCenter.position, leftTarget, out unwanted, ~ignoreRaycastMask);
+				obstacleHit = Physics.Linecast(refPointCenter.position, leftTarget, out unwanted, ~ignoreRaycastMask);
 				
 				friendlyCount++;
-				// When FarLeftClean is false, unwanted is default and its distance is 0, so the
-				// pickup counts only because of the !FarLeftClean short-circuit; keep that test
+				// When obstacleHit is false, unwanted is default and its distance is 0, so the
+				// pickup counts only because of the !obstacleHit short-circuit; keep that test
 				// first.
-				if (!FarLeftClean || hitInfo.distance < unwanted.distance) {
+				if (!obstacleHit || hitInfo.distance < unwanted.distance) {
 					
 					// Turn threshold is 20 - 2*difficulty clamped to 2..7: difficulty 6 gives 7,
 					// difficulty 8 gives 4, difficulty 9 or more gives 2. The pickup must be seen
@@ -186,11 +186,11 @@ public class CycleAI : MonoBehaviour
 			
 			if (Physics.Linecast(refPointCenter.position, rightTarget, out hitInfo, ignoreRaycastMask)) 
 			{
-				// FarLeftClean is reused here for the right-hand ray.
-				FarLeftClean = Physics.Linecast(refPointCenter.position, rightTarget, out unwanted, ~ignoreRaycastMask);
+				// obstacleHit is reused here for the right-hand ray.
+				obstacleHit = Physics.Linecast(refPointCenter.position, rightTarget, out unwanted, ~ignoreRaycastMask);
 				
 				friendlyCount++;
-				if (!FarLeftClean || hitInfo.distance < unwanted.distance) {
+				if (!obstacleHit || hitInfo.distance < unwanted.distance) {
 					
 					if (friendlyCount > Mathf.Clamp(20 - (difficultyLevel*2), 2, 7) ) {
 						log.DebugFormat("Turning right towards something cool");

@@ -421,8 +421,6 @@ public class CycleCollisions : MonoBehaviour
             }
             else if (wTimer != null)
             {
-                PlayerData wallPlayer = wTimer.OwnerPlayer;
-
                 // Suicide!
                 if (wTimer.OwnerPlayer.Equals(cycleParameters.PlayerData))
                 {

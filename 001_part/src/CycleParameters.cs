@@ -245,7 +245,7 @@ public class CycleParameters : MonoBehaviour {
 		this.name = string.Format("Cycle: {0}", wantedPlayerData.PlayerName);
 		this.team.teamMembers.Add(this);
 		PullColorFromPlayer();
-		if ((object) wantedPlayerData == (object) GameManager.Instance.PlayerSelfData) {
+		if (wantedPlayerData == GameManager.Instance.PlayerSelfData) {
 			log.DebugFormat("Defining self as player: {0}", wantedPlayerData.PlayerName);
 			wantedPlayerData.GameGroup.DefinePlayer(this);
 		} else {

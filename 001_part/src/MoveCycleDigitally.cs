@@ -477,11 +477,11 @@ public class MoveCycleDigitally : MonoBehaviour
     private void HandleTurnIndicatorPositionUpdate(float deltaTime)
     {
         float turnDelay = powerUpHandler.TurnDelaySeconds;
-        float deltaPos = (float)(currentVelocity * turnDelay);
+        float deltaPos = currentVelocity * turnDelay;
         float deltaPosUp = 0;
         if (powerUpHandler.IsJumping && !powerUpHandler.IsJumpingManually)
         {
-            deltaPosUp = (float)((currentVelocityUp - PowerUpHandler.Gravity*(turnDelay/2))*turnDelay);
+            deltaPosUp = (currentVelocityUp - PowerUpHandler.Gravity*(turnDelay/2))*turnDelay;
         }
         float deltaPosSide = currentVelocitySide*turnDelay;
         Vector3 turnPositionAdjustment = turnIndicator.localPosition;
@@ -569,11 +569,11 @@ public class MoveCycleDigitally : MonoBehaviour
                 turnCommand.ModelRotationBeforeTurn = cycleParameters.cycleModelHi.transform.rotation;
                 // apply turn results to end quaternion
                 Quaternion rotationBackup = myTransform.rotation;
-                Direction getrotationDirectionBackup = rotationDirection;
+                Direction rotationDirectionBackup = rotationDirection;
                 ApplyTurn(turnCommand.Direction);
                 turnCommand.ModelRotationAfterTurn = cycleParameters.cycleModelHi.transform.rotation;
                 myTransform.rotation = rotationBackup;
-                rotationDirection = getrotationDirectionBackup;
+                rotationDirection = rotationDirectionBackup;
             } else if (turnCommand.Direction == Direction.StrafeLeftStart || turnCommand.Direction == Direction.StrafeRightStart) {
                 // apply turn results to end quaternion
                 turnCommand.ModelRotationBeforeTurn = cycleParameters.cycleModelHi.transform.rotation;
@@ -989,8 +989,8 @@ public class MoveCycleDigitally : MonoBehaviour
         turnDelaySeconds = powerUpHandler.TurnDelaySeconds;
         startTime = (float)(Time.time - diffToNow);
         endTime = startTime + turnDelaySeconds;
-        TracerTurnCommand tt = new TracerTurnCommand(sequenceNumber, startPosition, turnPosition, startTime, endTime, turnDelaySeconds, direction);
-        pendingTurnCommands.Enqueue(tt);
+        TracerTurnCommand turnCommand = new TracerTurnCommand(sequenceNumber, startPosition, turnPosition, startTime, endTime, turnDelaySeconds, direction);
+        pendingTurnCommands.Enqueue(turnCommand);
     }
     
     /// <summary>
@@ -1030,7 +1030,7 @@ public class MoveCycleDigitally : MonoBehaviour
         {
             StartTurn(direction);
             rotationDirection = direction;
-            myTransform.Rotate(0, -(float)(int)direction * 90, 0);
+            myTransform.Rotate(0, -(int)direction * 90, 0);
         }
         else if( direction==Direction.TiltLeft || direction==Direction.TiltRight) {
             StartTurn(direction);
@@ -1554,7 +1554,7 @@ public class MoveCycleDigitally : MonoBehaviour
                 // A forced update measures from the cycle itself, so the wall reaches exactly to
                 // the turn point. Otherwise it measures from the reference object, which trails
                 // the cycle.
-                dif = (float)((force ? myTransform.position.y : referenceTransform.position.y) - lastPosition.y);
+                dif = (force ? myTransform.position.y : referenceTransform.position.y) - lastPosition.y;
                 // The wall is scaled about its centre, so its length is twice the travelled
                 // distance times the 0.5 direction factor; moving 4 units along +z with dirZ = 0.5
                 // gives a length of 4.
@@ -1562,12 +1562,12 @@ public class MoveCycleDigitally : MonoBehaviour
             }
             else if (dirZ == 0)
             {
-                dif = (float)((force ? myTransform.position.x : referenceTransform.position.x) - lastPosition.x);
+                dif = (force ? myTransform.position.x : referenceTransform.position.x) - lastPosition.x;
                 newSize = 2 * dirX * dif;
             }
             else
             {
-                dif = (float)((force ? myTransform.position.z : referenceTransform.position.z) - lastPosition.z);
+                dif = (force ? myTransform.position.z : referenceTransform.position.z) - lastPosition.z;
                 newSize = 2 * dirZ * dif;
             }
 
