@@ -427,7 +427,7 @@ public class GUILevelStatus : ResizableWindow
 	{
 		SinglePlayerStateManager manager = SinglePlayerStateManager.Instance;
 		
-		Color c = Color.white;
+		Color normalFontColor = Color.white;
 		
 		GUIStyle labelStyle = GUI.skin.GetStyle("singleplayerhudlevel");
 		// Copies the skin style so changing its alignment and colour does not alter the shared
@@ -437,11 +437,11 @@ public class GUILevelStatus : ResizableWindow
 		GUIStyle labelStyleRight = new GUIStyle(labelStyle);
 		labelStyleRight.alignment = TextAnchor.UpperRight;
 		
-		GUIStyle labelStyle2 = GUI.skin.GetStyle("singleplayerhudstats");
-		labelStyle2 = new GUIStyle(labelStyle2);
-		labelStyle2.alignment = TextAnchor.UpperLeft;
-		GUIStyle labelStyle2Right = new GUIStyle(labelStyle2);
-		labelStyle2Right.alignment = TextAnchor.UpperRight;
+		GUIStyle statsStyle = GUI.skin.GetStyle("singleplayerhudstats");
+		statsStyle = new GUIStyle(statsStyle);
+		statsStyle.alignment = TextAnchor.UpperLeft;
+		GUIStyle statsStyleRight = new GUIStyle(statsStyle);
+		statsStyleRight.alignment = TextAnchor.UpperRight;
 		
 		GUILayoutOption nameWidth = GUILayout.Width(70);
 		GUILayoutOption numWidth = GUILayout.Width(50);
@@ -466,11 +466,11 @@ public class GUILevelStatus : ResizableWindow
 		}
 		if (levelScoreChanged)
 		{
-			c = labelStyle.normal.textColor;
+			normalFontColor = labelStyle.normal.textColor;
 			// Fades from hiLightColor back to the style colour over hiLightFadeOut seconds; e.g.
-			// with a fade of 1 and 0.25 s elapsed the colour is 25% of the way back. The reset at
-			// 428 keeps the factor from exceeding 1 for long.
-			labelStyle.normal.textColor = Color.Lerp(hiLightColor, c, (Time.realtimeSinceStartup - levelScoreChangedTime) / hiLightFadeOut);
+			// with a fade of 1 and 0.25 s elapsed the colour is 25% of the way back. The reset
+			// above keeps the factor from exceeding 1 for long.
+			labelStyle.normal.textColor = Color.Lerp(hiLightColor, normalFontColor, (Time.realtimeSinceStartup - levelScoreChangedTime) / hiLightFadeOut);
 			labelStyleRight.normal.textColor = labelStyle.normal.textColor;
 		}
 		
@@ -483,8 +483,8 @@ public class GUILevelStatus : ResizableWindow
 		{
 			// The style copy is reused for later rows, so the highlight colour has to be undone
 			// right after the score row.
-			labelStyle.normal.textColor = c;
-			labelStyleRight.normal.textColor = c;	
+			labelStyle.normal.textColor = normalFontColor;
+			labelStyleRight.normal.textColor = normalFontColor;	
 		}
 		
 		GUILayout.Space(5);
@@ -502,38 +502,38 @@ public class GUILevelStatus : ResizableWindow
 		}
 		if (opponentsRidingCountChanged)
 		{
-			c = labelStyle2.normal.textColor;
-			labelStyle2.normal.textColor = Color.Lerp(hiLightColor, c, (Time.realtimeSinceStartup - opponentsRidingCountChangedTime) / hiLightFadeOut);
-			labelStyle2Right.normal.textColor = labelStyle2.normal.textColor;
+			normalFontColor = statsStyle.normal.textColor;
+			statsStyle.normal.textColor = Color.Lerp(hiLightColor, normalFontColor, (Time.realtimeSinceStartup - opponentsRidingCountChangedTime) / hiLightFadeOut);
+			statsStyleRight.normal.textColor = statsStyle.normal.textColor;
 		}
 		
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("AI-Bots:", labelStyle2, nameWidth);
-		GUILayout.Label(string.Format("{0}/{1}", manager.OpponentsRidingCount, manager.OpponentsCount), labelStyle2Right, numWidth);
+		GUILayout.Label("AI-Bots:", statsStyle, nameWidth);
+		GUILayout.Label(string.Format("{0}/{1}", manager.OpponentsRidingCount, manager.OpponentsCount), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		
 		if (opponentsRidingCountChanged)
 		{
 			// Restores the stats colour so only the bot row is highlighted and the time and score
 			// rows below keep the normal colour.
-			labelStyle2.normal.textColor = c;
-			labelStyle2Right.normal.textColor = c;
+			statsStyle.normal.textColor = normalFontColor;
+			statsStyleRight.normal.textColor = normalFontColor;
 		}
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Level Time:", labelStyle2, nameWidth);
-		GUILayout.Label(RenraVelUnityUtils.FormatFloatTime(manager.LevelTime), labelStyle2Right, numWidth);
+		GUILayout.Label("Level Time:", statsStyle, nameWidth);
+		GUILayout.Label(RenraVelUnityUtils.FormatFloatTime(manager.LevelTime), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Session Time:", labelStyle2, nameWidth);
-		GUILayout.Label(RenraVelUnityUtils.FormatFloatTime(manager.SessionTime), labelStyle2Right, numWidth);
+		GUILayout.Label("Session Time:", statsStyle, nameWidth);
+		GUILayout.Label(RenraVelUnityUtils.FormatFloatTime(manager.SessionTime), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Session Score:", labelStyle2, nameWidth);
-		GUILayout.Label(manager.SessionScore.ToString(), labelStyle2Right, numWidth);
+		GUILayout.Label("Session Score:", statsStyle, nameWidth);
+		GUILayout.Label(manager.SessionScore.ToString(), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Overall Score:", labelStyle2, nameWidth);
-		GUILayout.Label(manager.OverallScore.ToString(), labelStyle2Right, numWidth);
+		GUILayout.Label("Overall Score:", statsStyle, nameWidth);
+		GUILayout.Label(manager.OverallScore.ToString(), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.EndArea();
@@ -549,11 +549,11 @@ public class GUILevelStatus : ResizableWindow
 		GUIStyle labelStyleRight = new GUIStyle(labelStyle);
 		labelStyleRight.alignment = TextAnchor.UpperRight;
 		
-		GUIStyle labelStyle2 = GUI.skin.GetStyle("singleplayerhudstats");
-		labelStyle2 = new GUIStyle(labelStyle2);
-		labelStyle2.alignment = TextAnchor.UpperLeft;
-		GUIStyle labelStyle2Right = new GUIStyle(labelStyle2);
-		labelStyle2Right.alignment = TextAnchor.UpperRight;
+		GUIStyle statsStyle = GUI.skin.GetStyle("singleplayerhudstats");
+		statsStyle = new GUIStyle(statsStyle);
+		statsStyle.alignment = TextAnchor.UpperLeft;
+		GUIStyle statsStyleRight = new GUIStyle(statsStyle);
+		statsStyleRight.alignment = TextAnchor.UpperRight;
 		
 		GUILayoutOption nameWidth = GUILayout.Width(70);
 		GUILayoutOption numWidth = GUILayout.Width(50);
@@ -597,12 +597,12 @@ public class GUILevelStatus : ResizableWindow
 		GUILayout.Space(5);
 		
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Overall Score:", labelStyle2, nameWidth);
-		GUILayout.Label(GameManager.Instance.PlayerSelfData.Stats.OverallScore.ToString(), labelStyle2Right, numWidth);
+		GUILayout.Label("Overall Score:", statsStyle, nameWidth);
+		GUILayout.Label(GameManager.Instance.PlayerSelfData.Stats.OverallScore.ToString(), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		GUILayout.Label("Level Time:", labelStyle2, nameWidth);
-		GUILayout.Label(RenraVelUnityUtils.FormatFloatTime(GameManager.Instance.PlayerSelfData.GameGroup.TimePlayingInGame), labelStyle2Right, numWidth);
+		GUILayout.Label("Level Time:", statsStyle, nameWidth);
+		GUILayout.Label(RenraVelUnityUtils.FormatFloatTime(GameManager.Instance.PlayerSelfData.GameGroup.TimePlayingInGame), statsStyleRight, numWidth);
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.EndArea();
@@ -615,9 +615,9 @@ public class GUILevelStatus : ResizableWindow
 		GUIStyle labelStyle = GUI.skin.GetStyle("levelsubtitle");
 		labelStyle = new GUIStyle(labelStyle);
 		labelStyle.alignment = TextAnchor.UpperLeft;
-		GUIStyle labelStyle2 = GUI.skin.GetStyle("guititle");
-		labelStyle2 = new GUIStyle(labelStyle2);
-		labelStyle2.alignment = TextAnchor.UpperLeft;
+		GUIStyle stepLabelStyle = GUI.skin.GetStyle("guititle");
+		stepLabelStyle = new GUIStyle(stepLabelStyle);
+		stepLabelStyle.alignment = TextAnchor.UpperLeft;
 
 		Rect rect = new Rect(5, 5, 270, 140);
 		// AnimateBoxEffects may change GUI.matrix for rotate and fade effects, so the matrix is
@@ -671,7 +671,7 @@ public class GUILevelStatus : ResizableWindow
 			GUILayout.BeginHorizontal();
 			GUILayout.Space(20);
 			string labelString = string.Format("{0}/{1}: {2}", manager.CurrentStepHuman, manager.CurrentStepCount, manager.CurrentStepName);
-			GUILayout.Label(labelString, labelStyle2);
+			GUILayout.Label(labelString, stepLabelStyle);
 			GUILayout.EndHorizontal();
 			GUILayout.Space(5);
 			if (manager.CurrentSubStepCount > 0)
@@ -680,7 +680,7 @@ public class GUILevelStatus : ResizableWindow
 				GUILayout.Space(20);
 				// Sub-step progress is shown as a read-only scrollbar: thumb size is
 				// CurrentSubStepHuman, range 0 to CurrentSubStepCount.
-				GUILayout.HorizontalScrollbar(0, (float)manager.CurrentSubStepHuman, 0, (float)manager.CurrentSubStepCount);
+				GUILayout.HorizontalScrollbar(0, manager.CurrentSubStepHuman, 0, manager.CurrentSubStepCount);
 				GUILayout.Space(20);
 				GUILayout.EndHorizontal();
 			}
@@ -801,7 +801,7 @@ public class GUILevelStatus : ResizableWindow
 						
 						GUIStyle buttonStyle = GUI.skin.button;
 						
-						Vector2 size2 = new Vector2();
+						Vector2 buttonSize = new Vector2();
 						size = textStyle.CalcSize (textContent);
 						
 						// labelWidth is a field that is never reset, so all player labels share
@@ -827,8 +827,8 @@ public class GUILevelStatus : ResizableWindow
 										changedHeight = true;
 										
 										GUIContent buttonContent = new GUIContent("View");
-										size2 = buttonStyle.CalcSize (buttonContent);
-										if (GUILayout.Button(buttonContent, GUILayout.Width(size2.x + 5)))
+										buttonSize = buttonStyle.CalcSize (buttonContent);
+										if (GUILayout.Button(buttonContent, GUILayout.Width(buttonSize.x + 5)))
 										{												 
 											levelStatus.CameraManager.StartSpectatorMode(myData, player);
 											camCon.NearCameraScale();
@@ -836,7 +836,7 @@ public class GUILevelStatus : ResizableWindow
 											log.DebugFormat("Switched to spectator mode, watching {0}", player);
 										}
 										idealWidth = Mathf.Max(idealWidth, 
-										                   size2.x + buttonStyle.margin.left + buttonStyle.margin.right
+										                   buttonSize.x + buttonStyle.margin.left + buttonStyle.margin.right
 										                   + labelWidth + textStyle.margin.left + textStyle.margin.right + 20
 										                   );
 									}
@@ -856,12 +856,12 @@ public class GUILevelStatus : ResizableWindow
 							if (player.SpectatorCount > 0)
 							{
 								GUIContent specContent = new GUIContent(string.Format("Spectator(s): {0}", player.GetSpectatorList()));
-								Vector2 size3 = textStyle.CalcSize (specContent);
+								Vector2 specSize = textStyle.CalcSize (specContent);
 								
 								GUILayout.Label(specContent, textStyle);
 								
 								idealWidth = Mathf.Max(idealWidth, 
-								                   size3.x + labelWidth 
+								                   specSize.x + labelWidth 
 								                   + 2*textStyle.margin.left + 2*textStyle.margin.right 
 								                   + 20);
 							}
@@ -874,7 +874,7 @@ public class GUILevelStatus : ResizableWindow
 						}
 						else
 						{
-							height += size2.y + buttonStyle.margin.top + buttonStyle.margin.bottom;
+							height += buttonSize.y + buttonStyle.margin.top + buttonStyle.margin.bottom;
 						}
 						GUILayout.EndHorizontal();
 					}
@@ -887,8 +887,8 @@ public class GUILevelStatus : ResizableWindow
 					// Overview Camera
 					GUIContent buttonContent = new GUIContent("Overview");
 					GUIStyle buttonStyle = GUI.skin.button;
-					Vector2 size2 = buttonStyle.CalcSize (buttonContent);
-					height += size2.y + buttonStyle.margin.top + buttonStyle.margin.bottom;
+					Vector2 buttonSize = buttonStyle.CalcSize (buttonContent);
+					height += buttonSize.y + buttonStyle.margin.top + buttonStyle.margin.bottom;
 					// While the main camera is active, the button switches from the jump and main
 					// cameras to the overview camera; while the overview is active, ">" moves on
 					// to the next overview view.
@@ -907,12 +907,12 @@ public class GUILevelStatus : ResizableWindow
 					{
 						GUILayout.BeginHorizontal();
 						GUIContent content = new GUIContent("Overview mode active");
-						GUIContent content2 = new GUIContent(">");
+						GUIContent nextContent = new GUIContent(">");
 						Vector2 size = GUI.skin.label.CalcSize(content);
-						Vector2 size3 = GUI.skin.button.CalcSize(content2);
+						Vector2 nextSize = GUI.skin.button.CalcSize(nextContent);
 
 						GUILayout.Label(content);
-						if (GUILayout.Button(content2))
+						if (GUILayout.Button(nextContent))
 						{
 							this.levelStatus.CameraManager.CameraOverviewActivationNext();					
 						}
@@ -920,7 +920,7 @@ public class GUILevelStatus : ResizableWindow
 						GUILayout.EndHorizontal();
 						
 						idealWidth = Mathf.Max(idealWidth, size.x + GUI.skin.label.margin.left + GUI.skin.label.margin.right
-						                       + size3.x + GUI.skin.button.margin.left + GUI.skin.button.margin.right + 20);
+						                       + nextSize.x + GUI.skin.button.margin.left + GUI.skin.button.margin.right + 20);
 					}
 				}
 				

@@ -46,9 +46,9 @@ public class GUIMainConfigHelper : MonoBehaviour
     {
         get
         {
-            // The cast to Object uses Unity's overloaded null check, so a component that has been
+            // The comparison uses Unity's overloaded null check, so a component that has been
             // destroyed is fetched again.
-            if (main == (Object) null)
+            if (main == null)
             {
                 main = GetComponent<GUIMainConfig>();
             }

@@ -191,12 +191,12 @@ public class GUIMainConfigLayout : MonoBehaviour
     /// <summary>
     /// Toggle between fullscreen and windowed mode.
     /// </summary>
-    public void PaintFullScreenToggleButton(float xPosButtons, float yPosButton2, float buttonWidth, float buttonHeight) {
+    public void PaintFullScreenToggleButton(float xPosButtons, float yPosButton, float buttonWidth, float buttonHeight) {
         string btnLabelText = Screen.fullScreen ? "[F]ullscreen off" : "[F]ullscreen";
         GUIContent fullScreenBtnLabel = new GUIContent(btnLabelText, "Use this button to toggle fullscreen on and off. You may get better framerates when using fullscreen ... besides:\n\nMan, it looks so much better!");
         // OnGUI runs once per event and Input.GetKeyDown stays true for the whole frame, so the
         // KeyDown check keeps Ctrl+F from toggling twice in one frame and cancelling itself.
-        if ((GUI.Button(new Rect(xPosButtons, yPosButton2, buttonWidth, buttonHeight), fullScreenBtnLabel))
+        if ((GUI.Button(new Rect(xPosButtons, yPosButton, buttonWidth, buttonHeight), fullScreenBtnLabel))
             || RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("f") && Event.current.type == EventType.KeyDown) {
             if (Screen.fullScreen) {
                 Screen.fullScreen = false;
@@ -209,7 +209,7 @@ public class GUIMainConfigLayout : MonoBehaviour
     }
 
     public void DrawErrorLabel(string msg) {
-        GUILayout.Space((float)(5));
+        GUILayout.Space(5);
         // A copy, so changing the text colour does not alter the skin's shared label style.
         GUIStyle debugLabelStyle = new GUIStyle(GUI.skin.label);
         debugLabelStyle.normal.textColor = GUI.skin.FindStyle("errormsg").normal.textColor;

@@ -13,7 +13,7 @@ public class GUIMainConfigSinglePlayer {
 	/// and 2 stand for Newbie, Amateur and Pro.
 	/// </summary>
 	public void DrawConfigurationTutorial (GUIStyle guiTitleStyle) {
-		GameGroupData data = GameManager.Instance.CurrentGameGroup;
+		GameGroupData gameGroup = GameManager.Instance.CurrentGameGroup;
 		
 		GUILayout.Label("The Illumination Tutorial", guiTitleStyle);
 		
@@ -25,19 +25,19 @@ public class GUIMainConfigSinglePlayer {
 
 		// A level whose scene cannot be loaded yet is still drawn, but greyed out, so its toggle
 		// cannot be picked.
-		GUI.enabled = Application.CanStreamedLevelBeLoaded(data.tutorialLevels[0].fileName);
+		GUI.enabled = Application.CanStreamedLevelBeLoaded(gameGroup.tutorialLevels[0].fileName);
 		// Toggle returns true while it is checked, so the current level is written back on every
 		// pass. Clicking another toggle makes only that one's result true and switches the level.
 		if (GUILayout.Toggle(newTutorialLevel == TutorialStateManager.TutorialLevel.Newbie, "Part 1: Newbie (Turning left and right, the impact of walls)")) {
 			newTutorialLevel = TutorialStateManager.TutorialLevel.Newbie;
 		}
 		
-		GUI.enabled = Application.CanStreamedLevelBeLoaded(data.tutorialLevels[1].fileName);
+		GUI.enabled = Application.CanStreamedLevelBeLoaded(gameGroup.tutorialLevels[1].fileName);
 		if (GUILayout.Toggle(newTutorialLevel == TutorialStateManager.TutorialLevel.Amateur, "Part 2: Amateur (How to use the camera professionally ;-) )")) {
 			newTutorialLevel = TutorialStateManager.TutorialLevel.Amateur;
 		}
 		
-		GUI.enabled = Application.CanStreamedLevelBeLoaded(data.tutorialLevels[2].fileName);
+		GUI.enabled = Application.CanStreamedLevelBeLoaded(gameGroup.tutorialLevels[2].fileName);
 		if (GUILayout.Toggle(newTutorialLevel == TutorialStateManager.TutorialLevel.Pro, "Part 3: Pro (Power-Ups and how to use them most effectively)")) {
 			newTutorialLevel = TutorialStateManager.TutorialLevel.Pro;
 		}

@@ -130,14 +130,14 @@ public class GUIMainConfigSystemSettings {
 						GUILayout.Label("Auto-Adjust Quality Settings", opVeryBigLi);
 						// The local holds the Disable flag, so "Off" sets it to true and "On" sets
 						// it to false.
-						bool autoQualityAdaption = QualityManager.Instance.DisableAutoAdaption;
-						if (GUILayout.Toggle(autoQualityAdaption, "Off"))
-							autoQualityAdaption = true;
-						if (GUILayout.Toggle(!autoQualityAdaption, "On"))
-							autoQualityAdaption = false;
+						bool disableAutoAdaption = QualityManager.Instance.DisableAutoAdaption;
+						if (GUILayout.Toggle(disableAutoAdaption, "Off"))
+							disableAutoAdaption = true;
+						if (GUILayout.Toggle(!disableAutoAdaption, "On"))
+							disableAutoAdaption = false;
 						
-						if (autoQualityAdaption != QualityManager.Instance.DisableAutoAdaption) {
-							QualityManager.Instance.DisableAutoAdaption = autoQualityAdaption;
+						if (disableAutoAdaption != QualityManager.Instance.DisableAutoAdaption) {
+							QualityManager.Instance.DisableAutoAdaption = disableAutoAdaption;
 							visualsHaveChanged = true;
 						}
 	
@@ -173,14 +173,14 @@ public class GUIMainConfigSystemSettings {
 						GUI.enabled = true;
 						GUILayout.Label("Fancy Image Effects", opVeryBigLi);
 						// Also a Disable flag: "Off" means true.
-						bool blurEffect = QualityManager.Instance.DisableAllImageEffects;
-						if (GUILayout.Toggle(blurEffect, "Off"))
-							blurEffect = true;
-						if (GUILayout.Toggle(!blurEffect, "On"))
-							blurEffect = false;
+						bool disableImageEffects = QualityManager.Instance.DisableAllImageEffects;
+						if (GUILayout.Toggle(disableImageEffects, "Off"))
+							disableImageEffects = true;
+						if (GUILayout.Toggle(!disableImageEffects, "On"))
+							disableImageEffects = false;
 						
-						if (blurEffect != QualityManager.Instance.DisableAllImageEffects) {
-							QualityManager.Instance.DisableAllImageEffects = blurEffect;
+						if (disableImageEffects != QualityManager.Instance.DisableAllImageEffects) {
+							QualityManager.Instance.DisableAllImageEffects = disableImageEffects;
 							visualsHaveChanged = true;
 						}
 						GUI.enabled = true;
@@ -195,14 +195,14 @@ public class GUIMainConfigSystemSettings {
 						GUILayout.Label("Self Explosion Motion Blur", opVeryBigLi);
 						// Holds DisableSelfExplosionEffects, so "Off" sets true, the same inverse
 						// as above.
-						bool useMotionBlur = QualityManager.Instance.DisableSelfExplosionEffects;
-						if (GUILayout.Toggle(useMotionBlur, "Off"))
-							useMotionBlur = true;
-						if (GUILayout.Toggle(!useMotionBlur, "On"))
-							useMotionBlur = false;
+						bool disableSelfExplosionEffects = QualityManager.Instance.DisableSelfExplosionEffects;
+						if (GUILayout.Toggle(disableSelfExplosionEffects, "Off"))
+							disableSelfExplosionEffects = true;
+						if (GUILayout.Toggle(!disableSelfExplosionEffects, "On"))
+							disableSelfExplosionEffects = false;
 						
-						if (useMotionBlur != QualityManager.Instance.DisableSelfExplosionEffects) {
-							QualityManager.Instance.DisableSelfExplosionEffects = useMotionBlur;
+						if (disableSelfExplosionEffects != QualityManager.Instance.DisableSelfExplosionEffects) {
+							QualityManager.Instance.DisableSelfExplosionEffects = disableSelfExplosionEffects;
 							visualsHaveChanged = true;
 						}
 						GUI.enabled = true;
@@ -215,14 +215,14 @@ public class GUIMainConfigSystemSettings {
 								currentLevel >= QualityManager.Instance.OpponentExplosionMinQuality ||//gpu - if we've got one,
 								currentLevel >= QualityManager.Instance.OpponentExplosionMinBlurQuality);//allow motion blur, too
 						GUILayout.Label("Opponent Explosion Motion Blur", opVeryBigLi);
-						bool useShockMotionBlur = QualityManager.Instance.DisableExplosionEffects;
-						if (GUILayout.Toggle(useShockMotionBlur, "Off"))
-							useShockMotionBlur = true;
-						if (GUILayout.Toggle(!useShockMotionBlur, "On"))
-							useShockMotionBlur = false;
+						bool disableExplosionEffects = QualityManager.Instance.DisableExplosionEffects;
+						if (GUILayout.Toggle(disableExplosionEffects, "Off"))
+							disableExplosionEffects = true;
+						if (GUILayout.Toggle(!disableExplosionEffects, "On"))
+							disableExplosionEffects = false;
 						
-						if (useShockMotionBlur != QualityManager.Instance.DisableExplosionEffects) {
-							QualityManager.Instance.DisableExplosionEffects = useShockMotionBlur;
+						if (disableExplosionEffects != QualityManager.Instance.DisableExplosionEffects) {
+							QualityManager.Instance.DisableExplosionEffects = disableExplosionEffects;
 							visualsHaveChanged = true;
 						}
 						GUI.enabled = true;

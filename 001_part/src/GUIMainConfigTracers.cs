@@ -29,14 +29,14 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		
 		// This holds a reference to the player's data, so setting CurrentVehicleType below writes
 		// straight to GameManager's player record.
-		PlayerData playerSelfDataClone = GameManager.Instance.PlayerSelfData;
+		PlayerData playerSelfData = GameManager.Instance.PlayerSelfData;
 		
-		PlayerData.VehicleType curVehicleType = playerSelfDataClone.CurrentVehicleType;
+		PlayerData.VehicleType curVehicleType = playerSelfData.CurrentVehicleType;
 		
 		// Each entry shows only when the hack flag is set or the player's highest qualified type
 		// is at least this one, so the enum order is the unlock order.
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.TRaceONCycleV10)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.TRaceONCycleV10)
 		{
 			// Ctrl plus the digit picks the entry even when the toggle isn't clicked; the key
 			// press counts only while that entry is visible.
@@ -48,7 +48,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		}
 		
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.AirTurnCycle)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.AirTurnCycle)
 		{
 			if (GUILayout.Toggle(curVehicleType == PlayerData.VehicleType.AirTurnCycle, "[2] The AirTurn Cycle") ||
 				(RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("2")))
@@ -58,7 +58,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		}
 		
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.TRaceONCycleV08)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.TRaceONCycleV08)
 		{
 			if (GUILayout.Toggle(curVehicleType == PlayerData.VehicleType.TRaceONCycleV08, "[3] TOI-Cycle V0.1") ||
 				(RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("3")))
@@ -68,7 +68,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		}
 		
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.Airborne)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.Airborne)
 		{
 			if (GUILayout.Toggle(curVehicleType == PlayerData.VehicleType.Airborne, "[4] Airborne") ||
 				(RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("4")))
@@ -78,7 +78,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		}
 		
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.JumpmaStarr)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.JumpmaStarr)
 		{
 			if (GUILayout.Toggle(curVehicleType == PlayerData.VehicleType.JumpmaStarr, "[5] JumpmaStarr") ||
 				(RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("5")))
@@ -88,7 +88,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		}
 		
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.Airmaster)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.Airmaster)
 		{
 			if (GUILayout.Toggle(curVehicleType == PlayerData.VehicleType.Airmaster, "[6] Airmaster") ||
 				(RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("6")))
@@ -98,7 +98,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 		}
 		
 		if (WebAccess.Instance.hackAllowAllCycles ||
-			playerSelfDataClone.MaxQualifiedVehicleType >= PlayerData.VehicleType.TilTair)
+			playerSelfData.MaxQualifiedVehicleType >= PlayerData.VehicleType.TilTair)
 		{
 			if (GUILayout.Toggle(curVehicleType == PlayerData.VehicleType.TilTair, "[7] TilTair") ||
 				(RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("7")))
@@ -120,11 +120,11 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 
 		// Nothing below runs unless the pick differs from the stored type, so effects, sound and
 		// the RPC fire once per change.
-		if (playerSelfDataClone.CurrentVehicleType != curVehicleType)
+		if (playerSelfData.CurrentVehicleType != curVehicleType)
 		{
 			// The Fenmenix cycle is exempt from the qualification limit so it can be picked even
 			// when its enum value is above MaxQualifiedVehicleType.
-			if (!WebAccess.Instance.hackAllowAllCycles && ((int)curVehicleType > (int)playerSelfDataClone.MaxQualifiedVehicleType) &&
+			if (!WebAccess.Instance.hackAllowAllCycles && ((int)curVehicleType > (int)playerSelfData.MaxQualifiedVehicleType) &&
 					(
 						curVehicleType != PlayerData.VehicleType.TRaceONCycleFenmenix
 					)
@@ -134,7 +134,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 			}
 			else
 			{
-				playerSelfDataClone.CurrentVehicleType = curVehicleType;
+				playerSelfData.CurrentVehicleType = curVehicleType;
 				
 				if (tracerSwitchCamEffect == null)
 				{
@@ -154,7 +154,7 @@ public class GUIMainConfigTracers : GUIMainConfigHelper {
 					{
 						// Model index must equal the enum's integer value: exactly the matching
 						// model is activated and every other one is hidden.
-						if ((int)playerSelfDataClone.CurrentVehicleType == i)
+						if ((int)playerSelfData.CurrentVehicleType == i)
 						{
 							TracerManager.Instance.PlayerModels[i].gameObject.SetActiveRecursively(true);
 						}

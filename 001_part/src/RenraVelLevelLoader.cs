@@ -83,7 +83,7 @@ public class AnimEffectBox : MonoBehaviour {
     public bool AllAnimationsDone {
         // None, Off and Invisible are the resting states; any other type means an animation is
         // still in progress.
-        get { return currentAnimType == 0 || currentAnimType == AnimType.Off || currentAnimType == AnimType.Invisible; }
+        get { return currentAnimType == AnimType.None || currentAnimType == AnimType.Off || currentAnimType == AnimType.Invisible; }
     }
 
     public static AnimEffectBox AEBInstance {
