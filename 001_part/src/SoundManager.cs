@@ -477,37 +477,37 @@ public class SoundManager : MonoBehaviour
         In
     }
 
-    private IEnumerator Fade(FadeType fadeType, AudioSource fadeOutSound, float fadeOutStartTime, float fadeOutTime) {
+    private IEnumerator Fade(FadeType fadeType, AudioSource sound, float startTime, float fadeTime) {
         if (fadeType == FadeType.In) {
             // Starts silent so the fade-in has no jump. When muted or on a server, only the volume
             // is adjusted.
-            AdjustVolume(fadeOutSound, 0);
+            AdjustVolume(sound, 0);
             if (NetworkManager.Instance == null || !NetworkManager.Instance.IsStandaloneServer) {
                 if (CurrentAudioMode != AudioMode.Mute) {
-                    fadeOutSound.Play();
+                    sound.Play();
                 }
             }
         }
 
         // Unity's null check also ends the loop if the source is destroyed mid-fade.
-        while (fadeOutSound != null) {
+        while (sound != null) {
             yield return new WaitForEndOfFrame();
-            float timeInCrossFade = Time.realtimeSinceStartup - fadeOutStartTime;
+            float timeInCrossFade = Time.realtimeSinceStartup - startTime;
             // e.g. 0.25 s into a 1 s fade gives fadeFrac 0.25.
-            float fadeFrac = Mathf.Clamp(timeInCrossFade / fadeOutTime, 0, 1);
+            float fadeFrac = Mathf.Clamp(timeInCrossFade / fadeTime, 0, 1);
             float volumeFactor = Mathfx.Hermite(1 - (int)fadeType, 0 + (int)fadeType, fadeFrac);
 
             if (fadeFrac < 1) {
-                AdjustVolume(fadeOutSound, volumeFactor);
+                AdjustVolume(sound, volumeFactor);
             } else {
                 // A finished fade-out stops the source and drops it from the active list. Either
                 // way the volume is reset to its original, so the next Play starts at full level.
-                if (fadeType == FadeType.Out && fadeOutSound != null) {
-                    fadeOutSound.Stop();
-                    Clear(fadeOutSound);
+                if (fadeType == FadeType.Out && sound != null) {
+                    sound.Stop();
+                    Clear(sound);
                 }
-                AdjustVolume(fadeOutSound, 1);
-                fadeOutSound = null;
+                AdjustVolume(sound, 1);
+                sound = null;
             }
         }
     }

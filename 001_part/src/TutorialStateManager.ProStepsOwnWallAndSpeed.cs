@@ -39,12 +39,12 @@ public partial class TutorialStateManager : AnimEffectBox {
         // The offset is in the player's local axes: x along right, y along up, z along forward.
         // The structure therefore appears ahead of the player whatever direction the player faces.
         Vector3 position = player.transform.position + (player.transform.forward * this.crashWallDropWallDistance.z) + (player.transform.up * this.crashWallDropWallDistance.y) + (player.transform.right * this.crashWallDropWallDistance.x);
-        GameObject cameraDemo = GameObject.Find("Tutorial_CrashWall");
-        if(cameraDemo == null) {
+        GameObject crashWall = GameObject.Find("Tutorial_CrashWall");
+        if(crashWall == null) {
             log.Fatal("Cannot find Tutorial_CrashWall!!! - was it renamed? Should be in tutorial level!!!");
         }
         else {
-            this.structure = cameraDemo.transform;
+            this.structure = crashWall.transform;
             this.structure.position = position;
             this.structure.rotation = player.transform.rotation;
             this.liftStructure = true;
@@ -214,13 +214,13 @@ public partial class TutorialStateManager : AnimEffectBox {
         // 47.3 gives RoundToInt(4.73) = 5, which becomes 50.
         position.x = Mathf.RoundToInt(position.x * 0.1F) * 10F;
         position.y = Mathf.RoundToInt(position.y * 0.1F) * 10F;
-        GameObject powerUpArea = GameObject.Find("Tutorial_SlowDownMaze");
-        if(powerUpArea == null) {
+        GameObject slowDownMaze = GameObject.Find("Tutorial_SlowDownMaze");
+        if(slowDownMaze == null) {
             log.Fatal("Cannot find Tutorial_SlowDownMaze!!! - was it renamed? Should be in tutorial level!!!");
         }
         else {
-            SoundManager.Instance.PlayEffect(powerUpArea.audio);
-            this.structure = powerUpArea.transform;
+            SoundManager.Instance.PlayEffect(slowDownMaze.audio);
+            this.structure = slowDownMaze.transform;
             this.structure.position = position;
             // The maze takes the player's rotation, so it lies across the player's path.
             this.structure.rotation = player.transform.rotation;

@@ -461,8 +461,7 @@ public partial class TutorialStateManager : AnimEffectBox
             stepsB.Add(step);
 
             // Each duration matches the length of its voice clip, and the files are played in
-            // index order. Index 10 is never used, and index 12 is taken through
-            // FinishedProTutorial.
+            // index order. Index 10 is never used.
             step = new TutorialStep(7.5f, afm.GetFile(0), "YEAH! You did it!!! Congratulations!");
             stepsB.Add(step);
 
@@ -496,7 +495,7 @@ public partial class TutorialStateManager : AnimEffectBox
             step = new TutorialStep(4.9f, afm.GetFile(11), "So now I'll finish this ...");
             stepsB.Add(step);
 
-            step = new TutorialStep(5.9f, afm.GetFile(FinishedProTutorial), "... and when you read these lines and hear those words ...");
+            step = new TutorialStep(5.9f, afm.GetFile(12), "... and when you read these lines and hear those words ...");
             stepsB.Add(step);
 
             step = new TutorialStep(6.5f, afm.GetFile(13), "... the decision is all yours.");

@@ -980,26 +980,26 @@ public partial class TutorialStateManager : AnimEffectBox {
 	 * Determines the sound track of the current step.
 	 */
 	private int GetCurrentSoundTrackID() {
-		int sound = 0;
+		int trackID = 0;
 		switch (this.CurrentTutorialLevel) {
 		case TutorialLevel.Newbie:
-			sound = currentStep;
+			trackID = currentStep;
 			break;
 		case TutorialLevel.Amateur:
 			// Amateur tracks follow the Newbie ones, so with three Newbie steps Amateur step 0
 			// plays track 3 and step 5 plays track 8.
-			sound = this.stepNames[0].Length + currentStep;
+			trackID = this.stepNames[0].Length + currentStep;
 			break;
 		case TutorialLevel.Pro:
 			// The Pro offset skips three track IDs past the Newbie and Amateur blocks, so Pro step
 			// 0 maps to 3 + 6 + 3 = 12 and Pro step 8 maps to 20.
-			sound = this.stepNames[0].Length + this.stepNames[1].Length + 3 + currentStep;
+			trackID = this.stepNames[0].Length + this.stepNames[1].Length + 3 + currentStep;
 			break;
 		}
 		
 		TutorialStateManager.log.DebugFormat("Determined next track {0} from {1}, {2}",
-		                                     sound, this.CurrentTutorialLevel, currentStep);
-		return sound;
+		                                     trackID, this.CurrentTutorialLevel, currentStep);
+		return trackID;
 	}
 	
 	/*

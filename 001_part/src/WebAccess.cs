@@ -303,11 +303,11 @@ public class WebAccess : MonoBehaviour
             yield return new WaitForSeconds(1);
         }
         
-        CultureInfo enUS = CultureInfo.InvariantCulture;
+        CultureInfo invariantCulture = CultureInfo.InvariantCulture;
         Dictionary<string, string> parameters = new Dictionary<string, string>();
         parameters["clientGameSession_id"] = gameSessionID.ToString();
         parameters["secondsInGameSession"] = ((int) Time.realtimeSinceStartup).ToString();
-        parameters["sampleLength"] = sampleLength.ToString("0.#", enUS);
+        parameters["sampleLength"] = sampleLength.ToString("0.#", invariantCulture);
         parameters["levelName"] = levelName;
         parameters["isSpawnSequence"] = isSpawnSequence ? "1" : "0";
         parameters["hasSmokeActivated"] = hasSmokeActivated ? "1" : "0";
@@ -320,14 +320,14 @@ public class WebAccess : MonoBehaviour
         parameters["showImageEffects"] = QualityManager.Instance.DisableAllImageEffects ? "0" : "1";
         parameters["showExplosionEffects"] = QualityManager.Instance.DisableExplosionEffects ? "0" : "1";
         parameters["showSelfExplosionEffects"] = QualityManager.Instance.DisableSelfExplosionEffects ? "0" : "1";
-        parameters["currentFPS"] = currentFPS.ToString("0", enUS);
-        parameters["minFPS"] = minFPS.ToString("0", enUS);
-        parameters["maxFPS"] = maxFPS.ToString("0", enUS);
+        parameters["currentFPS"] = currentFPS.ToString("0", invariantCulture);
+        parameters["minFPS"] = minFPS.ToString("0", invariantCulture);
+        parameters["maxFPS"] = maxFPS.ToString("0", invariantCulture);
         parameters["network"] = NetworkManager.Instance.IsNetworkActive ? "1" : "0";
         if (NetworkManager.Instance.IsNetworkActive) {
-            parameters["serverTransitTime"] = serverTransitTime.ToString("0.#", enUS);
-            parameters["minServerTransitTime"] = minServerTransitTime.ToString("0.#", enUS);
-            parameters["maxServerTransitTime"] = maxServerTransitTime.ToString("0.#", enUS);
+            parameters["serverTransitTime"] = serverTransitTime.ToString("0.#", invariantCulture);
+            parameters["minServerTransitTime"] = minServerTransitTime.ToString("0.#", invariantCulture);
+            parameters["maxServerTransitTime"] = maxServerTransitTime.ToString("0.#", invariantCulture);
         }
         StartCoroutine(PostAnonymousData("registerPlaySessionPerformance", parameters));
     }
