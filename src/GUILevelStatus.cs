@@ -30,10 +30,10 @@ public class GUILevelStatus : ResizableWindow
 	private float opponentsRidingCountChangedTime;
 	private bool opponentsRidingCountChanged;
 	
-	private string progressMessage0 = string.Empty;
+	private string rankMessage = string.Empty;
 	private string progressMessage = string.Empty;
 	
-	public string ProgressMessage0 { set { progressMessage0 = value; } }
+	public string RankMessage { set { rankMessage = value; } }
 	public string ProgressMessage { set { progressMessage = value; } }
 	
 	private int previousLevelScore = -1;
@@ -367,10 +367,10 @@ public class GUILevelStatus : ResizableWindow
 								  topPos-2, 
 								  progressSize.x, 
 								  progressSize.y), progressContent, progressStyle);
-			// The secondary progress line is drawn just above the main one.
-			if (!string.IsNullOrEmpty(this.progressMessage0))
+			// The rank line is drawn just above the progress line.
+			if (!string.IsNullOrEmpty(this.rankMessage))
 			{
-				progressContent = new GUIContent(this.progressMessage0);
+				progressContent = new GUIContent(this.rankMessage);
 				progressStyle.alignment = TextAnchor.MiddleCenter;
 				progressSize = progressStyle.CalcSize(progressContent);
 				GUI.Label(new Rect(
@@ -398,7 +398,7 @@ public class GUILevelStatus : ResizableWindow
 			               GUIMainConfig.Instance.Layout.buttonHeight), "Save HiScore!"))
 			{
 				// Saving runs as a coroutine on this component, which gets progress updates
-				// through the ProgressMessage setters.
+				// through the ProgressMessage and RankMessage setters.
 				StartCoroutine(manager.SaveHiScores(this));
 			}
 			if (GUI.Button(new Rect(

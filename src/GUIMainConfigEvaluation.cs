@@ -115,11 +115,11 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
 
         oldStyle = GUI.skin.button;
 
-        var tiNewbTutAd = new GUIContent("Start Tutorial Part [1]", "This is the Newbie-Tutorial which teaches you how to control your vehicle, and what those walls you leave behind do!\n\nRecommended for all beginners!");
+        var tutorialContent = new GUIContent("Start Tutorial Part [1]", "This is the Newbie-Tutorial which teaches you how to control your vehicle, and what those walls you leave behind do!\n\nRecommended for all beginners!");
         // tutorialLevels must hold at least three entries; indices 0 to 2 are read every frame.
         GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[0].fileName);
         if (GUI.Button(new Rect(Layout.XPosButtons - (Layout.buttonWidth * 0.5f), yPosButton2, Layout.buttonWidth * 1.5f,
-                                Layout.buttonHeight), tiNewbTutAd, oldStyle) ||
+                                Layout.buttonHeight), tutorialContent, oldStyle) ||
             GUI.enabled && RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("1") && Event.current.type == EventType.KeyDown)
         {
             // The game type and tutorial level are set before StartTutorialLevel and StartSession,
@@ -132,10 +132,10 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
 
         yPosButton2 += Layout.buttonHeight + 10.0f;
 
-        tiNewbTutAd = new GUIContent("Start Tutorial Part [2]", "Learn how to control the camera in the tutorial for TOI-Amateurs! This is recommended for everyone who starts playing Traces of Illumination - you'll have much more fun when you know and use this!");
+        tutorialContent = new GUIContent("Start Tutorial Part [2]", "Learn how to control the camera in the tutorial for TOI-Amateurs! This is recommended for everyone who starts playing Traces of Illumination - you'll have much more fun when you know and use this!");
         GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[1].fileName);
         if (GUI.Button(new Rect(Layout.XPosButtons - (Layout.buttonWidth * 0.5f), yPosButton2, Layout.buttonWidth * 1.5f,
-                                Layout.buttonHeight), tiNewbTutAd, oldStyle) ||
+                                Layout.buttonHeight), tutorialContent, oldStyle) ||
             GUI.enabled && RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("2") && Event.current.type == EventType.KeyDown)
         {
             Main.SelectedGameType = GUIMainConfig.GameType.Tutorial;
@@ -146,10 +146,10 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
 
         yPosButton2 += Layout.buttonHeight + 10.0f;
 
-        tiNewbTutAd = new GUIContent("Start Tutorial Part [3]", "This tutorial is a challenge for TOI-Pros who want to know everything there is to know about those funky TOI power-ups!\n\nDon't do this until you're ready for it!!!");
+        tutorialContent = new GUIContent("Start Tutorial Part [3]", "This tutorial is a challenge for TOI-Pros who want to know everything there is to know about those funky TOI power-ups!\n\nDon't do this until you're ready for it!!!");
         GUI.enabled = Application.CanStreamedLevelBeLoaded(currentGameGroup.tutorialLevels[2].fileName);
         if (GUI.Button(new Rect(Layout.XPosButtons - (Layout.buttonWidth * 0.5f), yPosButton2, Layout.buttonWidth * 1.5f,
-                                Layout.buttonHeight), tiNewbTutAd, oldStyle) ||
+                                Layout.buttonHeight), tutorialContent, oldStyle) ||
             GUI.enabled && RenraVelInputManager.InputCtrlKey && Input.GetKeyDown("3") && Event.current.type == EventType.KeyDown)
         {
             Main.SelectedGameType = GUIMainConfig.GameType.Tutorial;
@@ -175,23 +175,23 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         GUI.Label(explosionOnOffRect, explosionLbl);
         // The flag stores "disabled", so "On" shows its negation. The two toggles act as a radio
         // pair: clicking either one sets the flag, and the last one clicked in this pass wins.
-        bool explosionEnabled = QualityManager.Instance.DisableExplosionEffects;
+        bool effectsDisabled = QualityManager.Instance.DisableExplosionEffects;
         explosionOnOffRect.x += explosionOnOffRect.width;
         explosionOnOffRect.width = 40;
-        if (GUI.Toggle(explosionOnOffRect, !explosionEnabled, new GUIContent("On", explosionDesc)))
+        if (GUI.Toggle(explosionOnOffRect, !effectsDisabled, new GUIContent("On", explosionDesc)))
         {
-            explosionEnabled = false;
+            effectsDisabled = false;
         }
         explosionOnOffRect.x += explosionOnOffRect.width;
-        if (GUI.Toggle(explosionOnOffRect, explosionEnabled, new GUIContent("Off", explosionDesc)))
+        if (GUI.Toggle(explosionOnOffRect, effectsDisabled, new GUIContent("Off", explosionDesc)))
         {
-            explosionEnabled = true;
+            effectsDisabled = true;
         }
         // The setting is written only when the value actually changes, so the property setter is
         // not called every frame.
-        if (explosionEnabled != QualityManager.Instance.DisableExplosionEffects)
+        if (effectsDisabled != QualityManager.Instance.DisableExplosionEffects)
         {
-            QualityManager.Instance.DisableExplosionEffects = explosionEnabled;
+            QualityManager.Instance.DisableExplosionEffects = effectsDisabled;
         }
 
         GUI.enabled = !QualityManager.Instance.DisableAllImageEffects;
@@ -202,21 +202,21 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         GUI.Label(explosionOnOffRect, explosionLbl);
         // Same radio-pair pattern as above, for the player's own explosions; it sits 20 pixels
         // above that row.
-        explosionEnabled = QualityManager.Instance.DisableSelfExplosionEffects;
+        effectsDisabled = QualityManager.Instance.DisableSelfExplosionEffects;
         explosionOnOffRect.x += explosionOnOffRect.width;
         explosionOnOffRect.width = 40;
-        if (GUI.Toggle(explosionOnOffRect, !explosionEnabled, new GUIContent("On", explosionDesc)))
+        if (GUI.Toggle(explosionOnOffRect, !effectsDisabled, new GUIContent("On", explosionDesc)))
         {
-            explosionEnabled = false;
+            effectsDisabled = false;
         }
         explosionOnOffRect.x += explosionOnOffRect.width;
-        if (GUI.Toggle(explosionOnOffRect, explosionEnabled, new GUIContent("Off", explosionDesc)))
+        if (GUI.Toggle(explosionOnOffRect, effectsDisabled, new GUIContent("Off", explosionDesc)))
         {
-            explosionEnabled = true;
+            effectsDisabled = true;
         }
-        if (explosionEnabled != QualityManager.Instance.DisableSelfExplosionEffects)
+        if (effectsDisabled != QualityManager.Instance.DisableSelfExplosionEffects)
         {
-            QualityManager.Instance.DisableSelfExplosionEffects = explosionEnabled;
+            QualityManager.Instance.DisableSelfExplosionEffects = effectsDisabled;
         }
 
         GUI.enabled = true;
@@ -227,28 +227,28 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         explosionLbl = new GUIContent("Fancy Effects", explosionDesc);
         explosionOnOffRect = new Rect(5, Screen.height - 105, 200, 15);
         GUI.Label(explosionOnOffRect, explosionLbl);
-        explosionEnabled = QualityManager.Instance.DisableAllImageEffects;
+        effectsDisabled = QualityManager.Instance.DisableAllImageEffects;
         explosionOnOffRect.x += explosionOnOffRect.width;
         explosionOnOffRect.width = 40;
-        if (GUI.Toggle(explosionOnOffRect, !explosionEnabled, new GUIContent("On", explosionDesc)))
+        if (GUI.Toggle(explosionOnOffRect, !effectsDisabled, new GUIContent("On", explosionDesc)))
         {
-            explosionEnabled = false;
+            effectsDisabled = false;
         }
         explosionOnOffRect.x += explosionOnOffRect.width;
         explosionOnOffRect.width = 40;
-        if (GUI.Toggle(explosionOnOffRect, explosionEnabled, new GUIContent("Off", explosionDesc)))
+        if (GUI.Toggle(explosionOnOffRect, effectsDisabled, new GUIContent("Off", explosionDesc)))
         {
-            explosionEnabled = true;
+            effectsDisabled = true;
         }
-        if (explosionEnabled != QualityManager.Instance.DisableAllImageEffects)
+        if (effectsDisabled != QualityManager.Instance.DisableAllImageEffects)
         {
-            QualityManager.Instance.DisableAllImageEffects = explosionEnabled;
+            QualityManager.Instance.DisableAllImageEffects = effectsDisabled;
         }
 
 
         // The audio mode is copied to a local and compared at the end, so at most one write
         // happens per pass, and only when the mode changed.
-        var oldAudioMode = SoundManager.Instance.CurrentAudioMode;
+        var wantedAudioMode = SoundManager.Instance.CurrentAudioMode;
 
         explosionDesc = "Adjust the audio settings to your needs.";
         explosionLbl = new GUIContent("Audio", explosionDesc);
@@ -268,9 +268,9 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         // option before it, so all three labels have to be measured in this order.
         explosionOnOffRect.x += audioLabelWidth + 10;
         explosionOnOffRect.width = singleCheckboxWidth;
-        if (GUI.Toggle(explosionOnOffRect, oldAudioMode == SoundManager.AudioMode.AllSound, explosionLbl))
+        if (GUI.Toggle(explosionOnOffRect, wantedAudioMode == SoundManager.AudioMode.AllSound, explosionLbl))
         {
-            oldAudioMode = SoundManager.AudioMode.AllSound;
+            wantedAudioMode = SoundManager.AudioMode.AllSound;
         }
 
 
@@ -279,9 +279,9 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         float singleCheckboxWidth2 = GUI.skin.toggle.CalcSize(explosionLbl).x + checkBoxWidth;
         explosionOnOffRect.x += singleCheckboxWidth;
         explosionOnOffRect.width = singleCheckboxWidth2;
-        if (GUI.Toggle(explosionOnOffRect, oldAudioMode == SoundManager.AudioMode.OnlyEffects, explosionLbl))
+        if (GUI.Toggle(explosionOnOffRect, wantedAudioMode == SoundManager.AudioMode.OnlyEffects, explosionLbl))
         {
-            oldAudioMode = SoundManager.AudioMode.OnlyEffects;
+            wantedAudioMode = SoundManager.AudioMode.OnlyEffects;
         }
 
 
@@ -292,14 +292,14 @@ public class GUIMainConfigEvaluation : GUIMainConfigHelper
         float singleCheckboxWidth3 = GUI.skin.toggle.CalcSize(explosionLbl).x + checkBoxWidth;
         explosionOnOffRect.x += singleCheckboxWidth2;
         explosionOnOffRect.width = singleCheckboxWidth3;
-        if (GUI.Toggle(explosionOnOffRect, oldAudioMode == SoundManager.AudioMode.Mute, explosionLbl))
+        if (GUI.Toggle(explosionOnOffRect, wantedAudioMode == SoundManager.AudioMode.Mute, explosionLbl))
         {
-            oldAudioMode = SoundManager.AudioMode.Mute;
+            wantedAudioMode = SoundManager.AudioMode.Mute;
         }
 
-        if (oldAudioMode != SoundManager.Instance.CurrentAudioMode)
+        if (wantedAudioMode != SoundManager.Instance.CurrentAudioMode)
         {
-            SoundManager.Instance.CurrentAudioMode = oldAudioMode;
+            SoundManager.Instance.CurrentAudioMode = wantedAudioMode;
         }
 
         // GUI.tooltip holds the tooltip of the control under the mouse from the controls drawn so

@@ -430,7 +430,7 @@ public class SinglePlayerStateManager : MonoBehaviour {
         }
 
         callback.ProgressMessage = string.Empty;
-        callback.ProgressMessage0 = string.Empty;
+        callback.RankMessage = string.Empty;
         // Saves run one after another; each waits until SavingHighScoreCompleted clears the
         // in-progress flag.
         IEnumerator wait = SaveHiScoresWorkWWW( scoreTypeCodeTime, CurrentLevelFullName, "Now saving your level time to database...", LastLevelTime );
@@ -447,7 +447,7 @@ public class SinglePlayerStateManager : MonoBehaviour {
         // the session score.
         if ( currentLevelID == 2 ) {
 		    callback.ProgressMessage = string.Empty;
-            callback.ProgressMessage0 = string.Empty;
+            callback.RankMessage = string.Empty;
             wait = SaveHiScoresWorkWWW( "Time_Level_123", "single-player overall", "Now saving your session time to database...", LevelsTime );
             while ( wait.MoveNext() ) {
             	yield return wait.Current;
@@ -501,26 +501,26 @@ public class SinglePlayerStateManager : MonoBehaviour {
 		callback.ProgressMessage = string.Empty;
         // Position 1 or lower counts as best; 2 to 3 as top 3, 4 to 10 as top 10.
         if ( position < 2 ) {
-		    callback.ProgressMessage0 = string.Format( "Congratulations - you have the best time for {1}!", position, level );
+		    callback.RankMessage = string.Format( "Congratulations - you have the best time for {1}!", position, level );
         }
         else
         if ( position < 4 ) {
-		    callback.ProgressMessage0 = string.Format( "Top 3! You're time put you to {0} for {1}!", position, level );
+		    callback.RankMessage = string.Format( "Top 3! You're time put you to {0} for {1}!", position, level );
         }
         else
         if ( position < 11 ) {
-		    callback.ProgressMessage0 = string.Format( "Top 10! You're time put you to {0} for {1}!", position, level );
+		    callback.RankMessage = string.Format( "Top 10! You're time put you to {0} for {1}!", position, level );
         }
         else {
-		    callback.ProgressMessage0 = string.Format( "You're time put you to {0} for {1}!", position, level );
+		    callback.RankMessage = string.Format( "You're time put you to {0} for {1}!", position, level );
         }
 	}
 
 	public void SetHiScorePositionScore( string level, int position ) {
-        // The best-score message goes to ProgressMessage0 and the others to ProgressMessage, so a
+        // The best-score message goes to RankMessage and the others to ProgressMessage, so a
         // score message can appear next to the time message.
         if ( position < 2 ) {
-		    callback.ProgressMessage0 = string.Format( "Congratulations - you have the best score for {1}!", position, level );
+		    callback.RankMessage = string.Format( "Congratulations - you have the best score for {1}!", position, level );
         }
         else
         if ( position < 4 ) {
